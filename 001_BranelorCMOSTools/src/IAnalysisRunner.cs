@@ -1,0 +1,9 @@
+using System.Threading.Tasks;
+
+namespace Branelor.CMOS.Tools
+{
+    public interface IAnalysisRunner
+    {
+        Task RunAsync();
+    }
+}

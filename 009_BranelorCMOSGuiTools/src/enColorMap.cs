@@ -1,0 +1,8 @@
+namespace Branelor.CMOS.GuiTools{
+  public enum enColorMap{
+    BlueRed,
+    WhiteRed,
+    BlackWhite,
+    Parula,
+  }
+}

@@ -1,0 +1,45 @@
+namespace Branelor.DataStream
+{
+	public enum enMarkerSubType
+	{
+		Unknown,
+	}
+
+	public enum enTimeStampSubType
+	{
+		NeuralSpike,
+	}
+
+	public enum enTimeValueSubType
+	{
+		Undefined,
+		Analyzer,
+	}
+		
+	public enum enAnalogSubType
+	{
+		Electrode,
+		Auxiliary,
+		Digital,
+		StgWaveform,
+		AcquisitionInfo,
+	}
+
+	public enum enEventSubType
+	{
+		UserInput,
+		DigitalPort,
+		DataBased,
+		Timer,
+		StgSideband,
+		ScuStgSideband,
+		Feedback,
+		Acquisition,
+	}
+
+	public enum enFrameSubType
+	{
+		Unknown,
+		CMosSensor,
+	}
+}
