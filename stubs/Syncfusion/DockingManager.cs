@@ -1,0 +1,168 @@
+// Stand-in for Syncfusion's DockingManager (Syncfusion.Windows.Forms.Tools), which can't be had here.
+// It places each docked control so it is visible: beside its host (a docked control, or the host
+// control itself) for Top/Bottom/Left/Right, and as a tab page with its dock label for Tabbed.
+// Floating, dragging and saving the layout are not rebuilt.
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Windows.Forms;
+
+namespace Syncfusion.Windows.Forms.Tools
+{
+  public enum DockingStyle { Top, Bottom, Left, Right, Fill, Tabbed }
+
+  public class DockActivationChangedEventArgs : EventArgs
+  {
+    public DockActivationChangedEventArgs(Control control)
+    {
+      Control = control;
+    }
+
+    public Control Control { get; private set; }
+  }
+
+  public delegate void DockActivationChangedEventHandler(object sender, DockActivationChangedEventArgs arg);
+
+  public class DockingManager : Component
+  {
+    readonly Dictionary<Control, string> labels = new Dictionary<Control, string>();
+    readonly Dictionary<Control, TabPage> pages = new Dictionary<Control, TabPage>();
+    readonly HashSet<Control> hidden = new HashSet<Control>();
+
+    public DockingManager()
+    {
+    }
+
+    public DockingManager(IContainer container)
+    {
+      container.Add(this);
+    }
+
+    public ContainerControl HostControl { get; set; }
+
+    public event DockActivationChangedEventHandler DockControlActivated;
+
+    public void SetEnableDocking(Control control, bool enable)
+    {
+      if (!labels.ContainsKey(control))
+        labels[control] = control.Text;
+    }
+
+    public void SetDockLabel(Control control, string label)
+    {
+      labels[control] = label;
+      TabPage page;
+      if (pages.TryGetValue(control, out page))
+        page.Text = label;
+    }
+
+    public void SetCloseButtonVisibility(Control control, bool visible)
+    {
+    }
+
+    public void SetDockVisibility(Control control, bool visible)
+    {
+      if (visible)
+        hidden.Remove(control);
+      else
+        hidden.Add(control);
+      TabPage page;
+      if (!visible && pages.TryGetValue(control, out page) && page.Parent is TabControl)
+        ((TabControl)page.Parent).TabPages.Remove(page);
+      control.Visible = visible;
+    }
+
+    /// <summary>
+    /// Docks control beside host, or as a tab beside it.
+    /// </summary>
+    public void DockControl(Control control, Control host, DockingStyle style, int size)
+    {
+      if (!labels.ContainsKey(control))
+        labels[control] = control.Text;
+      if (style == DockingStyle.Tabbed)
+      {
+        TabPage hostPage;
+        TabControl tabs;
+        if (pages.TryGetValue(host, out hostPage))
+          tabs = (TabControl)hostPage.Parent;
+        else
+        {
+          tabs = new TabControl { Dock = host.Dock, Size = host.Size };
+          Control parent = host.Parent;
+          int index = parent.Controls.GetChildIndex(host);
+          parent.Controls.Add(tabs);
+          parent.Controls.SetChildIndex(tabs, index);
+          AddPage(tabs, host);
+        }
+        AddPage(tabs, control);
+        return;
+      }
+
+      Control container = host;
+      if (host != HostControl)
+      {
+        TabPage hostPage;
+        Control outer = pages.TryGetValue(host, out hostPage) ? hostPage.Parent : host;
+        container = outer.Parent;
+      }
+      control.Dock = style == DockingStyle.Top ? DockStyle.Top
+        : style == DockingStyle.Bottom ? DockStyle.Bottom
+        : style == DockingStyle.Left ? DockStyle.Left
+        : style == DockingStyle.Right ? DockStyle.Right : DockStyle.Fill;
+      if (style == DockingStyle.Top || style == DockingStyle.Bottom)
+        control.Height = size;
+      else if (style == DockingStyle.Left || style == DockingStyle.Right)
+        control.Width = size;
+      container.Controls.Add(control);
+      if (style != DockingStyle.Fill)
+        control.BringToFront();
+    }
+
+    void AddPage(TabControl tabs, Control control)
+    {
+      var page = new TabPage(labels.ContainsKey(control) ? labels[control] : control.Text);
+      control.Dock = DockStyle.Fill;
+      page.Controls.Add(control);
+      if (!hidden.Contains(control))
+        tabs.TabPages.Add(page);
+      pages[control] = page;
+    }
+
+    public void ActivateControl(Control control)
+    {
+      TabPage page;
+      if (pages.TryGetValue(control, out page) && page.Parent is TabControl)
+        ((TabControl)page.Parent).SelectedTab = page;
+      DockControlActivated?.Invoke(this, new DockActivationChangedEventArgs(control));
+    }
+
+    public void SetTabPosition(Control control, int position)
+    {
+      TabPage page;
+      if (pages.TryGetValue(control, out page) && page.Parent is TabControl)
+      {
+        var tabs = (TabControl)page.Parent;
+        tabs.TabPages.Remove(page);
+        tabs.TabPages.Insert(Math.Min(position, tabs.TabPages.Count), page);
+      }
+    }
+
+    public void LockHostFormUpdate()
+    {
+      HostControl?.SuspendLayout();
+    }
+
+    public void UnlockHostFormUpdate()
+    {
+      HostControl?.ResumeLayout();
+    }
+
+    public void LockDockPanelsUpdate()
+    {
+    }
+
+    public void UnlockDockPanelsUpdate()
+    {
+    }
+  }
+}
