@@ -1,5 +1,5 @@
 using Branelor.CMOS.Tools;
-using Branelor.CMOS.Tools.DeviceSettings;
+using Branelor.CMOS.DeviceSettings;
 using Branelor.DataStream;
 using System;
 using System.Collections.Generic;

@@ -1,5 +1,5 @@
 using Branelor.CMOS.Tools;
-using Branelor.CMOS.Tools.DeviceSettings;
+using Branelor.CMOS.DeviceSettings;
 using Branelor.DataStream;
 using Branelor.MathTools;
 using System;
@@ -445,6 +445,7 @@ namespace Branelor.CMOS.Tools
                 }
 
                 framesSumActivity.Add((int)globalSum);
+                globalSum = 0;
 
                 if (updateInterval == 0)
                 {

@@ -56,7 +56,7 @@ namespace Branelor.CMOS.Tools
             public List<Tuple<string, enRawDataType>> GetHdf5Type()
             {
                 List<Tuple<string, enRawDataType>> hdf5Type = new List<Tuple<string, enRawDataType>>();
-                hdf5Type.Add(new Tuple<string, enRawDataType>("SensorID", enRawDataType.Integer));
+                hdf5Type.Add(new Tuple<string, enRawDataType>("SensorID", enRawDataType.Int));
                 hdf5Type.Add(new Tuple<string, enRawDataType>("SdtDev", enRawDataType.Double));
                 return hdf5Type;
             }
@@ -287,11 +287,11 @@ namespace Branelor.CMOS.Tools
             dataBuffer.Meta.PreInterval = spikeDetector.Settings.PreDetectionInterval;
             dataBuffer.Meta.PostInterval = spikeDetector.Settings.PostDetectionInterval;
             dataBuffer.Meta.Tick = this.tick;
-            dataBuffer.Meta.Unit = new Unit(enUnit.Voltage, -9);
+            dataBuffer.Meta.Unit = new Unit(enUnit.V, -9);
 
             if (StaStdDevs.ContainsKey(source.ID))
             {
-                dataBuffer.Add(spikeDetector.DetectSpikes(dataBufferSta.Get(source.ID), StaStdDevs[source.ID].StdDevs));
+                dataBuffer.Add(spikeDetector.DetectSpikes(dataBufferSta.Get(source.ID), StaStdDevs[source.ID].StdDevs, CancellationToken.None));
             }
             return dataBuffer;
 

@@ -23,7 +23,7 @@ namespace Branelor.CMOS.Tools
         {
             List<int> result = new List<int>();
 
-            if (Settings.ExtractMethod == enPeakFinderExtractMethod.BandPass)
+            if (Settings.ExtractMethod == enExtractMethod.SpatialFilter)
             {
                 DataBlock<double> activityMap = new DataBlock<double> (new[]{1, SettingsCMosMea.SensorFrame.Width, SettingsCMosMea.SensorFrame.Height}, new DataBlockMeta ());
 

@@ -1,11 +1,11 @@
 using System;
+using System.Collections.Generic;
 using System.Runtime.InteropServices;
 using Branelor.CMOS.Base;
 using Branelor.DataStream;
 using Branelor.Hdf5.FileIO;
 
 using System.Xml;
-using Branelor.Hdf5.FileIO.Writing;
 using Tuple = System.Tuple;
 
 
@@ -238,6 +238,21 @@ namespace Branelor.CMOS.Tools
 
 				Notify = true;
 			}
+		}
+
+		public override byte[] ToArray()
+		{
+			throw new NotSupportedException();
+		}
+
+		public override void ToObject(byte[] buffer, int version)
+		{
+			throw new NotSupportedException();
+		}
+
+		public override List<Tuple<string, enRawDataType>> GetH5DataType()
+		{
+			throw new NotSupportedException();
 		}
 	}
 }

@@ -7,7 +7,6 @@ using System.Runtime.InteropServices;
 using Branelor.CMOS.Base;
 using Branelor.DataStream;
 using Branelor.Hdf5.FileIO;
-using Branelor.Hdf5.FileIO.Writing;
 
 using Tuple = System.Tuple;
 
@@ -93,18 +92,18 @@ namespace Branelor.CMOS.Tools
         {
             return new List<Tuple<string, enRawDataType>>()
             {
-                new Tuple<string, enRawDataType>("SpikeDetectorThreshold"         , enRawDataType.d64Float),
-                new Tuple<string, enRawDataType>("AxonTrackingMethod"             , enRawDataType.ASCII),
-                new Tuple<string, enRawDataType>("StdDevFrom"                     , enRawDataType.S64),
-                new Tuple<string, enRawDataType>("StdDevTo"                       , enRawDataType.S64),
-                new Tuple<string, enRawDataType>("LatencyRangeFrom"               , enRawDataType.S64),
-                new Tuple<string, enRawDataType>("LatencyRangeTo"                 , enRawDataType.S64),
-                new Tuple<string, enRawDataType>("MinEndpointNeighbors"           , enRawDataType.s32),
-                new Tuple<string, enRawDataType>("MinAxonLength"                  , enRawDataType.s32),
-                new Tuple<string, enRawDataType>("ApplyGaussianFilter"            , enRawDataType.ASCII),
-                new Tuple<string, enRawDataType>("GaussianKernelSigma"            , enRawDataType.d64Float),
-                new Tuple<string, enRawDataType>("SmoothingFilterOrder"           , enRawDataType.s32),
-                new Tuple<string, enRawDataType>("SmoothingFilterFrameLength"     , enRawDataType.s32)
+                new Tuple<string, enRawDataType>("SpikeDetectorThreshold"         , enRawDataType.Double),
+                new Tuple<string, enRawDataType>("AxonTrackingMethod"             , enRawDataType.String),
+                new Tuple<string, enRawDataType>("StdDevFrom"                     , enRawDataType.Long),
+                new Tuple<string, enRawDataType>("StdDevTo"                       , enRawDataType.Long),
+                new Tuple<string, enRawDataType>("LatencyRangeFrom"               , enRawDataType.Long),
+                new Tuple<string, enRawDataType>("LatencyRangeTo"                 , enRawDataType.Long),
+                new Tuple<string, enRawDataType>("MinEndpointNeighbors"           , enRawDataType.Int),
+                new Tuple<string, enRawDataType>("MinAxonLength"                  , enRawDataType.Int),
+                new Tuple<string, enRawDataType>("ApplyGaussianFilter"            , enRawDataType.String),
+                new Tuple<string, enRawDataType>("GaussianKernelSigma"            , enRawDataType.Double),
+                new Tuple<string, enRawDataType>("SmoothingFilterOrder"           , enRawDataType.Int),
+                new Tuple<string, enRawDataType>("SmoothingFilterFrameLength"     , enRawDataType.Int)
             };
         }
                 

@@ -128,9 +128,9 @@ namespace Branelor.CMOS.Tools
 		{
 			List<Tuple<string, enRawDataType>> list = new List<Tuple<string, enRawDataType>>()
 			{
-				new Tuple<string, enRawDataType>("ExtractMethod", enRawDataType.Text),
-				new Tuple<string, enRawDataType>("MinimumSpikes", enRawDataType.Int32),
-				new Tuple<string, enRawDataType>("SpatialFilterSmoothing", enRawDataType.Float64),
+				new Tuple<string, enRawDataType>("ExtractMethod", enRawDataType.String),
+				new Tuple<string, enRawDataType>("MinimumSpikes", enRawDataType.Int),
+				new Tuple<string, enRawDataType>("SpatialFilterSmoothing", enRawDataType.Double),
 			};
 			return list;
 		}

@@ -405,18 +405,18 @@ namespace Branelor.CMOS.Tools
 		{
 			List<Tuple<String, enRawDataType>> list = new List<Tuple<string, enRawDataType>>()
 			{
-				new Tuple<string, enRawDataType>("SpikeDetectionMethod", enRawDataType.Text),
-				new Tuple<string, enRawDataType>("NoiseMeasure", enRawDataType.Text),
-				new Tuple<string, enRawDataType>("Polarity", enRawDataType.Text),
-				new Tuple<string, enRawDataType>("SpikeAlignment", enRawDataType.Text),
-				new Tuple<string, enRawDataType>("Threshold", enRawDataType.Float64),
-				new Tuple<string, enRawDataType>("DeadTime", enRawDataType.Ulong),
-				new Tuple<string, enRawDataType>("ExtractWaveform", enRawDataType.Text),
-				new Tuple<string, enRawDataType>("PreDetectionInterval", enRawDataType.Ulong),
-				new Tuple<string, enRawDataType>("PostDetectionInterval", enRawDataType.Ulong),
-				new Tuple<string, enRawDataType>("NoiseMeasureTiming", enRawDataType.Text),
-				new Tuple<string, enRawDataType>("NoiseMeasureDuration", enRawDataType.Ulong),
-				new Tuple<string, enRawDataType>("NoiseMeasureRepeatInterval", enRawDataType.Ulong)
+				new Tuple<string, enRawDataType>("SpikeDetectionMethod", enRawDataType.String),
+				new Tuple<string, enRawDataType>("NoiseMeasure", enRawDataType.String),
+				new Tuple<string, enRawDataType>("Polarity", enRawDataType.String),
+				new Tuple<string, enRawDataType>("SpikeAlignment", enRawDataType.String),
+				new Tuple<string, enRawDataType>("Threshold", enRawDataType.Double),
+				new Tuple<string, enRawDataType>("DeadTime", enRawDataType.ULong),
+				new Tuple<string, enRawDataType>("ExtractWaveform", enRawDataType.String),
+				new Tuple<string, enRawDataType>("PreDetectionInterval", enRawDataType.ULong),
+				new Tuple<string, enRawDataType>("PostDetectionInterval", enRawDataType.ULong),
+				new Tuple<string, enRawDataType>("NoiseMeasureTiming", enRawDataType.String),
+				new Tuple<string, enRawDataType>("NoiseMeasureDuration", enRawDataType.ULong),
+				new Tuple<string, enRawDataType>("NoiseMeasureRepeatInterval", enRawDataType.ULong)
 			};
 			return list;
 		}

@@ -124,9 +124,9 @@ namespace Branelor.CMOS.Tools
 		{
 			List<Tuple<string, enRawDataType>> list = new List<Tuple<string, enRawDataType>>()
 			{
-				new Tuple<string, enRawDataType>("MinimumEventCount",enRawDataType.Int32),
-				new Tuple<string, enRawDataType>("PreSpikeInterval", enRawDataType.Ulong),
-				new Tuple<string, enRawDataType>("PostSpikeInterval", enRawDataType.Ulong),
+				new Tuple<string, enRawDataType>("MinimumEventCount",enRawDataType.Int),
+				new Tuple<string, enRawDataType>("PreSpikeInterval", enRawDataType.ULong),
+				new Tuple<string, enRawDataType>("PostSpikeInterval", enRawDataType.ULong),
 			};
 			return list;
 		}

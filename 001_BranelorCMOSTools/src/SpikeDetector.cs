@@ -130,7 +130,7 @@ namespace Branelor.CMOS.Tools
                                                  {
                         bool loopCancelled = false;
 
-                        int sensorID = Base.LayoutHelper.GetDataBlockSensorID(CMOS.DeviceSettings.enChipType.CMOS_LP2, sensorData[roiID].Meta.Region, col, row);
+                        int sensorID = sensorData[roiID].Meta.SensorID[col, row];
 
                         if ( noiseEstimates.ContainsKey(sensorID) )
                                    {
@@ -285,7 +285,7 @@ namespace Branelor.CMOS.Tools
                       // Calculate the trace's noise level
                       double noise = 0.0;
 
-                                                     if (detectionMethod == enSpikeDetectionMethod.ScaledStdDeviation)
+                                                     if (detectionMethod == enSpikeDetectionMethod.Threshold)
                                                      {
                                                          switch (noiseMeasure)
                                                          {
@@ -402,7 +402,7 @@ namespace Branelor.CMOS.Tools
           /// Spike detecting with baseline monitoring. Using this detector, thresholds are monitored during MEA settle in some defined time slots.
           /// The thresholds are used from there on.
           /// </summary>
-          public Dictionary<int, List<DataSpike>> Process(Dictionary<int, DataBlock<short>> packets, CancellationToken cancellationToken, IProgress<int> progress)
+          public Dictionary<int, List<DataSpike>> Process(Dictionary<int, DataBlock<short>> packets, CancellationToken cancellationToken, IProgress<int> progress = null)
         {
             int     id         = packets.Keys.ToList()[0];
             long    from       = packets[id].Meta.From;
@@ -538,7 +538,7 @@ namespace Branelor.CMOS.Tools
         {
               double noiseLevel = 0.0;
 
-              if (noiseMeasureTiming == enNoiseMeasureTiming.EveryInterval)
+              if (noiseMeasureTiming == enNoiseMeasureTiming.Continuous)
               {
                   switch (noiseMeasure)
                   {

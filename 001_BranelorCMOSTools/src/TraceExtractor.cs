@@ -2,8 +2,6 @@ using Branelor.CMOS.Base;
 using Branelor.CMOS.DeviceSettings;
 using Branelor.DataStream;
 using Branelor.MathTools;
-using Branelor.MathTools.RoiFilter;
-using Branelor.MathTools.RoiInfo;
 using MathNet.Numerics.LinearAlgebra.Double;
 using System;
 using System.Collections.Generic;
@@ -21,7 +19,7 @@ namespace Branelor.CMOS.Tools
             Settings = new SettingsTraceExtractor();
         }
 
-        public Dictionary<int, RawDataPacket<T>> Process<T>(Dictionary<int, DataBlock<T>> packet, CancellationToken cancellationToken, IProgress<int> progress) where T:struct
+        public Dictionary<int, RawDataPacket<T>> Process<T>(Dictionary<int, DataBlock<T>> packet, CancellationToken cancellationToken, IProgress<int> progress = null) where T:struct
         {
             Dictionary<int, RawDataPacket<T>> data = new Dictionary<int, RawDataPacket<T>>();
 

@@ -101,6 +101,10 @@ namespace Branelor.DigitalEventTool
                             int i = 0;
                             while (reader.Read() && i < 16)
                             {
+                                if (reader.NodeType == XmlNodeType.EndElement && reader.Name == nameof(BitStates))
+                                {
+                                    break;
+                                }
                                 if ("State" == reader.Name)
                                 {
                                     enBitState it = (enBitState)Enum.Parse(typeof(enBitState), reader.ReadString());

@@ -88,11 +88,11 @@ namespace Branelor.DigitalEventTool
                     List<int> lowBitsTemp = new List<int>();
                     for (int bitPosition = 0; bitPosition < eventDefinitions[key].BitStates.Count; ++bitPosition)
                     {
-                        if (eventDefinitions[key].BitStates[bitPosition] == enBitState.RisingEdge)
+                        if (eventDefinitions[key].BitStates[bitPosition] == enBitState.RisingEdge || eventDefinitions[key].BitStates[bitPosition] == enBitState.Set)
                         {
                             highBitsTemp.Add(bitPosition);
                         }
-                        else if (eventDefinitions[key].BitStates[bitPosition] == enBitState.FallingEdge)
+                        else if (eventDefinitions[key].BitStates[bitPosition] == enBitState.FallingEdge || eventDefinitions[key].BitStates[bitPosition] == enBitState.Unset)
                         {
                             lowBitsTemp.Add(bitPosition);
                         }

@@ -79,7 +79,7 @@ namespace Branelor.DigitalEventTool
 			OutputStreamEvent								= new InfoStreamEvent();
 			OutputStreamEvent.Stream						= Guid.NewGuid();
 			OutputStreamEvent.StreamType					= enStreamType.Event;
-			OutputStreamEvent.DataSubType					= enEventSubType.RectEvent;
+			OutputStreamEvent.DataSubType					= enEventSubType.DigitalPort;
 			OutputStreamEvent.SourceStream					= InputStreamDigital.Stream;
 			OutputStreamEvent.Label							= "";
 		}
@@ -95,13 +95,13 @@ namespace Branelor.DigitalEventTool
 		}
 
 		/// <summary>
-		/// Returns false and keeps the current stream unless the stream is raw multichannel analog.
+		/// Returns false and keeps the current stream unless the stream is analog with digital data.
 		/// The handler is detached before the swap so the old stream stops forwarding; for label
 		/// "Port A" the output label becomes "Port A Events".
 		/// </summary>
 		public bool SetInputStream(InfoStreamAnalog stream)
 		{
-			if (stream.StreamType != enStreamType.AnalogMultiChannel || stream.DataSubType != enAnalogSubType.Raw)
+			if (stream.StreamType != enStreamType.Analog || stream.DataSubType != enAnalogSubType.Digital)
 				return false;
 
 			InputStreamDigital.EvtEntities			-=			OnInputStreamDigitalEvtEntities;

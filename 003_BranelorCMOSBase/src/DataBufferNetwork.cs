@@ -82,10 +82,10 @@ namespace Branelor.CMOS.Base
         {
             return new List<Tuple<string, enRawDataType>>()
             {
-                new Tuple<string, enRawDataType>("UnitID", enRawDataType.Int32),
-                new Tuple<string, enRawDataType>("ItemType", enRawDataType.String255),
-                new Tuple<string, enRawDataType>("AxonID", enRawDataType.Int32),
-                new Tuple<string, enRawDataType>("SegmentID", enRawDataType.Int32),
+                new Tuple<string, enRawDataType>("UnitID", enRawDataType.Int),
+                new Tuple<string, enRawDataType>("ItemType", enRawDataType.String),
+                new Tuple<string, enRawDataType>("AxonID", enRawDataType.Int),
+                new Tuple<string, enRawDataType>("SegmentID", enRawDataType.Int),
                 new Tuple<string, enRawDataType>("PosX", enRawDataType.Double),
                 new Tuple<string, enRawDataType>("PosY", enRawDataType.Double),
             };

@@ -95,13 +95,13 @@ namespace Branelor.CMOS.Base
     {
       return new List<Tuple<string, enRawDataType>>()
       {
-        new Tuple<string, enRawDataType>(nameof(GroupID), enRawDataType.INTEGER32),
-        new Tuple<string, enRawDataType>(nameof(ID), enRawDataType.INTEGER32),
-        new Tuple<string, enRawDataType>(nameof(Label), enRawDataType.ASCII),
-        new Tuple<string, enRawDataType>(nameof(X), enRawDataType.INTEGER32),
-        new Tuple<string, enRawDataType>(nameof(Y), enRawDataType.INTEGER32),
-        new Tuple<string, enRawDataType>(nameof(GridX), enRawDataType.INTEGER32),
-        new Tuple<string, enRawDataType>(nameof(GridY), enRawDataType.INTEGER32)
+        new Tuple<string, enRawDataType>(nameof(GroupID), enRawDataType.Int),
+        new Tuple<string, enRawDataType>(nameof(ID), enRawDataType.Int),
+        new Tuple<string, enRawDataType>(nameof(Label), enRawDataType.String),
+        new Tuple<string, enRawDataType>(nameof(X), enRawDataType.Int),
+        new Tuple<string, enRawDataType>(nameof(Y), enRawDataType.Int),
+        new Tuple<string, enRawDataType>(nameof(GridX), enRawDataType.Int),
+        new Tuple<string, enRawDataType>(nameof(GridY), enRawDataType.Int)
       };
     }
   }

@@ -163,12 +163,12 @@ namespace Branelor.CMOS.Base
         {
             return new List<Tuple<string, enRawDataType>>()
             {
-                new Tuple<string, enRawDataType>("UnitID", enRawDataType.i),
-                new Tuple<string, enRawDataType>("ItemType", enRawDataType.x),
-                new Tuple<string, enRawDataType>("AxonID", enRawDataType.i),
-                new Tuple<string, enRawDataType>("SegmentID", enRawDataType.i),
-                new Tuple<string, enRawDataType>("PosX", enRawDataType.d),
-                new Tuple<string, enRawDataType>("PosY", enRawDataType.d)
+                new Tuple<string, enRawDataType>("UnitID", enRawDataType.Int),
+                new Tuple<string, enRawDataType>("ItemType", enRawDataType.String),
+                new Tuple<string, enRawDataType>("AxonID", enRawDataType.Int),
+                new Tuple<string, enRawDataType>("SegmentID", enRawDataType.Int),
+                new Tuple<string, enRawDataType>("PosX", enRawDataType.Double),
+                new Tuple<string, enRawDataType>("PosY", enRawDataType.Double)
             };
         }
     }

@@ -349,11 +349,11 @@ namespace Branelor.CMOS.Base
         {
             return new List<Tuple<string, enRawDataType>>
                         {
-                            new Tuple<string, enRawDataType>("UnitID", enRawDataType.Int32),
-                            new Tuple<string, enRawDataType>("SensorID", enRawDataType.Int32),
-                            new Tuple<string, enRawDataType>("Row", enRawDataType.Int32),
-                            new Tuple<string, enRawDataType>("Column", enRawDataType.Int32),
-                            new Tuple<string, enRawDataType>("RoiID", enRawDataType.Int32),
+                            new Tuple<string, enRawDataType>("UnitID", enRawDataType.Int),
+                            new Tuple<string, enRawDataType>("SensorID", enRawDataType.Int),
+                            new Tuple<string, enRawDataType>("Row", enRawDataType.Int),
+                            new Tuple<string, enRawDataType>("Column", enRawDataType.Int),
+                            new Tuple<string, enRawDataType>("RoiID", enRawDataType.Int),
                             new Tuple<string, enRawDataType>("SDScore", enRawDataType.Double),
                             new Tuple<string, enRawDataType>("AmplitudeSD", enRawDataType.Double),
                             new Tuple<string, enRawDataType>("RSTD", enRawDataType.Double),
@@ -364,8 +364,8 @@ namespace Branelor.CMOS.Base
                             new Tuple<string, enRawDataType>("SNR", enRawDataType.Double),
                             new Tuple<string, enRawDataType>("Skewness", enRawDataType.Double),
                             new Tuple<string, enRawDataType>("Kurtosis", enRawDataType.Double),
-                            new Tuple<string, enRawDataType>("IcaConverged", enRawDataType.Int32),
-                            new Tuple<string, enRawDataType>("IcaIterations", enRawDataType.Int32)
+                            new Tuple<string, enRawDataType>("IcaConverged", enRawDataType.Int),
+                            new Tuple<string, enRawDataType>("IcaIterations", enRawDataType.Int)
                         };
         }
 
@@ -373,11 +373,11 @@ namespace Branelor.CMOS.Base
         {
             return new List<Tuple<string, enRawDataType>>
                         {
-                            new Tuple<string, enRawDataType>("UnitID", enRawDataType.Int32),
-                            new Tuple<string, enRawDataType>("SensorID", enRawDataType.Int32),
-                            new Tuple<string, enRawDataType>("Row", enRawDataType.Int32),
-                            new Tuple<string, enRawDataType>("Column", enRawDataType.Int32),
-                            new Tuple<string, enRawDataType>("RoiID", enRawDataType.Int32),
+                            new Tuple<string, enRawDataType>("UnitID", enRawDataType.Int),
+                            new Tuple<string, enRawDataType>("SensorID", enRawDataType.Int),
+                            new Tuple<string, enRawDataType>("Row", enRawDataType.Int),
+                            new Tuple<string, enRawDataType>("Column", enRawDataType.Int),
+                            new Tuple<string, enRawDataType>("RoiID", enRawDataType.Int),
                             new Tuple<string, enRawDataType>("SDScore", enRawDataType.Double),
                             new Tuple<string, enRawDataType>("AmplitudeSD", enRawDataType.Double),
                             new Tuple<string, enRawDataType>("RSTD", enRawDataType.Double),
@@ -388,9 +388,9 @@ namespace Branelor.CMOS.Base
                             new Tuple<string, enRawDataType>("SNR", enRawDataType.Double),
                             new Tuple<string, enRawDataType>("Skewness", enRawDataType.Double),
                             new Tuple<string, enRawDataType>("Kurtosis", enRawDataType.Double),
-                            new Tuple<string, enRawDataType>("IcaConverged", enRawDataType.Int32),
-                            new Tuple<string, enRawDataType>("IcaIterations", enRawDataType.Int32),
-                            new Tuple<string, enRawDataType>("Tags", enRawDataType.StringAnsi)
+                            new Tuple<string, enRawDataType>("IcaConverged", enRawDataType.Int),
+                            new Tuple<string, enRawDataType>("IcaIterations", enRawDataType.Int),
+                            new Tuple<string, enRawDataType>("Tags", enRawDataType.String)
                         };
         }
 

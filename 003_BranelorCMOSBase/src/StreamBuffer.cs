@@ -116,6 +116,7 @@ namespace Branelor.CMOS.Base
 
                 halt                  = false;
                 updateTimingStartStop = true;
+                State                 = enState.Running;
 
                 dequeueThread = new Thread(new ThreadStart(DoWork)) { Name = Name };
                 dequeueThread.Start();

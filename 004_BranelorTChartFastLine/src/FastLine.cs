@@ -442,7 +442,7 @@ namespace Branelor.TChart.FastLine
                     // Zoom.ModifyLastXAxis. This is why Zoom must exist before Style is assigned.
                     // Tracing it: Pre = 10 first sets the axis to -10..1, using the designer's
                     // Post value of 1, and Post = 500 then sets it to -10..500.
-                    this.Settings.XAxesUnit = new Unit(enUnit.G, -3);
+                    this.Settings.XAxesUnit = new Unit(enUnit.s, -3);
                     this.toolStripNumericUpDownPre.NumericUpDownControl.Value = 10;
                     this.toolStripNumericUpDownPost.NumericUpDownControl.Value = 500;
 
@@ -467,9 +467,9 @@ namespace Branelor.TChart.FastLine
 
                     // Raster uses base time units with exponent 0 and no Y unit, hides the left
                     // axis title, and applies the Raster template instead of the empty one.
-                    this.Settings.XAxesUnit = new Unit(enUnit.G, 0);
+                    this.Settings.XAxesUnit = new Unit(enUnit.s, 0);
                     this.Settings.UpdateXAxes = true;
-                    this.Settings.YAxesUnit = new Unit(enUnit.None, 0);
+                    this.Settings.YAxesUnit = new Unit(enUnit.NoUnit, 0);
                     this.tChart.Axes.Left.Title.Visible = false;
                     ChartStyles.ApplyBaseStyle(this.tChart, ChartStyles.Templates.Raster);
                 }

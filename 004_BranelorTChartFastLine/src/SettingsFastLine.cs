@@ -13,10 +13,10 @@ namespace Branelor.TChart.FastLine
 
         #region member
 
-        private Unit signalUnit = new Unit(enUnit.ubyVolt, -9);
-        private Unit signalTimeUnit = new Unit(enUnit.ubySecond, -6);
-        private Unit yAxesUnit = new Unit(enUnit.ubyVolt, -6);
-        private Unit xAxesUnit = new Unit(enUnit.ubySecond, 0);
+        private Unit signalUnit = new Unit(enUnit.V, -9);
+        private Unit signalTimeUnit = new Unit(enUnit.s, -6);
+        private Unit yAxesUnit = new Unit(enUnit.V, -6);
+        private Unit xAxesUnit = new Unit(enUnit.s, 0);
         private long xAxesSpan;
         private long yMin;
         private long yMax;
@@ -37,10 +37,10 @@ namespace Branelor.TChart.FastLine
             EnforceYAxesLabel          = "";
             EnforceXAxesLabel          = "";
             SettingsTrace              = new Dictionary<int, SettingsTrace>();
-            SignalUnit                 = new Unit(enUnit.ubyVolt, -9); // nV
-            YAxesUnit                  = new Unit(enUnit.ubyVolt, -6); // µV
-            SignalTimeUnit             = new Unit(enUnit.ubySecond, -6);  // µs
-            XAxesUnit                  = new Unit(enUnit.ubySecond, 0);   // s
+            SignalUnit                 = new Unit(enUnit.V, -9); // nV
+            YAxesUnit                  = new Unit(enUnit.V, -6); // µV
+            SignalTimeUnit             = new Unit(enUnit.s, -6);  // µs
+            XAxesUnit                  = new Unit(enUnit.s, 0);   // s
             XAxesSpan                  = 1000000;  // 1 s
             YAxesMin                   = -100000;
             YAxesMax                   = 100000;
@@ -140,7 +140,7 @@ namespace Branelor.TChart.FastLine
             //Add potential new member
             if(Version == 1)
             {
-                SignalUnit = new Unit(enUnit.ubyVolt, -9);
+                SignalUnit = new Unit(enUnit.V, -9);
             }
 
             signalUnitType = SignalUnit.Type;
@@ -214,7 +214,7 @@ namespace Branelor.TChart.FastLine
             get
             {
                 string name = "";
-                if (YAxesUnit.Type == enUnit.ubyVolt)
+                if (YAxesUnit.Type == enUnit.V)
                 {
                     if (YAxesUnit.Exponent == -12) { name += "pV"; }
                     else if (YAxesUnit.Exponent == -9) { name += "nV"; }
@@ -222,14 +222,14 @@ namespace Branelor.TChart.FastLine
                     else if (YAxesUnit.Exponent == -3) { name += "mV"; }
                     else if (YAxesUnit.Exponent == 0) { name += "V"; }
                 }
-                else if (YAxesUnit.Type == enUnit.ubyAmper)
+                else if (YAxesUnit.Type == enUnit.A)
                 {
                     if (YAxesUnit.Exponent == -9) { name += "nA"; }
                     if (YAxesUnit.Exponent == -6) { name += "µA"; }
                     if (YAxesUnit.Exponent == -3) { name += "mA"; }
                     if (YAxesUnit.Exponent == 0) { name += "A"; }
                 }
-                else if (YAxesUnit.Type == enUnit.ubyGrad)
+                else if (YAxesUnit.Type == enUnit.DegreeCelsius)
                 {
                     if (YAxesUnit.Exponent == 0) { name += "°C"; }
                 }
@@ -242,22 +242,22 @@ namespace Branelor.TChart.FastLine
             {
                 string name = "";
                 if (EnforceYAxesLabel != "") { name = EnforceYAxesLabel; }
-                else if (YAxesUnit.Type == enUnit.ubyVolt)
+                else if (YAxesUnit.Type == enUnit.V)
                 {
                     name += "Voltage ";
                     name += "[" + LabelYAxesUnit + "]";
                 }
-                else if (YAxesUnit.Type == enUnit.ubyAmper)
+                else if (YAxesUnit.Type == enUnit.A)
                 {
                     name += "Current ";
                     name += "[" + LabelYAxesUnit + "]";
                 }
-                else if (YAxesUnit.Type == enUnit.ubyGrad)
+                else if (YAxesUnit.Type == enUnit.DegreeCelsius)
                 {
                     name += "Temperature ";
                     name += "[" + LabelYAxesUnit + "]";
                 }
-                else if (YAxesUnit.Type == enUnit.ubyTransfer)
+                else if (YAxesUnit.Type == enUnit.Byte)
                 {
                     name += "Transfer ";
                     name += "[" + YAxesUnit?.ToString() + "]";
@@ -270,7 +270,7 @@ namespace Branelor.TChart.FastLine
             get
             {
                 string name = "";
-                if (XAxesUnit.Type == enUnit.ubySecond)
+                if (XAxesUnit.Type == enUnit.s)
                 {
                     if (XAxesUnit.Exponent == -9) { name += "ns"; }
                     else if (XAxesUnit.Exponent == -6) { name += "µs"; }
@@ -288,7 +288,7 @@ namespace Branelor.TChart.FastLine
                 if (EnforceXAxesLabel != "") { name = EnforceXAxesLabel;  }
                 else
                 {
-                    if (XAxesUnit.Type == enUnit.ubySecond)
+                    if (XAxesUnit.Type == enUnit.s)
                     {
                         name += "Time ";
                     }

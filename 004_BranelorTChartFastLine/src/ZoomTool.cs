@@ -76,7 +76,7 @@ namespace Branelor.TChart.FastLine
                 int scaleSteps = 0;
 
                 // Signal unit zoom
-                if (fastLine.Settings.YAxesUnit.Type != enUnit.Undefined)
+                if (fastLine.Settings.YAxesUnit.Type != enUnit.NoUnit)
                 {
                     if (Math.Abs(fastLine.tChart.Axes.Left.Maximum) < 1 || Math.Abs(fastLine.tChart.Axes.Left.Minimum) < 1)
                     {
@@ -127,7 +127,7 @@ namespace Branelor.TChart.FastLine
 
                 int scaleSteps = 0;
                 // Signal unit zoom
-                if (fastLine.Settings.YAxesUnit.Type != enUnit.Undefined)
+                if (fastLine.Settings.YAxesUnit.Type != enUnit.NoUnit)
                 {
                     if (Math.Abs(fastLine.tChart.Axes.Left.Maximum) > 1000 || Math.Abs(fastLine.tChart.Axes.Left.Minimum) > 1000)
                     {
@@ -175,7 +175,7 @@ namespace Branelor.TChart.FastLine
             zoomOutAllowed = true;
             fastLine.toolStripButtonYZoomIn.Enabled = true;
             fastLine.toolStripButtonYZoomOut.Enabled = true;
-            if (fastLine.Settings.YAxesUnit.Type != enUnit.Undefined)
+            if (fastLine.Settings.YAxesUnit.Type != enUnit.NoUnit)
             {
                 while (Math.Abs(yMin) > 1000 || Math.Abs(yMax) > 1000)
                 {

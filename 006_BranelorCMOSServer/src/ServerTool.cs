@@ -94,7 +94,7 @@ namespace Branelor.CMOS.Server
 
     private void OnPipeServerEvtState(PipeServer.StateEventArgs obj)
     {
-      if (obj.State == PipeServer.enState.Connecting)
+      if (obj.State == PipeServer.enState.WaitForConnection)
       {
         dataQueue.Clear();
       }
@@ -124,7 +124,7 @@ namespace Branelor.CMOS.Server
             this.UserInterface.Start();
             this.pipeServer.Start();
           }
-          else if (this.pipeServer.State == PipeServer.enState.Running)
+          else if (this.pipeServer.State == PipeServer.enState.WaitForConnection)
           {
             this.timerTransferedBytes.Dispose();
             pipeServer.Close();

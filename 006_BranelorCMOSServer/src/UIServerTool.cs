@@ -33,17 +33,17 @@ namespace Branelor.CMOS.Server
     {
       InitializeComponent();
 
-      transferPlot = new Branelor.TChart.FastLine.FastLine(plotID, Branelor.TChart.FastLine.FastLine.enStyle.Plot);
+      transferPlot = new Branelor.TChart.FastLine.FastLine(plotID, Branelor.TChart.FastLine.FastLine.enStyle.FastLineTimeSpan);
       transferPlot.ToolStripVisible = false;
       transferPlot.Dock = DockStyle.Fill;
       transferPlot.Enabled = true;
       transferPlot.LegendVisible = false;
       transferPlot.Traces.AddTrace(traceID);
       transferPlot.Settings.Tick = 1;
-      transferPlot.Settings.SignalUnit = new Unit(enUnit.BYTE, 3);
-      transferPlot.Settings.YAxesUnit = new Unit(enUnit.BYTE, 3);
-      transferPlot.Settings.SignalTimeUnit = new Unit(enUnit.SECOND, -6);
-      transferPlot.Settings.XAxesUnit = new Unit(enUnit.SECOND, 0);
+      transferPlot.Settings.SignalUnit = new Unit(enUnit.Byte, 3);
+      transferPlot.Settings.YAxesUnit = new Unit(enUnit.Byte, 3);
+      transferPlot.Settings.SignalTimeUnit = new Unit(enUnit.s, -6);
+      transferPlot.Settings.XAxesUnit = new Unit(enUnit.s, 0);
       transferPlot.Settings.XAxesSpan = 60000000;
 
       transferPlot.Settings.YAxesMin = 0;
@@ -126,11 +126,11 @@ namespace Branelor.CMOS.Server
       {
         this.textBoxLog.AppendText(" < " + DateTime.Now.ToString("T") + " >  " + message + "\r\n");
 
-        if (state == enToolState.Start)
+        if (state == enToolState.Busy)
         {
           toolStripButtonStartStopServer.Image = Resources.CMOS_MEA_Control_stop_24;
         }
-        else if (state == enToolState.Exit)
+        else if (state == enToolState.Idle)
         {
           toolStripButtonStartStopServer.Image = Resources.CMOS_MEA_Control_play_24;
         }
@@ -148,7 +148,7 @@ namespace Branelor.CMOS.Server
       {
         this.textBoxLog.AppendText(" < " + DateTime.Now.ToString("T") + " >  " + message + "\r\n");
 
-        if (evt == PipeServer.enEvent.Stopped)
+        if (evt == PipeServer.enEvent.UnhandledException)
         {
           toolStripButtonStartStopServer.Image = Resources.CMOS_MEA_Control_play_24;
         }
@@ -174,7 +174,7 @@ namespace Branelor.CMOS.Server
         {
           toolStripButtonStartStopServer.Image = Resources.CMOS_MEA_Control_play_24;
         }
-        else if (state == PipeServer.enState.Running)
+        else if (state == PipeServer.enState.WaitForConnection)
         {
           toolStripButtonStartStopServer.Image = Resources.CMOS_MEA_Control_stop_24;
         }

@@ -252,8 +252,8 @@ namespace CMOS_MEA_Control
             TemplateIO.SpikeToolMapCreator = SpikeTool.SettingsMapCreator;
             TemplateIO.Recorder = Recorder.Settings;
 
-            Recorder.SettingsIO.Environment.ProgramName = InfoAssembly.Title;
-            Recorder.SettingsIO.Environment.ProgramVersion = InfoAssembly.Version;
+            Recorder.SettingsIO.Environment.ProgramName = AssemblyTitle;
+            Recorder.SettingsIO.Environment.ProgramVersion = AssemblyVersion;
             Recorder.SettingsIO.Device = Device.SettingsDevice;
             Recorder.SettingsIO.DeviceCMosMea = Device.SettingsCMosMea;
             Recorder.SettingsIO.DeviceDataSource = Device.DataSource.Settings;
@@ -965,7 +965,7 @@ namespace CMOS_MEA_Control
         {
             Recorder.Work(new DataPacket(obj.Stream, obj.DataEvent));
             if (obj.DataEvent.EventID != -1)
-                ServerTool.Work(new ServerPacket(new Event(Event.enSource.In, obj.DataEvent.EventID, obj.DataEvent.TimeStamp, obj.DataEvent.Info[0], "Digital In")));
+                ServerTool.Work(new ServerPacket(new Event(Event.enSource.DigitalIn, obj.DataEvent.EventID, obj.DataEvent.TimeStamp, obj.DataEvent.Info[0], "Digital In")));
         }
 
         #region StgSidebandEventTool
@@ -1046,7 +1046,7 @@ namespace CMOS_MEA_Control
                 LogMessage(label + " timestamp = " + obj.DataEvent.TimeStamp.ToString());
 
             if (label.Contains("Start") || label.Contains("Stop") || label.Contains("Marker"))
-                ServerTool.Work(new ServerPacket(new Event(Event.enSource.StgSideband, obj.DataEvent.EventID, obj.DataEvent.TimeStamp, obj.DataEvent.Info[0], label)));
+                ServerTool.Work(new ServerPacket(new Event(Event.enSource.Stimulator, obj.DataEvent.EventID, obj.DataEvent.TimeStamp, obj.DataEvent.Info[0], label)));
         }
 
         #endregion StgSidebandEventTool
@@ -1444,7 +1444,7 @@ namespace CMOS_MEA_Control
             if (EvtState != null)
                 EvtState(new StateEventArgs(timeStamp, state, msg));
 
-            ServerTool.Work(new ServerPacket( new Event(Event.enSource.Control, (int)state, timeStamp, 0, state.ToString())));
+            ServerTool.Work(new ServerPacket( new Event(Event.enSource.Application, (int)state, timeStamp, 0, state.ToString())));
         }
 
         private void LogMessage(string message)

@@ -105,8 +105,8 @@ namespace Branelor.Hdf5.FileIO
             {
                 Instance = name,
                 InstanceID = Guid.NewGuid(),
-                Type = TypeChannelEntityData,
-                TypeID = TypeIDChannelEntityData,
+                Type = BaseH5IO.TypeChannelEntityData,
+                TypeID = BaseH5IO.TypeIDChannelEntityData,
             };
 
             dataset = group.Datasets.Add(identifier.Instance);
@@ -190,7 +190,7 @@ namespace Branelor.Hdf5.FileIO
         for (int ch=0; ch<chIDs.Count;ch++)
         {
             T[] values = new T[chunkitemsRead];
-            Array.Copy(packet.Data, sPos, values, 0, chunkitemsRead);
+            Buffer.BlockCopy(packet.Data, (int)sPos * sizeT, values, 0, (int)chunkitemsRead * sizeT);
             d.Add(chIDs[ch], values);
             sPos += chunkitemsRead;
         }
@@ -219,7 +219,6 @@ namespace Branelor.Hdf5.FileIO
              // this gives column 25, and partial ticks are truncated.
              ulong[] start = new ulong[2] { 0, (ulong)((from - From) / tick) }; //rows, columns
              ulong[] count =new ulong[2] { dataset.FileSpace.Dims[0], (ulong)((to - from) / tick) }; //rows, columns
-             Array.Copy(dataset.FileSpace.Dims, count, dataset.FileSpace.Rank);
 
              DatasetPacket<T> packet = dataset.ReadRegion<T>(start, count);
 

@@ -3,9 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using Branelor.DataStream;
-using Branelor.Hdf5.FileIO.Filter;
 
-using HdfExport;
 using Buffer = System.Buffer;
 
 namespace Branelor.Hdf5.FileIO
@@ -46,7 +44,7 @@ namespace Branelor.Hdf5.FileIO
             }
         }
         
-        internal override void CreateDataset(HdfExport.Hdf5Group group, string name, Dictionary<Filter.TypeId, Filter.Filter> filterPipeline)
+        internal override void CreateDataset(Hdf5Group group, string name, Dictionary<Filter.TypeId, Filter> filterPipeline)
         {
             // Dimensions special cases (Entity have a variable size dimension in it)
             var dimensions = infoEntity.SegmentCount == 1 ? GetSingleSegmentDimensions() : GetMultiSegmentDimensions();
@@ -88,7 +86,7 @@ namespace Branelor.Hdf5.FileIO
             datasetTimestamp = group.Datasets.Add(id.Instance);
             datasetTimestamp.Initialize(
                 filterPipeline,
-                enRawDataType.Int64,
+                enRawDataType.Long,
                 new ulong[] { 1000 },
                 new ulong[] { ulong.MaxValue },
                 new ulong[] { 1000 }

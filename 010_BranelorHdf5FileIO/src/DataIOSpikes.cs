@@ -45,8 +45,8 @@ namespace Branelor.Hdf5.FileIO
             {
                 Instance = name,
                 InstanceID = Guid.NewGuid(),
-                Type = TypeSpikeEntityData,
-                TypeID = TypeIDSpikeEntityData,
+                Type = BaseH5IO.TypeSpikeEntityData,
+                TypeID = BaseH5IO.TypeIDSpikeEntityData,
             };
 
             dataset = group.Datasets.Add(identifier.Instance);

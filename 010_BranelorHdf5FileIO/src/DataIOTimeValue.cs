@@ -44,8 +44,8 @@ namespace Branelor.Hdf5.FileIO
             {
                 Instance = name,
                 InstanceID = Guid.NewGuid(),
-                Type = TypeTimeValueEntityData,
-                TypeID = TypeIDTimeValueEntityData,
+                Type = BaseH5IO.TypeTimeValueEntityData,
+                TypeID = BaseH5IO.TypeIDTimeValueEntityData,
             };
 
             dataset = group.Datasets.Add(identifier.Instance);

@@ -273,21 +273,21 @@ namespace Branelor.Hdf5.FileIO
         public static List<Tuple<string, enRawDataType>> InfoChannelDataType()
         {
             List<Tuple<string, enRawDataType>> dataTypeList = new List<Tuple<string, enRawDataType>> {   
-                    new Tuple<string, enRawDataType>("ChannelID", enRawDataType.ChStringUTF8),
-                    new Tuple<string, enRawDataType>("GroupID", enRawDataType.ChStringUTF8), 
-                    new Tuple<string, enRawDataType>("Label", enRawDataType.StringUTF8Pointer),
-                    new Tuple<string, enRawDataType>("RawDataType", enRawDataType.StringUTF8Pointer),
-                    new Tuple<string, enRawDataType>("Unit", enRawDataType.StringUTF8Pointer),
-                    new Tuple<string, enRawDataType>("Exponent", enRawDataType.ChStringUTF8),
-                    new Tuple<string, enRawDataType>("Tick", enRawDataType.LInt64),
-                    new Tuple<string, enRawDataType>("ADCBits", enRawDataType.ChStringUTF8),
-                    new Tuple<string, enRawDataType>("LowPassFilterType", enRawDataType.StringUTF8Pointer),
-                    new Tuple<string, enRawDataType>("LowPassFilterCutOffFrequency", enRawDataType.StringUTF8Pointer),
-                    new Tuple<string, enRawDataType>("LowPassFilterOrder", enRawDataType.ChStringUTF8),
-                    new Tuple<string, enRawDataType>("HighPassFilterType", enRawDataType.StringUTF8Pointer),
-                    new Tuple<string, enRawDataType>("HighPassFilterCutOffFrequency", enRawDataType.StringUTF8Pointer),
-                    new Tuple<string, enRawDataType>("HighPassFilterOrder", enRawDataType.ChStringUTF8),
-                    new Tuple<string, enRawDataType>("ConversionFactor", enRawDataType.LInt64) 
+                    new Tuple<string, enRawDataType>("ChannelID", enRawDataType.Int),
+                    new Tuple<string, enRawDataType>("GroupID", enRawDataType.Int), 
+                    new Tuple<string, enRawDataType>("Label", enRawDataType.String),
+                    new Tuple<string, enRawDataType>("RawDataType", enRawDataType.String),
+                    new Tuple<string, enRawDataType>("Unit", enRawDataType.String),
+                    new Tuple<string, enRawDataType>("Exponent", enRawDataType.Int),
+                    new Tuple<string, enRawDataType>("Tick", enRawDataType.Long),
+                    new Tuple<string, enRawDataType>("ADCBits", enRawDataType.Int),
+                    new Tuple<string, enRawDataType>("LowPassFilterType", enRawDataType.String),
+                    new Tuple<string, enRawDataType>("LowPassFilterCutOffFrequency", enRawDataType.String),
+                    new Tuple<string, enRawDataType>("LowPassFilterOrder", enRawDataType.Int),
+                    new Tuple<string, enRawDataType>("HighPassFilterType", enRawDataType.String),
+                    new Tuple<string, enRawDataType>("HighPassFilterCutOffFrequency", enRawDataType.String),
+                    new Tuple<string, enRawDataType>("HighPassFilterOrder", enRawDataType.Int),
+                    new Tuple<string, enRawDataType>("ConversionFactor", enRawDataType.Long) 
                };
             return dataTypeList;
         }
@@ -336,7 +336,7 @@ namespace Branelor.Hdf5.FileIO
             info.ConversionFactor = br.ReadInt64();
         }
 
-        public static void WriteMetaDataset(Hdf5Group group, Dictionary<int, InfoChannel> entities)
+        public static void WriteMetaDataset(this Hdf5Group group, Dictionary<int, InfoChannel> entities)
         {
             Identifier identifier = new Identifier
             {
@@ -364,30 +364,30 @@ namespace Branelor.Hdf5.FileIO
         public static List<Tuple<string, enRawDataType>> InfoFrameDataType()
         {
             List<Tuple<string, enRawDataType>> dataTypeList = new List<Tuple<string, enRawDataType>> {            
-                    new Tuple<string, enRawDataType>("RegionID", enRawDataType.ChStringUTF8),
-                    new Tuple<string, enRawDataType>("GroupID", enRawDataType.ChStringUTF8),
-                    new Tuple<string, enRawDataType>("Label", enRawDataType.StringUTF8Pointer),
-                    new Tuple<string, enRawDataType>("RawDataType", enRawDataType.StringUTF8Pointer),
-                    new Tuple<string, enRawDataType>("Unit", enRawDataType.StringUTF8Pointer),
-                    new Tuple<string, enRawDataType>("Exponent", enRawDataType.ChStringUTF8),
-                    new Tuple<string, enRawDataType>("Tick", enRawDataType.LInt64),
-                    new Tuple<string, enRawDataType>("ADCBits", enRawDataType.ChStringUTF8),
-                    new Tuple<string, enRawDataType>("LowPassFilterType", enRawDataType.StringUTF8Pointer),
-                    new Tuple<string, enRawDataType>("LowPassFilterCutOffFrequency", enRawDataType.StringUTF8Pointer),
-                    new Tuple<string, enRawDataType>("LowPassFilterOrder", enRawDataType.ChStringUTF8),
-                    new Tuple<string, enRawDataType>("HighPassFilterType", enRawDataType.StringUTF8Pointer),
-                    new Tuple<string, enRawDataType>("HighPassFilterCutOffFrequency", enRawDataType.StringUTF8Pointer),
-                    new Tuple<string, enRawDataType>("HighPassFilterOrder", enRawDataType.ChStringUTF8),                    
-                    new Tuple<string, enRawDataType>("SensorSpacing", enRawDataType.ChStringUTF8),
-                    new Tuple<string, enRawDataType>("Region.Left", enRawDataType.ChStringUTF8),
-                    new Tuple<string, enRawDataType>("Region.Top", enRawDataType.ChStringUTF8),
-                    new Tuple<string, enRawDataType>("Region.Right", enRawDataType.ChStringUTF8),
-                    new Tuple<string, enRawDataType>("Region.Bottom", enRawDataType.ChStringUTF8),
-                    new Tuple<string, enRawDataType>("RefRegion.Left", enRawDataType.ChStringUTF8),
-                    new Tuple<string, enRawDataType>("RefRegion.Top", enRawDataType.ChStringUTF8),
-                    new Tuple<string, enRawDataType>("RefRegion.Right", enRawDataType.ChStringUTF8),
-                    new Tuple<string, enRawDataType>("RefRegion.Bottom", enRawDataType.ChStringUTF8),
-                    new Tuple<string, enRawDataType>("Conversion Factors", enRawDataType.StringUTF8Pointer)
+                    new Tuple<string, enRawDataType>("RegionID", enRawDataType.Int),
+                    new Tuple<string, enRawDataType>("GroupID", enRawDataType.Int),
+                    new Tuple<string, enRawDataType>("Label", enRawDataType.String),
+                    new Tuple<string, enRawDataType>("RawDataType", enRawDataType.String),
+                    new Tuple<string, enRawDataType>("Unit", enRawDataType.String),
+                    new Tuple<string, enRawDataType>("Exponent", enRawDataType.Int),
+                    new Tuple<string, enRawDataType>("Tick", enRawDataType.Long),
+                    new Tuple<string, enRawDataType>("ADCBits", enRawDataType.Int),
+                    new Tuple<string, enRawDataType>("LowPassFilterType", enRawDataType.String),
+                    new Tuple<string, enRawDataType>("LowPassFilterCutOffFrequency", enRawDataType.String),
+                    new Tuple<string, enRawDataType>("LowPassFilterOrder", enRawDataType.Int),
+                    new Tuple<string, enRawDataType>("HighPassFilterType", enRawDataType.String),
+                    new Tuple<string, enRawDataType>("HighPassFilterCutOffFrequency", enRawDataType.String),
+                    new Tuple<string, enRawDataType>("HighPassFilterOrder", enRawDataType.Int),                    
+                    new Tuple<string, enRawDataType>("SensorSpacing", enRawDataType.Int),
+                    new Tuple<string, enRawDataType>("Region.Left", enRawDataType.Int),
+                    new Tuple<string, enRawDataType>("Region.Top", enRawDataType.Int),
+                    new Tuple<string, enRawDataType>("Region.Right", enRawDataType.Int),
+                    new Tuple<string, enRawDataType>("Region.Bottom", enRawDataType.Int),
+                    new Tuple<string, enRawDataType>("RefRegion.Left", enRawDataType.Int),
+                    new Tuple<string, enRawDataType>("RefRegion.Top", enRawDataType.Int),
+                    new Tuple<string, enRawDataType>("RefRegion.Right", enRawDataType.Int),
+                    new Tuple<string, enRawDataType>("RefRegion.Bottom", enRawDataType.Int),
+                    new Tuple<string, enRawDataType>("Conversion Factors", enRawDataType.String)
                };
             return dataTypeList;
         }
@@ -474,7 +474,7 @@ namespace Branelor.Hdf5.FileIO
             }
         }
 
-        public static void WriteMetaDataset(Hdf5Group group, Dictionary<int, InfoFrame> entities)
+        public static void WriteMetaDataset(this Hdf5Group group, Dictionary<int, InfoFrame> entities)
         {
             Identifier identifier = new Identifier
             {
@@ -504,11 +504,11 @@ namespace Branelor.Hdf5.FileIO
         public static List<Tuple<string, enRawDataType>> InfoEventDataType()
         {
             List<Tuple<string, enRawDataType>> dataTypeList = new List<Tuple<string, enRawDataType>> {            
-                    new Tuple<string, enRawDataType>("EventID", enRawDataType.ChStringUTF8),
-                    new Tuple<string, enRawDataType>("GroupID", enRawDataType.ChStringUTF8),
-                    new Tuple<string, enRawDataType>("Label", enRawDataType.StringUTF8Pointer),
-                    new Tuple<string, enRawDataType>("RawDataType", enRawDataType.StringUTF8Pointer),
-                    new Tuple<string, enRawDataType>("SourceChannelIDs", enRawDataType.StringUTF8Pointer)                    
+                    new Tuple<string, enRawDataType>("EventID", enRawDataType.Int),
+                    new Tuple<string, enRawDataType>("GroupID", enRawDataType.Int),
+                    new Tuple<string, enRawDataType>("Label", enRawDataType.String),
+                    new Tuple<string, enRawDataType>("RawDataType", enRawDataType.String),
+                    new Tuple<string, enRawDataType>("SourceChannelIDs", enRawDataType.String)                    
                };
             return dataTypeList;
         }
@@ -548,7 +548,7 @@ namespace Branelor.Hdf5.FileIO
            
         }
 
-        public static void WriteMetaDataset(Hdf5Group group, Dictionary<int, InfoEvent> entities)
+        public static void WriteMetaDataset(this Hdf5Group group, Dictionary<int, InfoEvent> entities)
         {
             Identifier identifier = new Identifier
             {
@@ -578,9 +578,9 @@ namespace Branelor.Hdf5.FileIO
         {
             List<Tuple<string, enRawDataType>> dataTypeList = new List<Tuple<string, enRawDataType>>
             {
-                new Tuple<string, enRawDataType>("EventID", enRawDataType.ChStringUTF8),
-                new Tuple<string, enRawDataType>("TimeStamp", enRawDataType.LInt64),
-                new Tuple<string, enRawDataType>("Duration", enRawDataType.LInt64),
+                new Tuple<string, enRawDataType>("EventID", enRawDataType.Int),
+                new Tuple<string, enRawDataType>("TimeStamp", enRawDataType.Long),
+                new Tuple<string, enRawDataType>("Duration", enRawDataType.Long),
                 new Tuple< string,enRawDataType >("Info", info.RawDataType)
             };
             return dataTypeList;
@@ -603,19 +603,21 @@ namespace Branelor.Hdf5.FileIO
             return list.ToArray();
         }
 
-        public static DataEvent<T> ToEvent<T>(byte[] array, int infoDataTypeSize) where T : struct
+        public static DataEvent<T> ToEvent<T>(this byte[] array, int infoDataTypeSize) where T : struct
         {
             int offset = 0;
             int eventID = BitConverter.ToInt32(array, offset);
             offset += sizeof(Int32);
             long timeStamp = BitConverter.ToInt64(array, offset);
             offset += sizeof(Int64);
+            long duration = BitConverter.ToInt64(array, offset);
+            offset += sizeof(Int64);
 
             int infoLength = (array.Length - offset) / infoDataTypeSize;
             T[] info = new T[infoLength];
             Buffer.BlockCopy(array, offset, info, 0, infoLength * infoDataTypeSize);
             
-            return new DataEvent<T>(eventID, timeStamp, 0L, false, info);
+            return new DataEvent<T>(eventID, timeStamp, duration, false, info);
         }
         #endregion
 
@@ -624,8 +626,8 @@ namespace Branelor.Hdf5.FileIO
         {
             List<Tuple<string, enRawDataType>> dataTypeList = new List<Tuple<string, enRawDataType>>
             {
-                new Tuple<string, enRawDataType>("SensorID", enRawDataType.ChStringUTF8),
-                new Tuple<string, enRawDataType>("TimeStamp", enRawDataType.LInt64)
+                new Tuple<string, enRawDataType>("SensorID", enRawDataType.Int),
+                new Tuple<string, enRawDataType>("TimeStamp", enRawDataType.Long)
             };
 
             for (int i = 1; i <= info.WaveformLength; i++)
@@ -639,15 +641,15 @@ namespace Branelor.Hdf5.FileIO
         public static List<Tuple<string, enRawDataType>> InfoSpikeDataType()
         {
             List<Tuple<string, enRawDataType>> dataTypeList = new List<Tuple<string, enRawDataType>> {            
-                    new Tuple<string, enRawDataType>("ID", enRawDataType.ChStringUTF8),
-                    new Tuple<string, enRawDataType>("GroupID", enRawDataType.ChStringUTF8),
-                    new Tuple<string, enRawDataType>("Label", enRawDataType.StringUTF8Pointer),
-                    new Tuple<string, enRawDataType>("PreInterval", enRawDataType.LInt64),
-                    new Tuple<string, enRawDataType>("PostInterval", enRawDataType.LInt64),
-                    new Tuple<string, enRawDataType>("RawDataType", enRawDataType.StringUTF8Pointer),
-                    new Tuple<string, enRawDataType>("Unit", enRawDataType.StringUTF8Pointer),
-                    new Tuple<string, enRawDataType>("Exponent", enRawDataType.ChStringUTF8),
-                    new Tuple<string, enRawDataType>("Tick", enRawDataType.LInt64)
+                    new Tuple<string, enRawDataType>("ID", enRawDataType.Int),
+                    new Tuple<string, enRawDataType>("GroupID", enRawDataType.Int),
+                    new Tuple<string, enRawDataType>("Label", enRawDataType.String),
+                    new Tuple<string, enRawDataType>("PreInterval", enRawDataType.Long),
+                    new Tuple<string, enRawDataType>("PostInterval", enRawDataType.Long),
+                    new Tuple<string, enRawDataType>("RawDataType", enRawDataType.String),
+                    new Tuple<string, enRawDataType>("Unit", enRawDataType.String),
+                    new Tuple<string, enRawDataType>("Exponent", enRawDataType.Int),
+                    new Tuple<string, enRawDataType>("Tick", enRawDataType.Long)
                };
             return dataTypeList;
         }
@@ -683,7 +685,7 @@ namespace Branelor.Hdf5.FileIO
             info.Tick = br.ReadInt64();
         }
 
-        public static void WriteMetaDataset(Hdf5Group group, Dictionary<int, InfoSpike> entities)
+        public static void WriteMetaDataset(this Hdf5Group group, Dictionary<int, InfoSpike> entities)
         {
             Identifier identifier = new Identifier
             {
@@ -740,14 +742,14 @@ namespace Branelor.Hdf5.FileIO
         public static List<Tuple<string, enRawDataType>> InfoTimeValueDataType()
         {
             List<Tuple<string, enRawDataType>> dataTypeList = new List<Tuple<string, enRawDataType>> {            
-                    new Tuple<string, enRawDataType>("ID", enRawDataType.ChStringUTF8),
-                    new Tuple<string, enRawDataType>("GroupID", enRawDataType.ChStringUTF8),
-                    new Tuple<string, enRawDataType>("Label", enRawDataType.StringUTF8Pointer),
-                    new Tuple<string, enRawDataType>("DataType", enRawDataType.StringUTF8Pointer),                    
-                    new Tuple<string, enRawDataType>("Unit", enRawDataType.StringUTF8Pointer),
-                    new Tuple<string, enRawDataType>("UnitExponent", enRawDataType.ChStringUTF8),
-                    new Tuple<string, enRawDataType>("SourceStream", enRawDataType.StringUTF8Pointer),
-                    new Tuple<string, enRawDataType>("SourceChannelIDs", enRawDataType.StringUTF8Pointer)
+                    new Tuple<string, enRawDataType>("ID", enRawDataType.Int),
+                    new Tuple<string, enRawDataType>("GroupID", enRawDataType.Int),
+                    new Tuple<string, enRawDataType>("Label", enRawDataType.String),
+                    new Tuple<string, enRawDataType>("DataType", enRawDataType.String),                    
+                    new Tuple<string, enRawDataType>("Unit", enRawDataType.String),
+                    new Tuple<string, enRawDataType>("UnitExponent", enRawDataType.Int),
+                    new Tuple<string, enRawDataType>("SourceStream", enRawDataType.String),
+                    new Tuple<string, enRawDataType>("SourceChannelIDs", enRawDataType.String)
                };
             return dataTypeList;
         }
@@ -785,6 +787,7 @@ namespace Branelor.Hdf5.FileIO
             enUnit unit = (enUnit)(Enum.Parse(typeof(enUnit), System.Runtime.InteropServices.Marshal.PtrToStringAnsi(new IntPtr(br.ReadInt64()))));
             int unitExponent = br.ReadInt32();
             info.Unit = new Unit(unit, unitExponent);           
+            info.SourceStream = new Guid(System.Runtime.InteropServices.Marshal.PtrToStringAnsi(new IntPtr(br.ReadInt64())));
             string[] IDs = System.Runtime.InteropServices.Marshal.PtrToStringAnsi(new IntPtr(br.ReadInt64())).TrimEnd(' ').Split(' ');
             foreach (string id in IDs)
             {
@@ -792,7 +795,7 @@ namespace Branelor.Hdf5.FileIO
             }
         }
 
-        public static void WriteMetaDataset(Hdf5Group group, Dictionary<int, InfoTimeValue> entities)
+        public static void WriteMetaDataset(this Hdf5Group group, Dictionary<int, InfoTimeValue> entities)
         {
             Identifier identifier = new Identifier
             {
@@ -821,8 +824,8 @@ namespace Branelor.Hdf5.FileIO
         {
             List<Tuple<string, enRawDataType>> dataTypeList = new List<Tuple<string, enRawDataType>>
             {
-                new Tuple<string, enRawDataType>("ID", enRawDataType.ChStringUTF8),
-                new Tuple<string, enRawDataType>("TimeStamp", enRawDataType.LInt64),
+                new Tuple<string, enRawDataType>("ID", enRawDataType.Int),
+                new Tuple<string, enRawDataType>("TimeStamp", enRawDataType.Long),
                 new Tuple<string, enRawDataType>(info.Label, info.DataType)                
             };
             return dataTypeList;
@@ -856,14 +859,14 @@ namespace Branelor.Hdf5.FileIO
         public static List<Tuple<string, enRawDataType>> InfoSegmentDataType()
         {
             List<Tuple<string, enRawDataType>> dataTypeList = new List<Tuple<string, enRawDataType>> {            
-                    new Tuple<string, enRawDataType>("ID", enRawDataType.ChStringUTF8),
-                    new Tuple<string, enRawDataType>("GroupID", enRawDataType.ChStringUTF8),
-                    new Tuple<string, enRawDataType>("Label", enRawDataType.StringUTF8Pointer),
-                    new Tuple<string, enRawDataType>("SegmentType", enRawDataType.StringUTF8Pointer),
-                    new Tuple<string, enRawDataType>("PreInterval", enRawDataType.LInt64),
-                    new Tuple<string, enRawDataType>("PostInterval", enRawDataType.LInt64),
-                    new Tuple<string, enRawDataType>("SourceFrameID", enRawDataType.ChStringUTF8),
-                    new Tuple<string, enRawDataType>("SourceChannelIDs", enRawDataType.StringUTF8Pointer)
+                    new Tuple<string, enRawDataType>("ID", enRawDataType.Int),
+                    new Tuple<string, enRawDataType>("GroupID", enRawDataType.Int),
+                    new Tuple<string, enRawDataType>("Label", enRawDataType.String),
+                    new Tuple<string, enRawDataType>("SegmentType", enRawDataType.String),
+                    new Tuple<string, enRawDataType>("PreInterval", enRawDataType.Long),
+                    new Tuple<string, enRawDataType>("PostInterval", enRawDataType.Long),
+                    new Tuple<string, enRawDataType>("SourceFrameID", enRawDataType.Int),
+                    new Tuple<string, enRawDataType>("SourceChannelIDs", enRawDataType.String)
                };
             return dataTypeList;
         }
@@ -923,7 +926,7 @@ namespace Branelor.Hdf5.FileIO
 
         }
 
-        public static void WriteMetaDataset(Hdf5Group group, Dictionary<int, InfoSegment> entities)
+        public static void WriteMetaDataset(this Hdf5Group group, Dictionary<int, InfoSegment> entities)
         {
             Identifier identifier = new Identifier
             {

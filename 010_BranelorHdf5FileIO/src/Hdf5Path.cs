@@ -5,6 +5,8 @@ namespace Branelor.Hdf5.FileIO
 {
     public class Hdf5Path
     {
+        public const char PathSeparator = '/';
+
         #region Constructor
 
         public Hdf5Path(string _fullPath)

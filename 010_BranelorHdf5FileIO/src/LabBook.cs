@@ -180,7 +180,7 @@ namespace Branelor.Hdf5.FileIO {
         public LabBook() {
             this.SourceFileID = Guid.Empty;
             this.RecordingDuration = -1;
-            this.TickUnit = new DataStream.Unit(enUnit.second, -6);
+            this.TickUnit = new DataStream.Unit(enUnit.s, -6);
             this.MeaName = "Unknown";
             this.MeaType = "Unknown";
             this.MeaSN = "Unknown";

@@ -148,7 +148,7 @@ namespace Branelor.Hdf5.FileIO
             {
                 Hdf5Dataset ds = group.Datasets[i];
 
-                Identifier metaID = new Hdf5.Identifier();
+                Identifier metaID = new Identifier();
                 metaID.Read(ds);
                 if (metaID.TypeID == TypeIDSensorEntityMeta)
                 {
@@ -185,7 +185,7 @@ namespace Branelor.Hdf5.FileIO
             {
                 Hdf5Dataset ds = group.Datasets[i];
 
-                Identifier dataID = new Hdf5.Identifier();
+                Identifier dataID = new Identifier();
                 dataID.Read(ds);
 
                 if (dataID.TypeID == TypeIDSensorEntityData)
@@ -251,7 +251,7 @@ namespace Branelor.Hdf5.FileIO
             {
                 Hdf5Dataset ds = group.Datasets[i];
 
-                Identifier dataID = new Hdf5.Identifier(); 
+                Identifier dataID = new Identifier(); 
                 dataID.Read(ds);
 
                 if (dataID.TypeID == TypeIDChannelEntityData)
@@ -273,7 +273,7 @@ namespace Branelor.Hdf5.FileIO
             {
                 Hdf5Dataset ds = group.Datasets[i];
 
-                Identifier dataID = new Hdf5.Identifier();
+                Identifier dataID = new Identifier();
                 dataID.Read(ds);
                 if (dataID.TypeID == TypeIDEventEntityMeta)
                 {
@@ -309,7 +309,7 @@ namespace Branelor.Hdf5.FileIO
             {
                 Hdf5Dataset ds = group.Datasets[i];
 
-                Identifier dataID = new Hdf5.Identifier();
+                Identifier dataID = new Identifier();
                 dataID.Read(ds);
 
                 if (dataID.TypeID == TypeIDEventEntityData)
@@ -365,7 +365,7 @@ namespace Branelor.Hdf5.FileIO
             {
                 Hdf5Dataset ds = group.Datasets[i];
 
-                Identifier dataID = new Hdf5.Identifier();
+                Identifier dataID = new Identifier();
                 dataID.Read(ds);
 
                 if (dataID.TypeID == TypeIDSpikeEntityData)
@@ -421,10 +421,10 @@ namespace Branelor.Hdf5.FileIO
             {
                 Hdf5Dataset ds = group.Datasets[i];
 
-                Identifier dataID = new Hdf5.Identifier();
+                Identifier dataID = new Identifier();
                 dataID.Read(ds);
 
-                if (dataID.TypeID == TypeIDTimeValueStream)
+                if (dataID.TypeID == TypeIDTimeValueEntityData)
                 {
                     ds.Open();
                     timevalue.DataIO = new DataIOTimeValue(timevalueDefs);
@@ -442,7 +442,7 @@ namespace Branelor.Hdf5.FileIO
 
             foreach (Hdf5Dataset ds in group.Datasets)
             {
-                Identifier dataID = new Hdf5.Identifier();
+                Identifier dataID = new Identifier();
                 dataID.Read(ds);
 
                 if (dataID.TypeID == TypeIDSegmentEntityData)
@@ -468,7 +468,7 @@ namespace Branelor.Hdf5.FileIO
             {
                 Hdf5Dataset ds = group.Datasets[i];
 
-                Identifier dataID = new Hdf5.Identifier();
+                Identifier dataID = new Identifier();
                 dataID.Read(ds);
 
                 if (dataID.TypeID == TypeIDSegmentEntityMeta)
@@ -503,7 +503,7 @@ namespace Branelor.Hdf5.FileIO
 
             foreach (Hdf5Dataset ds in group.Datasets)
             {
-                Identifier dataID = new Hdf5.Identifier();
+                Identifier dataID = new Identifier();
                 dataID.Read(ds);
 
                 if (dataID.TypeID == TypeIDSegmentTimestampEntityData)

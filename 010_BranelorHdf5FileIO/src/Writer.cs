@@ -350,32 +350,32 @@ namespace Branelor.Hdf5.FileIO
         {
             if (obj.Attributes.Contains(name))
             {
-                if (type == enRawDataType.BYTE) obj.Attributes[name].Value = (byte)value;
+                if (type == enRawDataType.Byte) obj.Attributes[name].Value = (byte)value;
                 else if (type == enRawDataType.Double) obj.Attributes[name].Value = (double)value;
-                else if (type == enRawDataType.Int32) obj.Attributes[name].Value = (Int32)value;
-                else if (type == enRawDataType.Int64) obj.Attributes[name].Value = (Int64)value;
+                else if (type == enRawDataType.Int) obj.Attributes[name].Value = (Int32)value;
+                else if (type == enRawDataType.Long) obj.Attributes[name].Value = (Int64)value;
                 else if (type == enRawDataType.SByte) obj.Attributes[name].Value = (sbyte)value;
                 else if (type == enRawDataType.Short) obj.Attributes[name].Value = (short)value;
                 else if (type == enRawDataType.Single) obj.Attributes[name].Value = (Single)value;
                 else if (type == enRawDataType.String) obj.Attributes[name].Value = (string)value;
-                else if (type == enRawDataType.UInt32) obj.Attributes[name].Value = (UInt32)value;
-                else if (type == enRawDataType.UInt64) obj.Attributes[name].Value = (UInt64)value;
+                else if (type == enRawDataType.UInt) obj.Attributes[name].Value = (UInt32)value;
+                else if (type == enRawDataType.ULong) obj.Attributes[name].Value = (UInt64)value;
                 else if (type == enRawDataType.UShort) obj.Attributes[name].Value = (UInt16)value;
 
                 obj.Attributes.Update(obj.Attributes[name]);
             }
             else
             {
-                if (type == enRawDataType.BYTE) obj.Attributes.Add(name, (byte)value);
+                if (type == enRawDataType.Byte) obj.Attributes.Add(name, (byte)value);
                 else if (type == enRawDataType.Double) obj.Attributes.Add(name, (double)value);
-                else if (type == enRawDataType.Int32) obj.Attributes.Add(name, (Int32)value);
-                else if (type == enRawDataType.Int64) obj.Attributes.Add(name, (Int64)value);
+                else if (type == enRawDataType.Int) obj.Attributes.Add(name, (Int32)value);
+                else if (type == enRawDataType.Long) obj.Attributes.Add(name, (Int64)value);
                 else if (type == enRawDataType.SByte) obj.Attributes.Add(name, (sbyte)value);
                 else if (type == enRawDataType.Short) obj.Attributes.Add(name, (short)value);
                 else if (type == enRawDataType.Single) obj.Attributes.Add(name, (Single)value);
                 else if (type == enRawDataType.String) obj.Attributes.Add(name, (string)value);
-                else if (type == enRawDataType.UInt32) obj.Attributes.Add(name, (UInt32)value);
-                else if (type == enRawDataType.UInt64) obj.Attributes.Add(name, (UInt64)value);
+                else if (type == enRawDataType.UInt) obj.Attributes.Add(name, (UInt32)value);
+                else if (type == enRawDataType.ULong) obj.Attributes.Add(name, (UInt64)value);
                 else if (type == enRawDataType.UShort) obj.Attributes.Add(name, (UInt16)value);
             }
         }
@@ -388,7 +388,7 @@ namespace Branelor.Hdf5.FileIO
                 DatasetPacket<Byte> d = new DatasetPacket<byte>(data, dim);
                 dataSet.Write(d);
                 id.Write(dataSet);
-                SetAttribute(dataSet, enRawDataType.Int32, "Version", version);
+                SetAttribute(dataSet, enRawDataType.Int, "Version", version);
             }
             dataSet.Close();
             return dataSet;
@@ -402,7 +402,7 @@ namespace Branelor.Hdf5.FileIO
                 DatasetPacket<Byte> d = new DatasetPacket<byte>(data, dim);
                 dataSet.Write(d);
                 id.Write(dataSet);
-                SetAttribute(dataSet, enRawDataType.Int32, "Version", version);
+                SetAttribute(dataSet, enRawDataType.Int, "Version", version);
             }
             dataSet.Close();
             return dataSet;

@@ -23,6 +23,7 @@ namespace Branelor.DataStream
 		Digital,
 		StgWaveform,
 		AcquisitionInfo,
+		OffsetSubtraction,
 	}
 
 	public enum enEventSubType

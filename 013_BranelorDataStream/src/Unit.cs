@@ -78,7 +78,27 @@ namespace Branelor.DataStream
 		/// <summary>
 		/// Degrees per second
 		/// </summary>
-		DegreePerSecond
+		DegreePerSecond,
+		/// <summary>
+		/// Degrees Celsius (temperature)
+		/// </summary>
+		DegreeCelsius,
+		/// <summary>
+		/// Bytes (amount of data)
+		/// </summary>
+		Byte,
+		/// <summary>
+		/// Decibel (ratio)
+		/// </summary>
+		dB,
+		/// <summary>
+		/// AD converter counts
+		/// </summary>
+		ADC,
+		/// <summary>
+		/// MEA60 readout values
+		/// </summary>
+		MEA60_Readout,
 	}
 
 	/// <summary>
@@ -108,6 +128,15 @@ namespace Branelor.DataStream
 		{
 			Type = type;
 			Exponent = exponent;
+		}
+
+		/// <summary>
+		/// Unit constructor, exponent 0.
+		/// </summary>
+		/// <param name="type">Type of the unit.</param>
+		public Unit(enUnit type)
+			: this(type, 0)
+		{
 		}
 
 		public Unit(Unit unit)
@@ -186,6 +215,12 @@ namespace Branelor.DataStream
 					val = GetPrefix(exponent) + "Ω";
 					break;				
 				case enUnit.Symbol:
+					break;
+				case enUnit.DegreeCelsius:
+					val = GetPrefix(exponent) + "°C";
+					break;
+				case enUnit.Byte:
+					val = GetPrefix(exponent) + "B";
 					break;
 				case enUnit.s:
 				case enUnit.m:

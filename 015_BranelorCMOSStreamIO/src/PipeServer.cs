@@ -72,8 +72,9 @@ namespace Branelor.CMOS.StreamIO
             try
             {
                 this.cancellationTokenSource = new CancellationTokenSource();
-                PipeSecurity security = new PipeSecurity();
-                security.AddAccessRule(new System.IO.Pipes.PipeAccessRule("Everyone", System.IO.Pipes.PipeAccessRights.FullControl, System.Security.AccessControl.AccessControlType.Allow));
+                // Pipe access rules exist on Windows only; elsewhere (Mono) the pipe is built without them.
+                PipeSecurity security = Environment.OSVersion.Platform == PlatformID.Win32NT ? new PipeSecurity() : null;
+                security?.AddAccessRule(new System.IO.Pipes.PipeAccessRule("Everyone", System.IO.Pipes.PipeAccessRights.FullControl, System.Security.AccessControl.AccessControlType.Allow));
                 this.server = new NamedPipeServerStream(Security.PipeName, PipeDirection.InOut, 1, PipeTransmissionMode.Byte, PipeOptions.Asynchronous, int.MaxValue, int.MaxValue, security);
                 this.ioStream = new ByteStream(this.server);
                 this.ioStream.MaxPacketSize = 1024 * 64;

@@ -51,6 +51,10 @@ namespace Branelor.CMOS.DeviceSettings
             defaultSensorVoltages.Add(enChipType.nMos32, (-600_000, -650_000));
             defaultSensorVoltages.Add(enChipType.nMos36, (-800_000, -950_000));
             defaultSensorVoltages.Add(enChipType.nMos64, (-800_000, -950_000));
+            defaultSensorVoltages.Add(enChipType.CMOS_1EL, defaultSensorVoltages[enChipType.nMos16]);
+            defaultSensorVoltages.Add(enChipType.CMOS_3EL, defaultSensorVoltages[enChipType.nMos16]);
+            defaultSensorVoltages.Add(enChipType.Test_CMOS_1EL, defaultSensorVoltages[enChipType.nMos16]);
+            defaultSensorVoltages.Add(enChipType.MEA2K_10us, defaultSensorVoltages[enChipType.nMos16]);
 
             Version                         = 1;
             Type                            = enChipType.Unknown;
@@ -106,7 +110,7 @@ namespace Branelor.CMOS.DeviceSettings
                 SensorSourceDrainVoltage        = 0;
                 SensorSourceGateVoltage         = 0;
             }
-            else if (Type == enChipType.nMos16)
+            else if (Type == enChipType.nMos16 || Type == enChipType.CMOS_1EL || Type == enChipType.CMOS_3EL || Type == enChipType.Test_CMOS_1EL || Type == enChipType.MEA2K_10us)
             {
                 SensorSourceDrainVoltage = defaultSensorVoltages[Type].Item1;
                 SensorSourceGateVoltage = defaultSensorVoltages[Type].Item2;
@@ -634,14 +638,14 @@ namespace Branelor.CMOS.DeviceSettings
             list.Add(new Tuple<string, enRawDataType>("SerialNumber", enRawDataType.String));
             list.Add(new Tuple<string, enRawDataType>("Layout", enRawDataType.String));
 
-            list.Add(new Tuple<string, enRawDataType>("GroundVoltage", enRawDataType.Int32));
-            list.Add(new Tuple<string, enRawDataType>("VDDIVoltage", enRawDataType.Int32));
-            list.Add(new Tuple<string, enRawDataType>("VDD3IVoltage", enRawDataType.Int32));
-            list.Add(new Tuple<string, enRawDataType>("SensorSourceDrainVoltage", enRawDataType.Int32));
-            list.Add(new Tuple<string, enRawDataType>("SensorSourceGateVoltage", enRawDataType.Int32));
-            list.Add(new Tuple<string, enRawDataType>("SensorSourceBulkVoltage", enRawDataType.Int32));
-            list.Add(new Tuple<string, enRawDataType>("BathVoltage", enRawDataType.Int32));
-            list.Add(new Tuple<string, enRawDataType>("GateVoltage", enRawDataType.Int32));
+            list.Add(new Tuple<string, enRawDataType>("GroundVoltage", enRawDataType.Int));
+            list.Add(new Tuple<string, enRawDataType>("VDDIVoltage", enRawDataType.Int));
+            list.Add(new Tuple<string, enRawDataType>("VDD3IVoltage", enRawDataType.Int));
+            list.Add(new Tuple<string, enRawDataType>("SensorSourceDrainVoltage", enRawDataType.Int));
+            list.Add(new Tuple<string, enRawDataType>("SensorSourceGateVoltage", enRawDataType.Int));
+            list.Add(new Tuple<string, enRawDataType>("SensorSourceBulkVoltage", enRawDataType.Int));
+            list.Add(new Tuple<string, enRawDataType>("BathVoltage", enRawDataType.Int));
+            list.Add(new Tuple<string, enRawDataType>("GateVoltage", enRawDataType.Int));
 
             return list;
         }

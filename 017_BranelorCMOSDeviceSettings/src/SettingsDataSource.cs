@@ -113,7 +113,7 @@ namespace Branelor.CMOS.DeviceSettings
         // Shadow
         private Dictionary<int, int> maxReadoutColumns;
         private long tick = 50; //tick is calculated by sample rate
-        public int SampleRate { get => (int)(1000000L / this.Tick); set { Tick = 1000000 / value; BaseSampleRate = value <= 25000 ? 25000 : SampleRate; } }
+        public int SampleRate { get => (int)(1000000L / this.Tick); set { Tick = 1000000 / value; BaseSampleRate = value <= 25000 ? 25000 : value; } }
         private int baseSampleRate = 25000;
         public int BaseSampleRate { get => this.baseSampleRate; private set { if (this.baseSampleRate != value) { this.baseSampleRate = value; MaxChipReadoutColumns = maxReadoutColumns[baseSampleRate]; } } }
         private int maxChipReadoutColumns = 65; 
@@ -193,7 +193,7 @@ namespace Branelor.CMOS.DeviceSettings
                          // Input stream (chip sensor)
             InputStreamFrame = new InfoStreamFrame();
             InputStreamFrame.StreamType = enStreamType.Frame;
-            InputStreamFrame.DataSubType = enFrameSubType.Absolute;
+            InputStreamFrame.DataSubType = enFrameSubType.CMosSensor;
             InputStreamFrame.Stream = InputStreamFrameID;
             InputStreamFrame.SourceStream = Guid.Empty;
             InputStreamFrame.Label = "Sensor Data";
@@ -201,7 +201,7 @@ namespace Branelor.CMOS.DeviceSettings
             // Output stream (application)
             OutputStreamFrame = new InfoStreamFrame();
             OutputStreamFrame.StreamType = enStreamType.Frame;
-            OutputStreamFrame.DataSubType = enFrameSubType.Absolute;
+            OutputStreamFrame.DataSubType = enFrameSubType.CMosSensor;
             OutputStreamFrame.Stream = OutputStreamFrameID;
             OutputStreamFrame.SourceStream = InputStreamFrame.Stream;
             OutputStreamFrame.Label = InputStreamFrame.Label;
@@ -226,14 +226,14 @@ namespace Branelor.CMOS.DeviceSettings
             // Input stream (chip analog)
             InputStreamAnalog = new InfoStreamAnalog();
             InputStreamAnalog.StreamType = enStreamType.Analog;
-            InputStreamAnalog.DataSubType = enAnalogSubType.Analog;
+            InputStreamAnalog.DataSubType = enAnalogSubType.Auxiliary;
             InputStreamAnalog.Stream = InputStreamAnalogID;
             InputStreamAnalog.SourceStream = Guid.Empty;
             InputStreamAnalog.Label = "Analog Data";
 
             OutputStreamAnalog = new InfoStreamAnalog();
             OutputStreamAnalog.StreamType = enStreamType.Analog;
-            OutputStreamAnalog.DataSubType = enAnalogSubType.Analog;
+            OutputStreamAnalog.DataSubType = enAnalogSubType.Auxiliary;
             OutputStreamAnalog.Stream = OutputStreamAnalogID;
             OutputStreamAnalog.SourceStream = InputStreamAnalog.Stream;
             OutputStreamAnalog.Label = InputStreamAnalog.Label;
@@ -241,14 +241,14 @@ namespace Branelor.CMOS.DeviceSettings
             // sensor bath + sensor currents
             InputStreamCurrent = new InfoStreamAnalog();
             InputStreamCurrent.StreamType = enStreamType.Analog;
-            InputStreamCurrent.DataSubType = enAnalogSubType.Analog;
+            InputStreamCurrent.DataSubType = enAnalogSubType.Auxiliary;
             InputStreamCurrent.Stream = InputStreamCurrentID;
             InputStreamCurrent.SourceStream = Guid.Empty;
             InputStreamCurrent.Label = "Sensor Current";
 
             OutputStreamCurrent = new InfoStreamAnalog();
             OutputStreamCurrent.StreamType = enStreamType.Analog;
-            OutputStreamCurrent.DataSubType = enAnalogSubType.Analog;
+            OutputStreamCurrent.DataSubType = enAnalogSubType.Auxiliary;
             OutputStreamCurrent.Stream = OutputStreamCurrentID;
             OutputStreamCurrent.SourceStream = InputStreamCurrent.Stream;
             OutputStreamCurrent.Label = InputStreamCurrent.Label;
@@ -256,14 +256,14 @@ namespace Branelor.CMOS.DeviceSettings
             // chip temperature
             InputStreamTemperature = new InfoStreamAnalog();
             InputStreamTemperature.StreamType = enStreamType.Analog;
-            InputStreamTemperature.DataSubType = enAnalogSubType.Analog;
+            InputStreamTemperature.DataSubType = enAnalogSubType.Auxiliary;
             InputStreamTemperature.Stream = InputStreamTemperatureID;
             InputStreamTemperature.SourceStream = Guid.Empty;
             InputStreamTemperature.Label = "Chip Temperature";
 
             OutputStreamTemperature = new InfoStreamAnalog();
             OutputStreamTemperature.StreamType = enStreamType.Analog;
-            OutputStreamTemperature.DataSubType = enAnalogSubType.Analog;
+            OutputStreamTemperature.DataSubType = enAnalogSubType.Auxiliary;
             OutputStreamTemperature.Stream = OutputStreamTemperatureID;
             OutputStreamTemperature.SourceStream = InputStreamTemperature.Stream;
             OutputStreamTemperature.Label = InputStreamTemperature.Label;
@@ -286,14 +286,14 @@ namespace Branelor.CMOS.DeviceSettings
             // stimulator
             InputStreamStgWaveform = new InfoStreamAnalog();
             InputStreamStgWaveform.StreamType = enStreamType.Analog;
-            InputStreamStgWaveform.DataSubType = enAnalogSubType.Stimulation;
+            InputStreamStgWaveform.DataSubType = enAnalogSubType.StgWaveform;
             InputStreamStgWaveform.Stream = InputStreamStgWaveformID;
             InputStreamStgWaveform.SourceStream = Guid.Empty;
             InputStreamStgWaveform.Label = "STG Waveform";
 
             OutputStreamStgWaveform = new InfoStreamAnalog();
             OutputStreamStgWaveform.StreamType = enStreamType.Analog;
-            OutputStreamStgWaveform.DataSubType = enAnalogSubType.Stimulation;
+            OutputStreamStgWaveform.DataSubType = enAnalogSubType.StgWaveform;
             OutputStreamStgWaveform.Stream = OutputStreamStgWaveformID;
             OutputStreamStgWaveform.SourceStream = InputStreamStgWaveform.Stream;
             OutputStreamStgWaveform.Label = InputStreamStgWaveform.Label;
@@ -338,7 +338,7 @@ namespace Branelor.CMOS.DeviceSettings
         public void ResetChip(enChipType type, Frame sensorFrame)
         {
             // clear chip related streams
-            if (type == enChipType.NONE)
+            if (type == enChipType.Unknown)
             {
                 this.InputStreamFrame.Entities.Clear();
                 this.OutputStreamFrame.Entities.Clear();
@@ -360,11 +360,11 @@ namespace Branelor.CMOS.DeviceSettings
             infoFrame.Frame = sensorFrame;
             infoFrame.ReferenceFrame = sensorFrame;
             infoFrame.Label = "Chip Frame " + infoFrame.ID;
-            infoFrame.RawDataType = enRawDataType.Sample16b;
+            infoFrame.RawDataType = enRawDataType.Short;
             infoFrame.SensorSpacing = 1;
             infoFrame.Tick = this.Tick;
             // initialize unit exponent to nV and tick to sampling rate
-            infoFrame.Unit = new Unit(enUnit.Volt, -9);
+            infoFrame.Unit = new Unit(enUnit.V, -9);
             infoFrame.HighPassFilterType = "";
             infoFrame.HighPassFilterOrder = -1;
             infoFrame.HighPassFilterCutOffFrequency = -1.0m;

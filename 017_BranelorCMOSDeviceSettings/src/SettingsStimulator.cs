@@ -91,6 +91,34 @@ namespace Branelor.CMOS.DeviceSettings
             }
             else
                 throw new FieldAccessException(String.Format("Cannot read SettingsStimulator"));
+
+            while (reader.Read())
+            {
+                if (reader.NodeType == XmlNodeType.EndElement && reader.Name == name)
+                {
+                    break;
+                }
+
+                if (reader.NodeType == XmlNodeType.Element && !reader.IsEmptyElement)
+                {
+                    if ("Stimulators" == reader.Name)
+                    {
+                        int count = Int32.Parse(reader.GetAttribute("Count"));
+                        Stimulators.Clear();
+
+                        for (int i = 0; i < count; i++)
+                        {
+                            SettingsStimulus stim = new SettingsStimulus();
+                            stim.Read(reader);
+                            Stimulators.Add(stim.ID, stim);
+                        }
+                    }
+                }
+            }
+
+            Notify = true;
+
+            EvtReset?.Invoke(new ResetEventArgs(this));
         }
 
         #endregion xml

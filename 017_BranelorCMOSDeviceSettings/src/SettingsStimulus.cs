@@ -5,7 +5,7 @@ namespace Branelor.CMOS.DeviceSettings
 {
     public enum enSimulatorSignalType
     {
-        Noise, Sinus, Spike
+        Noise, Sinus, Spike, Zeros
     }
 
     public class SettingsStimulus : Branelor.InstrumentBase.Settings

@@ -1,5 +1,5 @@
 using System;
-using Branelor.NrLib;
+using Branelor.StimulationTool.OptimalSampling;
 
 namespace Branelor.CMOS.Device
 {
@@ -25,20 +25,20 @@ namespace Branelor.CMOS.Device
 
             double noise_uV = (double)(amplitude_uV / 1000.0);
 
-            COptimalHarmonicSampling opt
-                = COptimalHarmonicSampling.FindOptimalSampling(amplitude_uV,
+            OptimalHarmonicSampling opt
+                = OptimalHarmonicSampling.FindOptimalSampling(amplitude_uV,
                                                                                                 phase_rad,
                                                                                                 offset_uV,
                                                                                                 noise_uV,
                                                                                                 samplesPerPeriode);
 
-            int n = opt.X.Length - 1;
+            int n = opt.X.Count - 1;
             Stimulus signal = new Stimulus();
             signal.Duration = new ulong[n];
             signal.Value = new int[n];
 
             int j = 0;
-            for (int i = 1; i < opt.X.Length; ++i)
+            for (int i = 1; i < opt.X.Count; ++i)
             {
                 ulong dur = (ulong)(Math.Round(periode_ns * (double)(opt.X[i] - opt.X[i - 1]) / (2 * Math.PI)) / Tick) * (ulong)Tick;
                 signal.Duration[j] = dur;

@@ -67,8 +67,8 @@ namespace Branelor.CMOS.Device
             digitalChannels = new Dictionary<int, InfoChannel>();
             stgSidebandChannels = new Dictionary<int, InfoChannel>();
 
-            FrameSignalType = enSimulatorSignalType.RndWhiteNoise;
-            AuxiliarySignalType = enSimulatorSignalType.RndWhiteNoise;
+            FrameSignalType = enSimulatorSignalType.Noise;
+            AuxiliarySignalType = enSimulatorSignalType.Noise;
         }
 
         /// <summary>
@@ -128,10 +128,10 @@ namespace Branelor.CMOS.Device
         /// <returns></returns>
         public Dictionary<int, short[][]> GetFrameData()
         {
-            if (FrameSignalType == enSimulatorSignalType.RndWhiteNoise)
+            if (FrameSignalType == enSimulatorSignalType.Noise)
                 return this.frameNoiseData;
             
-            else if (FrameSignalType == enSimulatorSignalType.SineWave)
+            else if (FrameSignalType == enSimulatorSignalType.Sinus)
             {
                 Dictionary<int, short[][]> frameData = new Dictionary<int, short[][]>();
                 foreach (int streamID in sensorROIs.Keys)
@@ -155,15 +155,18 @@ namespace Branelor.CMOS.Device
                         {
                             for (int y = 1; y <= chipSensorsY; y += yOffset)
                             {
-                                frameData[streamID][i][cntSelData] = value;
-                                cntSelData++;
+                                if (x >= inf.Frame.Left && x <= inf.Frame.Right && y >= inf.Frame.Top && y <= inf.Frame.Bottom)
+                                {
+                                    frameData[streamID][i][cntSelData] = value;
+                                    cntSelData++;
+                                }
                             }
                         }
                     }
                 }
                 return frameData;
             }
-            else if( FrameSignalType == enSimulatorSignalType.StimSpikes )
+            else if( FrameSignalType == enSimulatorSignalType.Spike )
             {
                 Random rnd = new Random();
                 if( rnd.Next(10) > 2)
@@ -212,19 +215,19 @@ namespace Branelor.CMOS.Device
                                             if (y == 4 && x == 1)
                                             {
                                                 if (n1Data[nWell])
-                                                    frameData[streamID][i][cntSelData] += AddSpike(i, signalMax, i % 10);
+                                                    frameData[streamID][i][cntSelData] += AddSpike(i, signalMax, i - spikeStartFrame);
                                             }
 
                                             if (y >= 10 && y < 10 + 4 && x >= 20 && x < 20 + 4)
                                             {
                                                 if (n1Data[nWell])
-                                                    frameData[streamID][i][cntSelData] += AddSpike(i, signalMax, i % 10);
+                                                    frameData[streamID][i][cntSelData] += AddSpike(i, signalMax, i - spikeStartFrame);
                                                 nWell++;
                                             }
                                             if (y >= 50 && y < 50 + 4 && x >= 30 && x < 30 + 4)
                                             {
                                                 if (n2Data[wells])
-                                                    frameData[streamID][i][cntSelData] += AddSpike(i, signalMax, i % 10);
+                                                    frameData[streamID][i][cntSelData] += AddSpike(i, signalMax, i - spikeStartFrame);
                                                 wells++;
                                             }
 
@@ -357,7 +360,7 @@ namespace Branelor.CMOS.Device
                 this.auxiliaryChannelData.Add(streamID, new int[this.auxiliaryChannelSamplesPerTimerTick]);
                 for (int i = 0; i < this.auxiliaryChannelSamplesPerTimerTick; i++)
                 {
-                    if (this.AuxiliarySignalType == enSimulatorSignalType.RndWhiteNoise)
+                    if (this.AuxiliarySignalType == enSimulatorSignalType.Noise)
                         this.auxiliaryChannelData[streamID][i] = rnd.Next(-noise, noise);
                 }
             }

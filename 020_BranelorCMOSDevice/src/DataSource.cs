@@ -72,7 +72,7 @@ namespace Branelor.CMOS.Device
                     MessageBox.Show("Error: Could not read file from disk. Original error: " + e.Message);
                 }
             }
-            return enChipType.UNKNOWN;
+            return enChipType.Unknown;
         }
 
         public void CloseDataFile()
@@ -95,7 +95,7 @@ namespace Branelor.CMOS.Device
         {
             dataQueue.Break();
 
-            if (Settings.SourceType == enSourceType.Device)
+            if (Settings.SourceType == enSourceType.SensorChip)
             {
                 try
                 {
@@ -113,7 +113,7 @@ namespace Branelor.CMOS.Device
             {
                 simulator.Stop();
             }
-            else if (Settings.SourceType == enSourceType.File && fileReplayer.File.IsOpen)
+            else if (Settings.SourceType == enSourceType.DataFile && fileReplayer.File.IsOpen)
             {
                 ctsReplay.Cancel();
             }
@@ -138,7 +138,7 @@ namespace Branelor.CMOS.Device
         {
             if (group == DacqGroupChannelEnumNet.Frame)
             {
-                if (configuration.FilterBand == FilterBandEnumNet.HighPass)
+                if (configuration.FilterBand == FilterBandEnumNet.FILTER_BAND_HIGH_PASS)
                 {
                     foreach(var entry in Settings.InputStreamFrame.Entities)
                     {
@@ -171,7 +171,7 @@ namespace Branelor.CMOS.Device
                         }
                     }
                 }
-                else if(configuration.FilterBand == FilterBandEnumNet.LowPass)
+                else if(configuration.FilterBand == FilterBandEnumNet.FILTER_BAND_LOW_PASS)
                 {
                     foreach (var entry in Settings.InputStreamFrame.Entities)
                     {
@@ -391,6 +391,7 @@ namespace Branelor.CMOS.Device
             if (collecting)
             {
                 CollectFrames(e.Frames);
+                CollectFrames(e.FramesBlock.ToDictionary(b => b.Key, b => Enumerable.Range(0, b.Value.Dims[0]).Select(i => b.Value.Get(i)).ToArray()));
             }
         }
 
@@ -573,7 +574,7 @@ namespace Branelor.CMOS.Device
         }
         public void Initialize()
         {
-            if (Settings.SourceType == enSourceType.Device)
+            if (Settings.SourceType == enSourceType.SensorChip)
             {
                 InitializeBranelorDevice();
             }
@@ -581,7 +582,7 @@ namespace Branelor.CMOS.Device
             {
                 InitializeSimulator();
             }
-            else if (Settings.SourceType == enSourceType.File)
+            else if (Settings.SourceType == enSourceType.DataFile)
             {
                 InitializeDataFile();
             }
@@ -762,7 +763,7 @@ namespace Branelor.CMOS.Device
                                         ADCBits = GetADCBits(hwGroup),
                                         ConversionFactor = GetConversioFactor(hwGroup),
                                         Label = "Sensor Current " + Settings.SensorCurrentChannelID,
-                                        RawDataType = enRawDataType.INT32_SGN,
+                                        RawDataType = enRawDataType.Int,
                                         Tick = Settings.Tick,
                                         Unit = GetUnit(hwGroup),
                                     };
@@ -790,7 +791,7 @@ namespace Branelor.CMOS.Device
                                         ADCBits = GetADCBits(hwGroup),
                                         ConversionFactor = GetConversioFactor(hwGroup),
                                         Label = "Bath Current " + Settings.BathCurrentChannelID,
-                                        RawDataType = enRawDataType.INT32_SGN,
+                                        RawDataType = enRawDataType.Int,
                                         Tick = Settings.Tick,
                                         Unit = GetUnit(hwGroup),
                                     };
@@ -866,9 +867,9 @@ namespace Branelor.CMOS.Device
                     Frame = new Frame(1, 1, 65, 65),
                     ReferenceFrame = new Frame(1, 1, 65, 65),
                     Label = "Chip Frame " + Settings.ChipFrameID,
-                    RawDataType = enRawDataType.INT16_SGN,
+                    RawDataType = enRawDataType.Short,
                     Tick = Settings.Tick,
-                    Unit = new Unit(enUnit.Volt, -9),
+                    Unit = new Unit(enUnit.V, -9),
                     HighPassFilterType = "",
                     HighPassFilterOrder = -1,
                     HighPassFilterCutOffFrequency = -1,
@@ -896,9 +897,9 @@ namespace Branelor.CMOS.Device
                         ADCBits = 32,
                         ConversionFactor = 1,
                         Label = "DigitalIn " + digitalInID,
-                        RawDataType = enRawDataType.INT32_SGN,
+                        RawDataType = enRawDataType.Int,
                         Tick = Settings.Tick,
-                        Unit = new Unit(enUnit.NONE, 0),
+                        Unit = new Unit(enUnit.NoUnit, 0),
                         HighPassFilterType = "",
                         HighPassFilterOrder = -1,
                         HighPassFilterCutOffFrequency = -1,
@@ -928,9 +929,9 @@ namespace Branelor.CMOS.Device
                     ADCBits = 32,
                     ConversionFactor = 1,
                     Label = "Stimulator " + stgID,
-                    RawDataType = enRawDataType.INT32_SGN,
+                    RawDataType = enRawDataType.Int,
                     Tick = Settings.Tick,
-                    Unit = new Unit(enUnit.NONE, 0),
+                    Unit = new Unit(enUnit.NoUnit, 0),
                     HighPassFilterType = "",
                     HighPassFilterOrder = -1,
                     HighPassFilterCutOffFrequency = -1,
@@ -957,9 +958,9 @@ namespace Branelor.CMOS.Device
                     ADCBits = 24,
                     ConversionFactor = simulator.ConversionFactor,
                     Label = "Analog Channel " + i,
-                    RawDataType = enRawDataType.INT32_SGN,
+                    RawDataType = enRawDataType.Int,
                     Tick = Settings.Tick,
-                    Unit = new Unit(enUnit.Volt, -9),
+                    Unit = new Unit(enUnit.V, -9),
                     HighPassFilterType = "",
                     HighPassFilterOrder = -1,
                     HighPassFilterCutOffFrequency = -1,
@@ -1025,22 +1026,22 @@ namespace Branelor.CMOS.Device
         private enRawDataType GetRawDataType(DacqGroupChannelEnumNet groupType)
         {
             SampleSizeNet sampleSize = device.CMosMea.GetGroupSampleSize(groupType);
-            enRawDataType dataType = enRawDataType.UNKNOWN;
+            enRawDataType dataType = enRawDataType.Undefined;
             if (sampleSize == SampleSizeNet.bps16)
             {
-                dataType = enRawDataType.INT16_SGN;
+                dataType = enRawDataType.Short;
             }
             else if (sampleSize == SampleSizeNet.bps16_le)
             {
-                dataType = enRawDataType.INT16_SGN_LITTLE_ENDIAN;
+                dataType = enRawDataType.Short;
             }
             else if (sampleSize == SampleSizeNet.bps32)
             {
-                dataType = enRawDataType.INT32_SGN;
+                dataType = enRawDataType.Int;
             }
             else if (sampleSize == SampleSizeNet.bps32_le)
             {
-                dataType = enRawDataType.INT32_SGN_LITTLE_ENDIAN;
+                dataType = enRawDataType.Int;
             }
             return dataType;
         }
@@ -1051,19 +1052,19 @@ namespace Branelor.CMOS.Device
             Unit branelorUnit = new Unit();
             if (unit == CMOSMeaValueUnitEnumNet.Volt)
             {
-                branelorUnit = new Unit(enUnit.Volt, -9);
+                branelorUnit = new Unit(enUnit.V, -9);
             }
             else if (unit == CMOSMeaValueUnitEnumNet.Celsius)
             {
-                branelorUnit = new Unit(enUnit.Celsius, -3);
+                branelorUnit = new Unit(enUnit.DegreeCelsius, -3);
             }
             else if (unit == CMOSMeaValueUnitEnumNet.Ampere)
             {
-                branelorUnit = new Unit(enUnit.Ampere, -12);
+                branelorUnit = new Unit(enUnit.A, -12);
             }
             else if (unit == CMOSMeaValueUnitEnumNet.NA)
             {
-                branelorUnit = new Unit(enUnit.NONE, 0);
+                branelorUnit = new Unit(enUnit.NoUnit, 0);
             }
             return branelorUnit;
         }
@@ -1101,7 +1102,7 @@ namespace Branelor.CMOS.Device
             EvtState?.Invoke(new StateEventArgs(timeStamp, state, ""));
             dataQueue.Clear();
             dataQueue.Start();
-            if (Settings.SourceType == enSourceType.Device)
+            if (Settings.SourceType == enSourceType.SensorChip)
             {
                 try
                 {
@@ -1324,7 +1325,7 @@ namespace Branelor.CMOS.Device
 
                 simulator.Start();
             }
-            else if (Settings.SourceType == enSourceType.File && fileReplayer.File.IsOpen)
+            else if (Settings.SourceType == enSourceType.DataFile && fileReplayer.File.IsOpen)
             {
                 this.selectedSensorFrames = selectedSensorFrames;
                 ctsReplay = new CancellationTokenSource();

@@ -53,7 +53,7 @@ namespace Branelor.CMOS.Device
         public Device()
         {
             SkipChipDetection = false;
-            EnforceChipType = enChipType.Simulated_CMOS_1EL;
+            EnforceChipType = enChipType.Unknown;
 
             FreeDigitalOutBits = new List<int>(digitalOutBits);
             UsedDigitalOutBits = new List<int>();
@@ -70,7 +70,7 @@ namespace Branelor.CMOS.Device
 
             SettingsCMosMea = new SettingsCMOSMea();
             SettingsCMosMea.EvtReset += OnSettingsCMOSMeaEvtReset;
-            SettingsCMosMea.Reset(enChipType.Simulated_CMOS_1EL, enChipType.Simulated_CMOS_1EL.ToString(), "");
+            SettingsCMosMea.Reset(enChipType.Unknown, enChipType.Unknown.ToString(), "");
             SettingsCMosMea.EvtResetChip += OnSettingsCMOSMeaEvtResetChip;
 
             DataSource = new DataSource(device);
@@ -112,7 +112,7 @@ namespace Branelor.CMOS.Device
             get
             {
                 List<string> availableDevices = new List<string>();
-                if (Mode == enDeviceMode.BRANELORDevice)
+                if (Mode == enDeviceMode.BranelorDevice)
                 {
                     for (int i = 0; i < deviceList.Count; i++)
                     {
@@ -133,7 +133,7 @@ namespace Branelor.CMOS.Device
             get
             {
                 string selectedName = "";
-                if (Mode == enDeviceMode.BRANELORDevice)
+                if (Mode == enDeviceMode.BranelorDevice)
                 {
                     if (connectedDevice != null)
                     {
@@ -161,7 +161,7 @@ namespace Branelor.CMOS.Device
         {
             get
             {
-                if (Mode == enDeviceMode.BRANELORDevice)
+                if (Mode == enDeviceMode.BranelorDevice)
                 {
                     return device.IsConnected() && device.CMosMea.IsChipPowered() == true;
                 }
@@ -332,7 +332,7 @@ namespace Branelor.CMOS.Device
             SettingsDevice.Mode = deviceMode;
             DataSource.Settings.SourceType = dataSourceType;
             
-            if (dataSourceType == enSourceType.File)
+            if (dataSourceType == enSourceType.DataFile)
             {
                 UserInterface.EnableToolStrip(false);
             }
@@ -349,7 +349,7 @@ namespace Branelor.CMOS.Device
             Stimulator.Mode = SettingsDevice.Mode;
             Filter.Mode = SettingsDevice.Mode;
 
-            if (SettingsDevice.Mode == enDeviceMode.BRANELORDevice)
+            if (SettingsDevice.Mode == enDeviceMode.BranelorDevice)
             {
                 LogMessage("Device in BRANELOR device mode.");
                 if (!device.IsConnected())
@@ -384,7 +384,7 @@ namespace Branelor.CMOS.Device
         {
             ConnectState connectState = ConnectState.failed;
 
-            if (Mode == enDeviceMode.BRANELORDevice)
+            if (Mode == enDeviceMode.BranelorDevice)
             {
                 bool connected = false;
 
@@ -466,7 +466,7 @@ namespace Branelor.CMOS.Device
 
         private void OnUserInterfaceEvtControlAsync(UIDevice.ControlEventArgs obj)
         {
-            if (obj.Command == UIDevice.enCommand.SettingsDevice)
+            if (obj.Command == UIDevice.enCommand.DeviceSettings)
             {
                 DlgSettingsDevice dlgSettingsDevice = new DlgSettingsDevice(this);
                 dlgSettingsDevice.Location = Control.MousePosition;
@@ -495,7 +495,7 @@ namespace Branelor.CMOS.Device
 
         private void OnDataSourceEvtState(DataSource.StateEventArgs obj)
         {
-            if (obj.State == DataSource.enState.Started)
+            if (obj.State == DataSource.enState.Start)
             {
                 LogMessage("Data Acquisition started");
                 UserInterface.SetAcquisitionState(UIDevice.enAcquisitionState.Running);
@@ -520,7 +520,7 @@ namespace Branelor.CMOS.Device
 
         private void OnFilterEvtFilterChanged(Filter.FilterChangedEventArgs obj)
         {
-            DataSource.UpdateFilterConfiguration(DacqGroupChannelEnumNet.DacqGroupMeaChannel, obj.Configuration);
+            DataSource.UpdateFilterConfiguration(DacqGroupChannelEnumNet.Frame, obj.Configuration);
         }
 
         private void OnStimulatorEvtDownloadState(Stimulator.DownloadStateEventArgs obj)
@@ -586,7 +586,7 @@ namespace Branelor.CMOS.Device
 
         private void InitializeHardware()
         {
-            if (Mode == enDeviceMode.BRANELORDevice)
+            if (Mode == enDeviceMode.BranelorDevice)
             {
                 ClearDigitalOutSources();
             }
@@ -602,14 +602,14 @@ namespace Branelor.CMOS.Device
 
         public bool SetChipPowerOn(bool startAutoAdjust)
         {
-            if (Mode == enDeviceMode.BRANELORDevice)
+            if (Mode == enDeviceMode.BranelorDevice)
             {
                 if (!IsChipPowerOn)
                 {
                     if (device.IsConnected())
                     {
                         device.CMosMea.PowerChip(true);
-                        enChipType chipType = enChipType.Simulated_CMOS_1EL;
+                        enChipType chipType = enChipType.Unknown;
                         string serialNumber = "unknown";
 
                         if (SkipChipDetection)
@@ -678,7 +678,7 @@ namespace Branelor.CMOS.Device
             }
             else if (Mode == enDeviceMode.Simulation)
             {
-                if (DataSource.Settings.SourceType == enSourceType.Simulation)
+                if (DataSource.Settings.SourceType == enSourceType.Simulator)
                 {
                     SettingsCMosMea.Reset(enChipType.CMOS_1EL, "Simulated " + enChipType.CMOS_1EL.ToString(), "0001");
                     CalibrateSensors();
@@ -686,10 +686,10 @@ namespace Branelor.CMOS.Device
                     SendCMOSChipEvent(true, SettingsCMosMea);
                     simulateChipPowerOn = true;
                 }
-                else if (DataSource.Settings.SourceType == enSourceType.File)
+                else if (DataSource.Settings.SourceType == enSourceType.DataFile)
                 {
                     enChipType fileChipType = DataSource.OpenDataFile();
-                    if (fileChipType == enChipType.Simulated_CMOS_1EL || fileChipType == enChipType.Unknown)
+                    if (fileChipType == enChipType.Unknown)
                     {
                         LogMessage("Simulated Chip powered up failed because no raw data file was loaded.");
                         SendCMOSChipEvent(false, SettingsCMosMea);
@@ -707,8 +707,8 @@ namespace Branelor.CMOS.Device
                 }
             }
 
-            Filter.NotifyConfiguration(FilterBandEnumNet.IIR_High);
-            Filter.NotifyConfiguration(FilterBandEnumNet.IIR_Low);
+            Filter.NotifyConfiguration(FilterBandEnumNet.FILTER_BAND_HIGH_PASS);
+            Filter.NotifyConfiguration(FilterBandEnumNet.FILTER_BAND_LOW_PASS);
 
             return IsChipPowerOn;
         }
@@ -717,7 +717,7 @@ namespace Branelor.CMOS.Device
         {
             bool powerOff = true;
 
-            if (Mode == enDeviceMode.BRANELORDevice)
+            if (Mode == enDeviceMode.BranelorDevice)
             {
                 if (IsChipPowerOn)
                 {
@@ -730,10 +730,10 @@ namespace Branelor.CMOS.Device
             }
             else if (Mode == enDeviceMode.Simulation)
             {
-                if (DataSource.Settings.SourceType == enSourceType.Simulation)
+                if (DataSource.Settings.SourceType == enSourceType.Simulator)
                 {
                 }
-                else if (DataSource.Settings.SourceType == enSourceType.File)
+                else if (DataSource.Settings.SourceType == enSourceType.DataFile)
                 {
                     DataSource.CloseDataFile();
                 }
@@ -741,7 +741,7 @@ namespace Branelor.CMOS.Device
             }
             if (powerOff)
             {
-                SettingsCMosMea.Reset(enChipType.Simulated_CMOS_1EL, enChipType.Simulated_CMOS_1EL.ToString(), "");
+                SettingsCMosMea.Reset(enChipType.Unknown, enChipType.Unknown.ToString(), "");
                 LogMessage("Chip powered down.");
             }
             else
@@ -756,7 +756,7 @@ namespace Branelor.CMOS.Device
         {
             if (device.IsConnected())
             {
-                Filter.EnableFilter(FilterBandEnumNet.IIR_High, on);
+                Filter.EnableFilter(FilterBandEnumNet.FILTER_BAND_HIGH_PASS, on);
                 if (on)
                 {
                     LogMessage("Filter on.");
@@ -962,7 +962,7 @@ namespace Branelor.CMOS.Device
         {
             if (obj.Command == DlgMonitorSystemCalibration.enCommand.StartAutoAdjust)
             {
-                if (Mode == enDeviceMode.BRANELORDevice)
+                if (Mode == enDeviceMode.BranelorDevice)
                 {
                     dlgMonitorSystemCalibration.SetTask(DlgMonitorSystemCalibration.enTask.AutoAdjust);
 
@@ -1410,7 +1410,7 @@ namespace Branelor.CMOS.Device
 
         public void CalibrateSensors()
         {
-            if (Mode == enDeviceMode.BRANELORDevice)
+            if (Mode == enDeviceMode.BranelorDevice)
             {
                 calibrateSensorsThread = new Thread(DoCalibrateSensors);
                 calibrateSensorsThread.Name = "Device.CalibrateSensors";
@@ -1418,7 +1418,7 @@ namespace Branelor.CMOS.Device
             }
             else if (Mode == enDeviceMode.Simulation)
             {
-                if (DataSource.Settings.SourceType == enSourceType.Simulation)
+                if (DataSource.Settings.SourceType == enSourceType.Simulator)
                 {
                     int chipFrameID = DataSource.Settings.ChipFrameID;
                     InfoFrame frameChipInfo = DataSource.Settings.InputStreamFrame.Entities[chipFrameID];
@@ -1437,7 +1437,7 @@ namespace Branelor.CMOS.Device
                     }
                     DataSource.Settings.SetConversionFactors(conversionFactors);
                 }
-                else if (DataSource.Settings.SourceType == enSourceType.File)
+                else if (DataSource.Settings.SourceType == enSourceType.DataFile)
                 {
                 }
             }
@@ -1475,7 +1475,7 @@ namespace Branelor.CMOS.Device
             // Measurement
             //
             Dictionary<int, RawDataPacket<short>> result;
-            if (Mode == enDeviceMode.BRANELORDevice)
+            if (Mode == enDeviceMode.BranelorDevice)
             {
                 // The chip gates must be floating so the measured change in the sensor signals must reflect the potential step in bath stimulation.
                 if (!IsChipGateFloating)
@@ -1496,13 +1496,13 @@ namespace Branelor.CMOS.Device
             }
             else if (Mode == enDeviceMode.Simulation)
             {
-                DataSource.Settings.SimulatorSignalType = enSimulatorSignalType.Sine;
+                DataSource.Settings.SimulatorSignalType = enSimulatorSignalType.Sinus;
             }
 
             Thread.Sleep((int)(Calibration.Settings.MeasureWaitStart/1000));
             result = DataSource.GetRawDataPacket(Calibration.Settings.MeasureDuration);
 
-            if (Mode == enDeviceMode.BRANELORDevice)
+            if (Mode == enDeviceMode.BranelorDevice)
             {
                 //
                 // Restore previous device settings
@@ -1518,7 +1518,7 @@ namespace Branelor.CMOS.Device
             }
             else if (Mode == enDeviceMode.Simulation)
             {
-                DataSource.Settings.SimulatorSignalType = enSimulatorSignalType.RoundedNailSpike;
+                DataSource.Settings.SimulatorSignalType = enSimulatorSignalType.Spike;
             }
 
             //
@@ -1604,7 +1604,7 @@ namespace Branelor.CMOS.Device
 
         public void StartBathStimulation(int offset, int ppAmplitude, decimal frequency)
         {
-            if (Mode == enDeviceMode.BRANELORDevice)
+            if (Mode == enDeviceMode.BranelorDevice)
             {
                 Stimulus stim = stimulation.GetSineWave(offset, ppAmplitude, frequency);
                 Stimulator.PrepareStimulus(Stimulator.Settings.BathStimulatorID, stim.Duration, stim.Value, true);
@@ -1616,7 +1616,7 @@ namespace Branelor.CMOS.Device
 
         public void StartBathStimulation(int offset)
         {
-            if (Mode == enDeviceMode.BRANELORDevice)
+            if (Mode == enDeviceMode.BranelorDevice)
             {
                 Stimulus stim = stimulation.GetOffset(offset);
                 Stimulator.PrepareStimulus(Stimulator.Settings.BathStimulatorID, stim.Duration, stim.Value, true);
@@ -1628,7 +1628,7 @@ namespace Branelor.CMOS.Device
 
         public void StopBathStimulation()
         {
-            if (Mode == enDeviceMode.BRANELORDevice)
+            if (Mode == enDeviceMode.BranelorDevice)
             {
                 device.CMosMea.SetBathMode(CMOSMeaBathModeEnumNet.BathModeOn);
                 Stimulator.StopStimulus(new List<int>() { Stimulator.Settings.BathStimulatorID });
@@ -1756,7 +1756,7 @@ namespace Branelor.CMOS.Device
 
         private void TryConnectDevice()
         {
-            if (Mode == enDeviceMode.BRANELORDevice)
+            if (Mode == enDeviceMode.BranelorDevice)
             {
                 bool connected = false;
 
@@ -1788,7 +1788,7 @@ namespace Branelor.CMOS.Device
 
         private void OnUsbList_DeviceArrival(CBranelorUsbListEntryNet entry)
         {
-            if (Mode == enDeviceMode.BRANELORDevice)
+            if (Mode == enDeviceMode.BranelorDevice)
             {
                 if (updatingFirmware)
                 {
@@ -1802,7 +1802,7 @@ namespace Branelor.CMOS.Device
 
         private void OnUsbList_DeviceRemoval(CBranelorUsbListEntryNet entry)
         {
-            if (Mode == enDeviceMode.BRANELORDevice)
+            if (Mode == enDeviceMode.BranelorDevice)
             {
                 if (updatingFirmware)
                 {
@@ -1856,7 +1856,7 @@ namespace Branelor.CMOS.Device
 
         private ConnectState Connect(CBranelorUsbListEntryNet selectedDevice)
         {
-            if (Mode == enDeviceMode.BRANELORDevice)
+            if (Mode == enDeviceMode.BranelorDevice)
             {
                 if (selectedDevice != null)
                 {
@@ -1979,7 +1979,7 @@ namespace Branelor.CMOS.Device
 
         private void Disconnect()
         {
-            if (Mode == enDeviceMode.BRANELORDevice)
+            if (Mode == enDeviceMode.BranelorDevice)
             {
                 try
                 {

@@ -41,9 +41,9 @@ namespace Branelor.CMOS.Device
       {
         comboBoxHighPassCutoffFrequency.Items.Add(filter.HPCutOffFrequencies[i]);
       }
-      UpdateFilter(filter.GetFilterConfig(Usb.FilterBandEnumNet.LowCutNet));
-      UpdateFilter(filter.GetFilterConfig(Usb.FilterBandEnumNet.LowPassNet));
-      if (filter.Mode == DeviceSettings.enDeviceMode.LockInConfiguration)
+      UpdateFilter(filter.GetFilterConfig(Usb.FilterBandEnumNet.FILTER_BAND_HIGH_PASS));
+      UpdateFilter(filter.GetFilterConfig(Usb.FilterBandEnumNet.FILTER_BAND_LOW_PASS));
+      if (filter.Mode == DeviceSettings.enDeviceMode.Simulation)
       {
         buttonSetPermanent.Enabled = false;
       }
@@ -76,7 +76,7 @@ namespace Branelor.CMOS.Device
     /// <param name="configuration"></param>
     private void UpdateFilter(Usb.CFilterPropertyNet configuration)
     {
-      if (configuration.FilterBand == Usb.FilterBandEnumNet.LowPassNet)
+      if (configuration.FilterBand == Usb.FilterBandEnumNet.FILTER_BAND_LOW_PASS)
       {
         this.comboBoxLowPassFamily.SelectedIndex = comboBoxLowPassFamily.FindStringExact(configuration.FilterFamily.ToString());
         this.comboBoxLowPassOrder.SelectedIndex = comboBoxLowPassOrder.FindStringExact(configuration.Order.ToString());
@@ -93,7 +93,7 @@ namespace Branelor.CMOS.Device
           comboBoxLowPassCutoffFrequency.Enabled = true;
         }
       }
-      if (configuration.FilterBand == Usb.FilterBandEnumNet.LowCutNet)
+      if (configuration.FilterBand == Usb.FilterBandEnumNet.FILTER_BAND_HIGH_PASS)
       {
         this.comboBoxHighPassFamily.SelectedIndex = comboBoxHighPassFamily.FindStringExact(configuration.FilterFamily.ToString());
         this.comboBoxHighPassOrder.SelectedIndex = comboBoxHighPassOrder.FindStringExact(configuration.Order.ToString());
@@ -130,7 +130,7 @@ namespace Branelor.CMOS.Device
       if (initialize == false)
       {
         Usb.FilterFamilyEnumNet filterFamily = (Usb.FilterFamilyEnumNet)comboBoxLowPassFamily.SelectedItem;
-        Usb.FilterBandEnumNet filterBand = Usb.FilterBandEnumNet.LowPassNet;
+        Usb.FilterBandEnumNet filterBand = Usb.FilterBandEnumNet.FILTER_BAND_LOW_PASS;
         Filter.CutOffFrequency cutoffFrequency = (Filter.CutOffFrequency)comboBoxLowPassCutoffFrequency.SelectedItem;
         int order = (int)comboBoxLowPassOrder.SelectedItem;
         filter.SetFilter(filterFamily, filterBand, cutoffFrequency, order);
@@ -147,7 +147,7 @@ namespace Branelor.CMOS.Device
       if (initialize == false)
       {
         Usb.FilterFamilyEnumNet filterFamily = (Usb.FilterFamilyEnumNet)comboBoxHighPassFamily.SelectedItem;
-        Usb.FilterBandEnumNet filterBand = Usb.FilterBandEnumNet.LowCutNet;
+        Usb.FilterBandEnumNet filterBand = Usb.FilterBandEnumNet.FILTER_BAND_HIGH_PASS;
         Filter.CutOffFrequency cutoffFrequency = (Filter.CutOffFrequency)comboBoxHighPassCutoffFrequency.SelectedItem;
         int order = (int)comboBoxHighPassOrder.SelectedItem;
         filter.SetFilter(filterFamily, filterBand, cutoffFrequency, order);

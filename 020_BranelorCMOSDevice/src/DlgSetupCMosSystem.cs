@@ -62,7 +62,7 @@ namespace Branelor.CMOS.Device
 
 			if (device.IsChipPowerOn)
 			{			
-				if (obj.State[device.Stimulator.Settings.BathStimulatorID] == Stimulator.enState.Stopped)
+				if (obj.State[device.Stimulator.Settings.BathStimulatorID] == Stimulator.enState.Idle)
 				{
 					numericUpDownStimulateAmplitude.Enabled = true;
 					if (numericUpDownStimulateAmplitude.Value == 0)
@@ -100,7 +100,7 @@ namespace Branelor.CMOS.Device
 				return;
 			}
 
-			if (obj.State == DataSource.enState.Running)
+			if (obj.State == DataSource.enState.Start)
 			{
 				this.checkBoxPowerOn.Enabled = false;
 				this.buttonStartStop.Image = global::Branelor.CMOS.Device.Properties.Resources.CMOS_MEA_Control_stop;

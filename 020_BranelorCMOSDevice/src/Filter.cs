@@ -272,7 +272,7 @@ namespace Branelor.CMOS.Device
 
         public CFilterPropertyNet GetFilterConfig(FilterBandEnumNet band)
         {
-            if (Mode == DeviceSettings.enDeviceMode.REAL)
+            if (Mode == DeviceSettings.enDeviceMode.BranelorDevice)
             {
                 if (DeviceAccessible)
                 {
@@ -306,7 +306,7 @@ namespace Branelor.CMOS.Device
                             FilterTypeEnumNet.FILTER_TYPE_DSP, 
                             false);
             }
-            else if (Mode == DeviceSettings.enDeviceMode.TUTORIAL)
+            else if (Mode == DeviceSettings.enDeviceMode.Simulation)
             {
                 uint freq = 0;
                 CFilterPropertyNet cfp = new CFilterPropertyNet(0, 1,

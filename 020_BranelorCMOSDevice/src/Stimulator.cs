@@ -30,7 +30,7 @@ namespace Branelor.CMOS.Device
         {
             get
             {
-                return (device != null) && (Mode == DeviceSettings.enDeviceMode.REAL) && (device.IsConnected());
+                return (device != null) && (Mode == DeviceSettings.enDeviceMode.BranelorDevice) && (device.IsConnected());
             }
         }
 
@@ -70,6 +70,11 @@ namespace Branelor.CMOS.Device
             Disconnected
         }
         public event Action<StateEventArgs> EvtState;
+
+        public enum enBathStimulatorID
+        {
+            Stim1 = 1, Stim2 = 2, Stim3 = 3
+        }
 
         public enum enDownloadState
         {
@@ -389,7 +394,7 @@ namespace Branelor.CMOS.Device
 
         public void StartStimulus(List<int> stimulatorIDs)
         {
-            if (Mode == DeviceSettings.enDeviceMode.REAL)
+            if (Mode == DeviceSettings.enDeviceMode.BranelorDevice)
             {
                 if (DeviceAccessible)
                 {
@@ -406,7 +411,7 @@ namespace Branelor.CMOS.Device
                     device.Stimulus.SendStart(combinedID);
                 }
             }
-            else if ((Mode == DeviceSettings.enDeviceMode.TUTORIAL) && (EvtState != null))
+            else if ((Mode == DeviceSettings.enDeviceMode.Simulation) && (EvtState != null))
             {
                 Dictionary<int, enState> state = new Dictionary<int, enState>();
 
@@ -421,7 +426,7 @@ namespace Branelor.CMOS.Device
 
         public void StopStimulus(List<int> stimulatorIDs)
         {
-            if (Mode == DeviceSettings.enDeviceMode.REAL)
+            if (Mode == DeviceSettings.enDeviceMode.BranelorDevice)
             {
                 if (DeviceAccessible)
                 {
@@ -436,7 +441,7 @@ namespace Branelor.CMOS.Device
                     device.Stimulus.SendStop(combinedID);
                 }
             }
-            else if ((Mode == DeviceSettings.enDeviceMode.TUTORIAL) && (EvtState != null))
+            else if ((Mode == DeviceSettings.enDeviceMode.Simulation) && (EvtState != null))
             {
                 Dictionary<int, enState> state = new Dictionary<int, enState>();
 

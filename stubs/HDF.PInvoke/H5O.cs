@@ -26,16 +26,8 @@ namespace HDF.PInvoke
         [StructLayout(LayoutKind.Explicit, Size = 160)]
         public struct info_t
         {
-            [FieldOffset(0)]
-            public ulong fileno;
-            [FieldOffset(8)]
-            public ulong addr;
             [FieldOffset(16)]
             public type_t type;
-            [FieldOffset(20)]
-            public uint rc;
-            [FieldOffset(56)]
-            public ulong num_attrs;
         }
 
         [DllImport(Constants.DLLFileName, EntryPoint = "H5Oopen", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Ansi)]

@@ -14,8 +14,6 @@ namespace HDF.PInvoke
     {
         public const hid_t ALL = 0;
 
-        public const hsize_t UNLIMITED = ulong.MaxValue;
-
         public enum class_t
         {
             NO_CLASS = -1,

@@ -102,7 +102,7 @@ namespace Branelor.MathTools.Clustering
 
             var kmeans = new KMeans(numGaussians);
             kmeans.Seeding = FixedSeed ?
-                             Branelor.MathTools.Clustering.ClusterCollection.enSeeding.First :
+                             Branelor.MathTools.Clustering.ClusterCollection.enSeeding.KMeansPlusPlusFixed :
                              Branelor.MathTools.Clustering.ClusterCollection.enSeeding.Random;
             kmeans.PerformClustering(observations.ToList());
 

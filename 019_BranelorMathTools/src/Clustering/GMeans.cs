@@ -1,6 +1,5 @@
 using Branelor.MathTools.Analysis.PCA;
 using Branelor.MathTools.MathNetHelpers;
-using Branelor.MathTools.Statistics;
 using MathNet.Numerics.LinearAlgebra;
 using MathNet.Numerics.Statistics;
 using System;
