@@ -39,7 +39,7 @@ namespace Branelor.CMOS.Tools
                 {
                     smoothed = new DataBlock<double>(activityMap);
                     
-                    SpaceFilter.Gaussian.ApplyStatic(smoothed, (double) Settings.SpatialFilterSmoothing, BorderHandlingMethod.Mirror);
+                    BranelorFilterLib.SpaceFilter.Gaussian.ApplyStatic(smoothed, (double) Settings.SpatialFilterSmoothing, BorderHandlingMethod.Mirror);
                 }
                     
                 foreach (var max in smoothed.Get2D(0).FindLocalMax().Where(tuple => activityMap.Get(0, tuple.Item1, tuple.Item2) >= Settings.MinimumSpikes))

@@ -275,7 +275,7 @@ namespace Branelor.CMOS.Tools
                                          sensorData[roiID].Dims[(int)AxesDimensionOrder.Cols];
                       int traceCounter = 0;
 
-                sensorData[roiID].ApplyAlongAxis((double[] trace, int col, int row) =>
+                sensorData[roiID].AnalyzeAlongAxis((double[] trace, int col, int row) =>
                                                  {
                       int sensorID = sensorData[roiID].Meta.SensorID[col, row];
 

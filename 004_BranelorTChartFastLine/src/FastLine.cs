@@ -1267,6 +1267,8 @@ namespace Branelor.TChart.FastLine
                 bool bFirstDone = true;
                 foreach (Series series in this.tChart.Chart.Series)
                 {
+                    if (!series.Visible) continue;
+
                     // write delimiter
                     if (!bFirstDone) writer.Write(",");
 

@@ -282,7 +282,8 @@ namespace Branelor.TChart.FastLine
 			if(intervalTo - intervalFrom > maxDuration)
 			{
 				notify = false;
-				colorBand.End = intervalFrom + maxDuration;
+				intervalTo = intervalFrom + maxDuration;
+				colorBand.End = intervalTo;
 				notify = true;
 			}
 		}

@@ -247,7 +247,7 @@ namespace Branelor.TChart.FastLine
                 }
                 double minY = 0;
                 double maxY = (traceSequence.Count);
-                control.Zoom.ResetZoomHistory(minX, maxX, minY, maxY);
+                control.Zoom.ResetZoomHistory(minX, maxX, maxY, minY);
             }
             else
             {

@@ -6,7 +6,7 @@ using Branelor.DataStream;
 
 namespace Branelor.TraceView
 {
-    public enum enMode { SinglePlot, MultiplePlots }
+    public enum enMode { SinglePlot, MultiplePlots, LimitedDuration = SinglePlot, Endless = MultiplePlots }
 
     public class SettingsTraceView : Settings
     {
@@ -52,7 +52,7 @@ namespace Branelor.TraceView
         #region Methods
         public bool SetInputStream(InfoStreamAnalog stream)
         {
-            if (stream.StreamType == enStreamType.analog)
+            if (stream.StreamType == enStreamType.Analog)
             {
                 InputStream.EvtEntities -= OnInputStreamEvtEntities;
                 InputStream.EvtTick -= OnInputStreamEvtTick;

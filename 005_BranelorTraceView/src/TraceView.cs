@@ -78,7 +78,7 @@ namespace Branelor.TraceView
             switch (Settings.Mode)
             {
                 case enMode.SinglePlot:
-                    View.AddPlot(1, FastLine.enStyle.ViewRolling);
+                    View.AddPlot(1, FastLine.enStyle.FastLineTimeSpan);
                     foreach (int entity in entities)
                     {
                         if (Settings.SelectedEntities.Contains(entity))
@@ -90,7 +90,7 @@ namespace Branelor.TraceView
                             View.GetPlot(1).Settings.Tick = Settings.InputStream.Entities.GetItem(entity).Tick;
                             SetUnit(1, entity, Settings.InputStream.Entities.GetItem(entity).Unit);
                             if (AnnotationVisible)
-                                View.GetPlot(1).Annotations.AddAnnotation(entity, Settings.InputStream.Entities.GetItem(entity).Label, AnnotationTool.enAnnotationPosition.Top);
+                                View.GetPlot(1).Annotations.AddAnnotation(entity, Settings.InputStream.Entities.GetItem(entity).Label, AnnotationTool.enAnnotationPosition.LeftTop);
                         }
                     }
                     break;
@@ -99,14 +99,14 @@ namespace Branelor.TraceView
                     {
                         if (Settings.SelectedEntities.Contains(entity))
                         {
-                            View.AddPlot(entity, FastLine.enStyle.ViewRolling);
+                            View.AddPlot(entity, FastLine.enStyle.FastLineTimeSpan);
                             View.AddPlotTrace(entity, entity);
                             View.GetPlot(entity).Traces.SetTraceLabel(entity, Settings.InputStream.Entities.GetItem(entity).Label);
                             View.GetPlot(entity).Traces.SetTraceConversionFactor(entity, Settings.InputStream.Entities.GetItem(entity).ConversionFactor);
                             View.GetPlot(entity).Settings.Tick = Settings.InputStream.Entities.GetItem(entity).Tick;
                             SetUnit(entity, entity, Settings.InputStream.Entities.GetItem(entity).Unit);
                             if (AnnotationVisible)
-                                View.GetPlot(entity).Annotations.AddAnnotation(entity, Settings.InputStream.Entities.GetItem(entity).Label, AnnotationTool.enAnnotationPosition.Top);
+                                View.GetPlot(entity).Annotations.AddAnnotation(entity, Settings.InputStream.Entities.GetItem(entity).Label, AnnotationTool.enAnnotationPosition.LeftTop);
                         }
                     }
                     break;

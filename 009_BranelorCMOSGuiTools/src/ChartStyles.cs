@@ -11,7 +11,7 @@ namespace Branelor.CMOS.GuiTools
     {
         public enum Templates { BranelorLight }
 
-        public static void ApplyBaseStyle(this TChart chart, Templates template)
+        public static void ApplyBaseStyle(this Steema.TeeChart.TChart chart, Templates template)
         {
             switch (template)
             {
@@ -22,7 +22,7 @@ namespace Branelor.CMOS.GuiTools
         }
 
 
-        private static void ApplyBaseStyleBranelorLight(TChart tChart)
+        private static void ApplyBaseStyleBranelorLight(Steema.TeeChart.TChart tChart)
         {
             // Set theme
             Theme.ApplyChartTheme(typeof(FlatTheme), tChart.Chart);

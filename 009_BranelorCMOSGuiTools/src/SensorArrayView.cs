@@ -81,7 +81,7 @@ namespace Branelor.CMOS.GuiTools {
         public event Action<ControlEventArgs> EvtControl;
 
         private MeaFieldView meaFieldView = new MeaFieldView();
-        private Unit colorMapUnit = new Unit(enUnit.none, 0);
+        private Unit colorMapUnit = new Unit(enUnit.NoUnit, 0);
         private Roi selectedSensorRegion = new Roi();
         private int numericUpDownTimerValue = 100;
         private decimal previousRange = 0;
@@ -130,8 +130,8 @@ namespace Branelor.CMOS.GuiTools {
             toolStripNumericUpDownRange.NumericUpDownControl.TextAlign = HorizontalAlignment.Right;
             toolStripNumericUpDownRange.NumericUpDownControl.ValueChanged += OnToolStripNumericUpDownRangeValueChanged;
 
-            SignalUnit = new Unit(enUnit.none, 0);
-            ColorMapUnit = new Unit(enUnit.none, 0);
+            SignalUnit = new Unit(enUnit.NoUnit, 0);
+            ColorMapUnit = new Unit(enUnit.NoUnit, 0);
             SetLegend("Min", "Max", new List<Color>() { Color.White });
             ToolStripVisible = false;
             ToolStripSelectSensorsSpikesVisible = false;
@@ -273,7 +273,7 @@ namespace Branelor.CMOS.GuiTools {
             set {
                 colorMapUnit = value;
 
-                if (colorMapUnit.Type == enUnit.none) {
+                if (colorMapUnit.Type == enUnit.NoUnit) {
                     toolStripLabelColorMapScaleUnit.Text = "";
                     toolStripNumericUpDownRange.NumericUpDownControl.Minimum = 1;
                 }

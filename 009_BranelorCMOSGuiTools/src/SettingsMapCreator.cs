@@ -281,12 +281,12 @@ namespace Branelor.CMOS.GuiTools
                 new Tuple<string, enRawDataType>("Interpolation", enRawDataType.String),
                 new Tuple<string, enRawDataType>("AutoMinMax", enRawDataType.String),
                 new Tuple<string, enRawDataType>("ColorMap", enRawDataType.String),
-                new Tuple<string, enRawDataType>("ColorCount", enRawDataType.Int32),
+                new Tuple<string, enRawDataType>("ColorCount", enRawDataType.Int),
                 new Tuple<string, enRawDataType>("InvertMap", enRawDataType.String),
-                new Tuple<string, enRawDataType>("Max", enRawDataType.Int64),
-                new Tuple<string, enRawDataType>("Min", enRawDataType.Int64),
-                new Tuple<string, enRawDataType>("SensorWidth", enRawDataType.Int32),
-                new Tuple<string, enRawDataType>("SensorHeight", enRawDataType.Int32)
+                new Tuple<string, enRawDataType>("Max", enRawDataType.Long),
+                new Tuple<string, enRawDataType>("Min", enRawDataType.Long),
+                new Tuple<string, enRawDataType>("SensorWidth", enRawDataType.Int),
+                new Tuple<string, enRawDataType>("SensorHeight", enRawDataType.Int)
                 };
             }
 

@@ -210,14 +210,14 @@ namespace Branelor.CMOS.GuiTools
     {
       return new List<Tuple<string, DataStream.enRawDataType>>()
       {
-        new Tuple<string, DataStream.enRawDataType>("Codec", DataStream.enRawDataType.STRING),
-        new Tuple<string, DataStream.enRawDataType>("Format", DataStream.enRawDataType.STRING),
-        new Tuple<string, DataStream.enRawDataType>("FrameWidth", DataStream.enRawDataType.UINT32),
-        new Tuple<string, DataStream.enRawDataType>("FrameHeight", DataStream.enRawDataType.UINT32),
-        new Tuple<string, DataStream.enRawDataType>("InputFrameRate", DataStream.enRawDataType.UINT32),
-        new Tuple<string, DataStream.enRawDataType>("OutputFrameRate", DataStream.enRawDataType.UINT32),
-        new Tuple<string, DataStream.enRawDataType>("PlaybackSpeedFactor", DataStream.enRawDataType.UINT32),
-        new Tuple<string, DataStream.enRawDataType>("ShowTimestamp", DataStream.enRawDataType.STRING),
+        new Tuple<string, DataStream.enRawDataType>("Codec", DataStream.enRawDataType.String),
+        new Tuple<string, DataStream.enRawDataType>("Format", DataStream.enRawDataType.String),
+        new Tuple<string, DataStream.enRawDataType>("FrameWidth", DataStream.enRawDataType.UInt),
+        new Tuple<string, DataStream.enRawDataType>("FrameHeight", DataStream.enRawDataType.UInt),
+        new Tuple<string, DataStream.enRawDataType>("InputFrameRate", DataStream.enRawDataType.UInt),
+        new Tuple<string, DataStream.enRawDataType>("OutputFrameRate", DataStream.enRawDataType.UInt),
+        new Tuple<string, DataStream.enRawDataType>("PlaybackSpeedFactor", DataStream.enRawDataType.UInt),
+        new Tuple<string, DataStream.enRawDataType>("ShowTimestamp", DataStream.enRawDataType.String),
       };
     }
 

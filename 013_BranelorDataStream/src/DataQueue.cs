@@ -128,7 +128,11 @@ namespace Branelor.DataStream
 
 					if (finish)
 					{
-						halt = true;
+						// items added before Finish are still handed out
+						lock (dataQueue)
+						{
+							halt = dataQueue.Count == 0;
+						}
 					}
 				}
 			}

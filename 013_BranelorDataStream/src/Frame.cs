@@ -91,7 +91,7 @@ namespace Branelor.DataStream
 			return Left + "," + Top + "," + Right + "," + Bottom;
 		}
 
-		public static Frame Parse(string text)
+		internal static Frame Parse(string text)
 		{
 			string[] values = text.Split(',');
 			return new Frame(int.Parse(values[0]), int.Parse(values[1]), int.Parse(values[2]), int.Parse(values[3]));

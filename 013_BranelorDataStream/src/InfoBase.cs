@@ -75,7 +75,7 @@ namespace Branelor.DataStream
 			}
 		}
 
-		protected virtual void WriteElements(XmlWriter writer)
+		private protected virtual void WriteElements(XmlWriter writer)
 		{
 			writer.WriteElementString("ID", ID.ToString());
 			writer.WriteElementString("GroupID", GroupID.ToString());
@@ -85,7 +85,7 @@ namespace Branelor.DataStream
 		/// <summary>
 		/// Reads the element the reader is on; the reader ends on its end element.
 		/// </summary>
-		protected virtual void ReadElement(XmlReader reader)
+		private protected virtual void ReadElement(XmlReader reader)
 		{
 			if ("ID" == reader.Name)
 			{
@@ -101,7 +101,7 @@ namespace Branelor.DataStream
 			}
 		}
 
-		protected static void WriteUnit(XmlWriter writer, Unit unit)
+		private protected static void WriteUnit(XmlWriter writer, Unit unit)
 		{
 			writer.WriteStartElement("Unit");
 			writer.WriteAttributeString("Exponent", unit.Exponent.ToString());
@@ -109,14 +109,14 @@ namespace Branelor.DataStream
 			writer.WriteEndElement();
 		}
 
-		protected static Unit ReadUnit(XmlReader reader)
+		private protected static Unit ReadUnit(XmlReader reader)
 		{
 			int exponent = int.Parse(reader.GetAttribute("Exponent"));
 			enUnit type = (enUnit)Enum.Parse(typeof(enUnit), reader.ReadString());
 			return new Unit(type, exponent);
 		}
 
-		protected static void WriteChannels(XmlWriter writer, System.Collections.Generic.Dictionary<int, InfoChannel> channels)
+		private protected static void WriteChannels(XmlWriter writer, System.Collections.Generic.Dictionary<int, InfoChannel> channels)
 		{
 			writer.WriteStartElement("SourceChannels");
 			writer.WriteAttributeString("Count", channels.Count.ToString());
@@ -133,7 +133,7 @@ namespace Branelor.DataStream
 		/// <summary>
 		/// Reads the SourceChannels element the reader is on; the reader ends on its end element.
 		/// </summary>
-		protected static void ReadChannels(XmlReader reader, System.Collections.Generic.Dictionary<int, InfoChannel> channels)
+		private protected static void ReadChannels(XmlReader reader, System.Collections.Generic.Dictionary<int, InfoChannel> channels)
 		{
 			channels.Clear();
 			while (reader.Read())
@@ -156,7 +156,7 @@ namespace Branelor.DataStream
 		/// <summary>
 		/// Bytes of one element of the given raw data type.
 		/// </summary>
-		protected static int GetRawDataBytes(enRawDataType type)
+		private protected static int GetRawDataBytes(enRawDataType type)
 		{
 			switch (type)
 			{
@@ -180,12 +180,12 @@ namespace Branelor.DataStream
 			}
 		}
 
-		protected static string ToText(decimal value)
+		private protected static string ToText(decimal value)
 		{
 			return value.ToString(CultureInfo.InvariantCulture);
 		}
 
-		protected static decimal ToDecimal(string text)
+		private protected static decimal ToDecimal(string text)
 		{
 			return decimal.Parse(text, CultureInfo.InvariantCulture);
 		}
@@ -230,7 +230,7 @@ namespace Branelor.DataStream
 			}
 		}
 
-		protected override void WriteElements(XmlWriter writer)
+		private protected override void WriteElements(XmlWriter writer)
 		{
 			base.WriteElements(writer);
 			writer.WriteElementString("RawDataType", RawDataType.ToString());
@@ -246,7 +246,7 @@ namespace Branelor.DataStream
 			writer.WriteElementString("LowPassFilterOrder", LowPassFilterOrder.ToString());
 		}
 
-		protected override void ReadElement(XmlReader reader)
+		private protected override void ReadElement(XmlReader reader)
 		{
 			switch (reader.Name)
 			{

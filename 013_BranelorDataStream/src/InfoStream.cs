@@ -47,20 +47,20 @@ namespace Branelor.DataStream
 		/// <summary>
 		/// Forwards a change of the entities (StreamItems.EvtState).
 		/// </summary>
-		protected void OnEntitiesState()
+		private protected void OnEntitiesState()
 		{
 			EvtEntities?.Invoke(new EntitiesEventArgs(StreamType, Stream));
 		}
 
-		protected abstract string SubTypeText { get; }
-		protected abstract void SetSubType(string text);
-		protected abstract void WriteEntities(XmlWriter writer);
-		protected abstract void ReadEntities(XmlReader reader);
+		private protected abstract string SubTypeText { get; }
+		private protected abstract void SetSubType(string text);
+		private protected abstract void WriteEntities(XmlWriter writer);
+		private protected abstract void ReadEntities(XmlReader reader);
 
 		/// <summary>
 		/// Copies the stream properties; the entities are not copied.
 		/// </summary>
-		protected void CopyBase(InfoStreamBase source)
+		private protected void CopyBase(InfoStreamBase source)
 		{
 			StreamType = source.StreamType;
 			Stream = source.Stream;
@@ -130,19 +130,19 @@ namespace Branelor.DataStream
 			Entities.EvtState += OnEntitiesState;
 		}
 
-		protected override string SubTypeText { get { return DataSubType.ToString(); } }
+		private protected override string SubTypeText { get { return DataSubType.ToString(); } }
 
-		protected override void SetSubType(string text)
+		private protected override void SetSubType(string text)
 		{
 			DataSubType = (TSubType)Enum.Parse(typeof(TSubType), text);
 		}
 
-		protected override void WriteEntities(XmlWriter writer)
+		private protected override void WriteEntities(XmlWriter writer)
 		{
 			Entities.Write(writer);
 		}
 
-		protected override void ReadEntities(XmlReader reader)
+		private protected override void ReadEntities(XmlReader reader)
 		{
 			Entities.Read(reader);
 		}

@@ -5,7 +5,7 @@
  * ElectrodeLabelFontSize and OffsetOfFirstStimulus and false for LabelsOnElectrodeVisible and
  * MeaLayoutTitlePanelVisible.
  */
-using Branelor.FormsTools.SelectionGrid;
+using Branelor.FormsTools;
 using System.Collections.Generic;
 using System.Drawing;
 

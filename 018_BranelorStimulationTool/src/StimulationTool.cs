@@ -4,10 +4,6 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
-using Branelor.FormsTools.Behaviours;
-using Branelor.FormsTools.Data;
-using Branelor.FormsTools.Vis;
-using BranelorTools;
 
 namespace Branelor.StimulationTool
 {

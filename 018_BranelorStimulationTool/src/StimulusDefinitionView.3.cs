@@ -798,17 +798,5 @@ namespace Branelor.StimulationTool
         settings.Loop = false;
       UpdateToolStrip();
     }
-
-    /// <summary>
-    /// Disposes the designer-created components before the base control.
-    /// </summary>
-    protected override void Dispose(bool disposing)
-    {
-      if (disposing && (components != null))
-      {
-        components.Dispose();
-      }
-      base.Dispose(disposing);
-    }
   }
 }

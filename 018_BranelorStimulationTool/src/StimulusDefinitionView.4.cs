@@ -6,7 +6,6 @@
 using System;
 using System.Windows.Forms;
 using Branelor.Usb;
-using BranelorForms.Tools;
 using Branelor.StimulationTool.Properties;
 
 namespace Branelor.StimulationTool

@@ -46,36 +46,6 @@ namespace Branelor.StimulationTool
         private string outputTriggerLabel = "DigOut";
         private string feedbackLabel = "Feedback";
 
-        private IContainer components;
-        private FlowLayoutPanel flowLayoutPanelStimulus;
-        private Panel panelTrash;
-        private FlowLayoutPanel flowLayoutPanelPalette;
-        private Panel panelStimulusDefinitionUI;
-        private ToolStrip toolStrip;
-        private ToolStripButton toolStripButtonSaveStimulus;
-        private ToolStripButton toolStripButtonLoadStimulus;
-        private ToolStripButton toolStripButtonClearStimulus;
-        private ToolStripButton toolStripButtonDownload;
-        private ToolStripLabel toolStripLabelAmplitude;
-        private ToolStripNumericUpDown toolStripNumericUpDownDeltaAmplitude;
-        private ToolStripLabel toolStripLabelOffset;
-        private ToolStripNumericUpDown toolStripNumericUpDownOffset;
-        private ToolStripSeparator toolStripSeparator1;
-        private ToolStripLabel toolStripLabelMarkerPort;
-        private TChart tChartPrimitive;
-        private TChart tChartStimulus;
-        private ToolStripSeparator toolStripSeparator2;
-        private ToolStripButton toolStripButtonLoop;
-        private ToolStripSeparator toolStripSeparatorStartStimulusMode;
-        private ToolStripDropDownButton toolStripDropDownButtonStartStimulusMode;
-        private ToolStripLabel toolStripLabelStartTriggerPort;
-        private ToolStripSeparator toolStripSeparator4;
-        private ToolStripComboBox toolStripComboBoxTriggerPort;
-        private ToolStripComboBox toolStripComboBoxMarkerPort;
-        private AxisScroll axisScroll1;
-        private Panel panelMover;
-        private ToolStripDropDownButton toolStripDropDownButtonRetriggerAction;
-
         #endregion Fields
 
         #region Constructors

@@ -647,6 +647,7 @@ namespace Branelor.CMOS.Device
                                 }
                             }
                             Settings.InputStreamDigital.Entities.AddRange(digitalInChannels);
+                            Settings.SelectDigitalChannels(Settings.InputStreamDigital.Entities.GetIDs());
                         }
                         else if (hwGroup == DacqGroupChannelEnumNet.AcquisitionInfo)
                         {
@@ -913,6 +914,7 @@ namespace Branelor.CMOS.Device
             }
             Settings.InputStreamDigital.Entities.AddRange(digitals);
             Settings.DigitalInChannelID = 1;
+            Settings.SelectDigitalChannels(Settings.InputStreamDigital.Entities.GetIDs());
 
             // stimulator
             int stgID = 1;

@@ -11,11 +11,8 @@ namespace Branelor.UsbUpdateNetDll
         {
         }
 
-        public string FirmwarePath { get; private set; }
-
         public void SetFirmwarePath(string path)
         {
-            FirmwarePath = path;
         }
 
         public void GetNewFirmwareFromIniFile()

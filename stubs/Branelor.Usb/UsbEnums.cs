@@ -4,10 +4,10 @@ using System;
 
 namespace Branelor.Usb
 {
-    public enum VendorIdEnumNet { BRANELOR080 = 0x0650 }
-    public enum ProductIdEnumNet { CMOSMEA_ADC_8CH = 0x0080 }
+    public enum VendorIdEnumNet { BRANELOR080 }
+    public enum ProductIdEnumNet { CMOSMEA_ADC_8CH }
     public enum DeviceEnumNet { BRANELOR_MEAUsbDevice }
-    public enum BranelorUsbSpeedEnumNet { BranelorUsbSpeed2_high, BranelorUsbSpeed3_super }
+    public enum BranelorUsbSpeedEnumNet { BranelorUsbSpeed3_super }
     public enum UsbVendorIdEnumNet { VendorIntel = 0x8086 }
 
     public enum enCMosMeaChipType { CHIP_Unknown, CHIP_CMOS_1EL, CHIP_CMOS_3EL, CHIP_TestCMOS_1EL, CHIP_MEA2K_10US }

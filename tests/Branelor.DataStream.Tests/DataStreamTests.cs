@@ -25,7 +25,7 @@ namespace Branelor.DataStream.Tests
             queue.Finish();
 
             Assert.Equal(new[] { 1, 2, 3, 4, 5 }, received);
-            Assert.Equal(new[] { enDataQueueState.Started, enDataQueueState.Finished }, states);
+            Assert.Equal(new List<enDataQueueState> { enDataQueueState.Started, enDataQueueState.Finished }, states);
         }
 
         [Fact]
