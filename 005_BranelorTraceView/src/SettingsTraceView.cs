@@ -6,7 +6,7 @@ using Branelor.DataStream;
 
 namespace Branelor.TraceView
 {
-    public enum enMode { SinglePlot, MultiplePlots, LimitedDuration = SinglePlot, Endless = MultiplePlots }
+    public enum enMode { SinglePlot, MultiplePlots }
 
     public class SettingsTraceView : Settings
     {

@@ -201,25 +201,25 @@ namespace CMOS_MEA_Control
             BathCurrentView = new TraceView(GetNextInstrumentID(), "Bath Current", SettingsApp.BathCurrentView.Asynchron);
             BathCurrentView.SetDataQueueLimit(SettingsApp.BathCurrentView.QueueLimit, SettingsApp.BathCurrentView.QueueSize);
             BathCurrentView.AnnotationVisible = false;
-            BathCurrentView.Settings.Mode = enMode.LimitedDuration;
+            BathCurrentView.Settings.Mode = enMode.SinglePlot;
 
             //SensorCurrentView
             SensorCurrentView = new TraceView(GetNextInstrumentID(), "Sensor Current", SettingsApp.SensorCurrentView.Asynchron);
             SensorCurrentView.SetDataQueueLimit(SettingsApp.SensorCurrentView.QueueLimit, SettingsApp.SensorCurrentView.QueueSize);
             SensorCurrentView.AnnotationVisible = false;
-            SensorCurrentView.Settings.Mode = enMode.LimitedDuration;
+            SensorCurrentView.Settings.Mode = enMode.SinglePlot;
 
             //TemperatureView
             TemperatureView = new TraceView(GetNextInstrumentID(), "Temperature", SettingsApp.TemperatureView.Asynchron);
             TemperatureView.SetDataQueueLimit(SettingsApp.TemperatureView.QueueLimit, SettingsApp.TemperatureView.QueueSize);
             TemperatureView.AnnotationVisible = false;
-            TemperatureView.Settings.Mode = enMode.LimitedDuration;
+            TemperatureView.Settings.Mode = enMode.SinglePlot;
 
             //AnalogChannelView
             AnalogChannelView = new TraceView(GetNextInstrumentID(), "Analog", SettingsApp.AuxiliaryChannelView.Asynchron);
             AnalogChannelView.SetDataQueueLimit(SettingsApp.AuxiliaryChannelView.QueueLimit, SettingsApp.AuxiliaryChannelView.QueueSize);
             AnalogChannelView.AnnotationVisible = true;
-            AnalogChannelView.Settings.Mode = enMode.Endless;
+            AnalogChannelView.Settings.Mode = enMode.MultiplePlots;
             #endregion
 
             #region FileIO
@@ -293,7 +293,7 @@ namespace CMOS_MEA_Control
             systemLoadTimer = new System.Threading.Timer(new TimerCallback(OnSystemLoadTimerTick));
             systemLoadTimer.Change(1000, 1000);
             //Intiliaze device            
-            Device.Set(enDeviceMode.Normal, enSourceType.Chip);
+            Device.Set(enDeviceMode.BranelorDevice, enSourceType.SensorChip);
             ActivityTool.SensorArrayView.SensorArray.SetDefaultRoi();
             InitializeTools();
         }
@@ -765,7 +765,7 @@ namespace CMOS_MEA_Control
                     SpikeTool.EventUIView.Enable(true);
                 }
 
-                if (Device.Mode == enDeviceMode.Normal && File.Exists(DefaultTemplateFile))
+                if (Device.Mode == enDeviceMode.BranelorDevice && File.Exists(DefaultTemplateFile))
                 {
                     try
                     {

@@ -600,21 +600,21 @@ namespace CMOS_MEA_Control
 
     void OnMenuSetupDeviceDropDownOpening(object sender, EventArgs e)
     {
-      if (control.Device.Mode == DeviceSettings.enDeviceMode.CMOSDevice)
+      if (control.Device.Mode == Branelor.CMOS.DeviceSettings.enDeviceMode.BranelorDevice)
       {
         menuSetupDeviceBranelorDevice.Checked = true;
         menuSetupDeviceSimulator.Checked = false;
         menuSetupDeviceDataFile.Checked = false;
       }
-      else if (control.Device.Mode == DeviceSettings.enDeviceMode.Simulation)
+      else if (control.Device.Mode == Branelor.CMOS.DeviceSettings.enDeviceMode.Simulation)
       {
-        if (control.Device.DataSource.Settings.SourceType == DeviceSettings.enSourceType.Simulator)
+        if (control.Device.DataSource.Settings.SourceType == Branelor.CMOS.DeviceSettings.enSourceType.Simulator)
         {
           menuSetupDeviceBranelorDevice.Checked = false;
           menuSetupDeviceSimulator.Checked = true;
           menuSetupDeviceDataFile.Checked = false;
         }
-        else if (control.Device.DataSource.Settings.SourceType == DeviceSettings.enSourceType.DataFile)
+        else if (control.Device.DataSource.Settings.SourceType == Branelor.CMOS.DeviceSettings.enSourceType.DataFile)
         {
           menuSetupDeviceBranelorDevice.Checked = false;
           menuSetupDeviceSimulator.Checked = false;
@@ -629,7 +629,7 @@ namespace CMOS_MEA_Control
       menuSetupDeviceSimulator.Checked = false;
       menuSetupDeviceDataFile.Checked = false;
 
-      control.Device.Set(DeviceSettings.enDeviceMode.CMOSDevice, DeviceSettings.enSourceType.CMOSDevice);
+      control.Device.Set(Branelor.CMOS.DeviceSettings.enDeviceMode.BranelorDevice, Branelor.CMOS.DeviceSettings.enSourceType.SensorChip);
     }
 
     void OnMenuSetupDeviceSimulatorClick(object sender, EventArgs e)
@@ -638,7 +638,7 @@ namespace CMOS_MEA_Control
       menuSetupDeviceSimulator.Checked = true;
       menuSetupDeviceDataFile.Checked = false;
 
-      control.Device.Set(DeviceSettings.enDeviceMode.Simulation, DeviceSettings.enSourceType.Simulator);
+      control.Device.Set(Branelor.CMOS.DeviceSettings.enDeviceMode.Simulation, Branelor.CMOS.DeviceSettings.enSourceType.Simulator);
     }
 
     void OnMenuSetupDeviceDataFileClick(object sender, EventArgs e)
@@ -647,7 +647,7 @@ namespace CMOS_MEA_Control
       menuSetupDeviceSimulator.Checked = false;
       menuSetupDeviceDataFile.Checked = true;
 
-      control.Device.Set(DeviceSettings.enDeviceMode.Simulation, DeviceSettings.enSourceType.DataFile);
+      control.Device.Set(Branelor.CMOS.DeviceSettings.enDeviceMode.Simulation, Branelor.CMOS.DeviceSettings.enSourceType.DataFile);
     }
 
     void OnMenuSetupDeviceFilter(object sender, EventArgs e)
