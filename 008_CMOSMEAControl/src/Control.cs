@@ -378,7 +378,7 @@ namespace CMOS_MEA_Control
             // Event Tools
             DigitalInPortEventTool.Settings.SetInputStream(Device.DataSource.Settings.OutputStreamDigital);
             DigitalInPortEventTool.Settings.SetOutputStreamID(DigitalInPortEventToolOutputStreamID);
-            DigitalInPortEventTool.Settings.SetOutputStreamDataSubType(enEventSubType.EventDetector);
+            DigitalInPortEventTool.Settings.SetOutputStreamDataSubType(enEventSubType.DigitalPort);
             DigitalInPortEventTool.Settings.SelectedChannels = new List<int>() { Device.DataSource.Settings.DigitalInChannelID };
 
             StgSidebandEventTool.Settings.SetInputStream(Device.DataSource.Settings.OutputStreamStgSideband);
@@ -389,7 +389,7 @@ namespace CMOS_MEA_Control
 
             AcquisitionInfoEventTool.Settings.SetInputStream(Device.DataSource.Settings.OutputStreamAcquisitionInfo);            
             AcquisitionInfoEventTool.Settings.SetOutputStreamID(AcquisitionInfoEventToolOutputStreamID);
-            AcquisitionInfoEventTool.Settings.SetOutputStreamDataSubType(enEventSubType.AcquisitionInfo);
+            AcquisitionInfoEventTool.Settings.SetOutputStreamDataSubType(enEventSubType.Acquisition);
             AcquisitionInfoEventTool.Settings.EvtInputStreamEntities += OnAcquisitionInfoEventToolSettingsEvtInputStreamEntities;
             AcquisitionInfoEventTool.Settings.EvtSelectedChannels += OnAcquisitionInfoEventToolSettingsEvtSelectedChannels;
 
@@ -718,7 +718,7 @@ namespace CMOS_MEA_Control
             {
                 string overloadMessage = obj.Message;
 
-                if (Recorder.State != Recorder.enState.WaitForStart)
+                if (Recorder.State != Recorder.enState.Off)
                 {
                     Recorder.ForceRecodingOff();
                     stoppedByDeviceError = true;
@@ -1163,7 +1163,7 @@ namespace CMOS_MEA_Control
 
         private void OnRecorderEvtState(Recorder.StateEventArgs obj)
         {
-            if (obj.State == Recorder.enState.WaitForStart)
+            if (obj.State == Recorder.enState.Off)
             {
                 if (stoppedByDeviceError)
                 {
@@ -1180,7 +1180,7 @@ namespace CMOS_MEA_Control
                 LogMessage("Recorder Off");
             }
 
-            else if (obj.State == Recorder.enState.Armed || obj.State == Recorder.enState.Standby)
+            else if (obj.State == Recorder.enState.TimerArmed || obj.State == Recorder.enState.EventArmed)
             {
                 Device.EnableUI(false);
                 SensorArrayTool.View.EnableToolsUI(false);
@@ -1191,7 +1191,7 @@ namespace CMOS_MEA_Control
                 LogMessage("Recorder Armed");
             }
 
-            else if (obj.State == Recorder.enState.Recording)
+            else if (obj.State == Recorder.enState.On)
             {
                 notifyFreeDiskSpaceStopped = true;
                 notifyFreeDiskSpaceWarning = true;

@@ -341,15 +341,15 @@ namespace Branelor.CMOS.GuiTools
                 {
                     roiCursors[roi.RoiID].PixelRegion.Left = pixelRegion.Left;
                     roiCursors[roi.RoiID].PixelRegion.Top = pixelRegion.Top;
-                    Roi sensorRegion = Pixel2Sensor(roiCursors[SelectedRoiCursorID].PixelRegion);
-                    EvtRoiCursorPos?.Invoke(new RoiCursorEventArgs(SelectedRoiCursorID, sensorRegion));
+                    Roi sensorRegion = Pixel2Sensor(roiCursors[roi.RoiID].PixelRegion);
+                    EvtRoiCursorPos?.Invoke(new RoiCursorEventArgs(roi.RoiID, sensorRegion));
                 }
                 if (pixelRegion.Width != roiCursors[roi.RoiID].PixelRegion.Width || pixelRegion.Height != roiCursors[roi.RoiID].PixelRegion.Height)
                 {
                     roiCursors[roi.RoiID].PixelRegion.Width = pixelRegion.Width;
                     roiCursors[roi.RoiID].PixelRegion.Height = pixelRegion.Height;
-                    Roi sensorRegion = Pixel2Sensor(roiCursors[SelectedRoiCursorID].PixelRegion);
-                    EvtROICursorSize?.Invoke(new RoiCursorEventArgs(SelectedRoiCursorID, sensorRegion));
+                    Roi sensorRegion = Pixel2Sensor(roiCursors[roi.RoiID].PixelRegion);
+                    EvtROICursorSize?.Invoke(new RoiCursorEventArgs(roi.RoiID, sensorRegion));
                 }
                 roiCursors[roi.RoiID].Color = roi.Color;
                 roiCursors[roi.RoiID].ShowCrossHairLines = roi.ShowCrossHairLines;

@@ -208,7 +208,7 @@ namespace Branelor.CMOS.GuiTools
             ID = new Identifier(Type, TypeID, name, Guid.NewGuid());
             Version = 2;
             Notify = true;
-            activityType = enActivityType.Trace;
+            activityType = enActivityType.MaxAmplitude;
             sensorSize = new Size(1, 1);
             colorMap = enColorMap.BlueRed;
             interpolation = System.Drawing.Drawing2D.InterpolationMode.NearestNeighbor;

@@ -101,7 +101,7 @@ namespace Branelor.CMOS.FileIO
                     Settings.StreamRecordInfo[obj.Stream].StreamType, 
                     Settings.StreamRecordInfo[obj.Stream].Label);
             }
-            else if (Settings.StreamRecordInfo[obj.Stream].RecordMode == SettingsRecorder.enRecordMode.None)
+            else if (Settings.StreamRecordInfo[obj.Stream].RecordMode == SettingsRecorder.enRecordMode.Off)
             {
                 buffer.RemoveStream(obj.Stream);
             }
@@ -338,7 +338,7 @@ namespace Branelor.CMOS.FileIO
 
         public void WriteCalibrationFile(DataBlock<short> data)
         {
-            string fileName = Settings.DefaultRawDataFolder + "\\";
+            string fileName = Settings.DefaultRawDataFolder + Path.DirectorySeparatorChar;
             fileName += "Calibration-";
             DateTime dateTime = DateTime.Now;
             fileName += dateTime.ToString("yyyy.MM.dd-HH.mm.ss");
@@ -378,7 +378,7 @@ namespace Branelor.CMOS.FileIO
 
             do
             {
-                fileName = Settings.DefaultRawDataFolder + "\\";
+                fileName = Settings.DefaultRawDataFolder + Path.DirectorySeparatorChar;
 
                 if (Settings.AutoPrefix == SettingsRecorder.enAutoExpansion.Date)
                 {
@@ -503,7 +503,7 @@ namespace Branelor.CMOS.FileIO
                     Hdf5Group groupAnalog = writer.AddStream(groupStream, stream);
                     writer.AddStreamDatasets(groupAnalog, stream);
 
-                    if (stream.DataSubType == Branelor.DataStream.enAnalogSubType.Triggers)
+                    if (stream.DataSubType == Branelor.DataStream.enAnalogSubType.StgWaveform)
                     {
                         WriteSites(groupAnalog, sites);
                     }
@@ -517,7 +517,7 @@ namespace Branelor.CMOS.FileIO
                     InfoStreamEvent stream = Settings.EventStreams[key];
                     Hdf5Group groupDat = writer.AddStream(groupStream, stream);
 
-                    if (stream.DataSubType == Branelor.DataStream.enEventSubType.Trigger)
+                    if (stream.DataSubType == Branelor.DataStream.enEventSubType.StgSideband)
                     {
                         WriteSites(groupDat, sites);
                     }
@@ -589,11 +589,11 @@ namespace Branelor.CMOS.FileIO
             {
                 WriteFrameStream(packet.Stream, packet.FrameBlocks);
             }
-            else if (packet.Content == DataPacket.enContent.AnalogChannel)
+            else if (packet.Content == DataPacket.enContent.AnalogChannels)
             {
                 WriteAnalogStream(packet.Stream, packet.AnalogChannel);
             }
-            else if (packet.Content == DataPacket.enContent.DigitalChannel)
+            else if (packet.Content == DataPacket.enContent.DigitalChannels)
             {
                 WriteAnalogStream(packet.Stream, packet.DigitalChannel);
             }

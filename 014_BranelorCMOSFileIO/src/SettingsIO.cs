@@ -5,6 +5,7 @@ using Branelor.CMOS.DeviceSettings;
 using Branelor.InstrumentBase;
 using Branelor.DigitalEventTool;
 using Branelor.StimulationTool;
+using SettingsStimulator = Branelor.CMOS.DeviceSettings.SettingsStimulator;
 
 namespace Branelor.CMOS.FileIO
 {

@@ -20,7 +20,7 @@ namespace Branelor.CMOS.FileIO
             {
                 return new List<string>()
                 {
-                    enExportFormat.branelor.ToString()
+                    enExportFormat.HDF5.ToString()
                 };
             }
         }
@@ -369,6 +369,26 @@ namespace Branelor.CMOS.FileIO
             }
         }
 
+        public override byte[] ToArray()
+        {
+            throw new NotSupportedException();
+        }
+
+        public override void ToObject(byte[] buffer, int version)
+        {
+            throw new NotSupportedException();
+        }
+
+        public override List<Tuple<string, enRawDataType>> GetH5DataType()
+        {
+            throw new NotSupportedException();
+        }
+
+        public override void Copy(SettingsBase copyFrom)
+        {
+            throw new NotSupportedException();
+        }
+
         public void WriteTemplate(XmlWriter writer)
         {
             Write(writer);
@@ -590,7 +610,7 @@ namespace Branelor.CMOS.FileIO
                                 if ("StreamRecordMode" == reader.Name)
                                 {
                                     Guid stream = Guid.Empty;
-                                    enStreamType type = enStreamType.Unknown;
+                                    enStreamType type = enStreamType.Undefined;
                                     enRecordMode mode = enRecordMode.Off;
                                     while (reader.Read())
                                     {
@@ -638,7 +658,6 @@ namespace Branelor.CMOS.FileIO
         {
             Notify = false;
 
-            StreamRecordInfo.Clear();
             reader.Read();
             reader.IsStartElement();
             if (ID.Type == reader.Name)
@@ -662,7 +681,7 @@ namespace Branelor.CMOS.FileIO
                 }
                 if (reader.NodeType == XmlNodeType.Element && !reader.IsEmptyElement)
                 {
-                    if ("DefaultRawDataFolder" == reader.Name)
+                    if ("DefaultFolder" == reader.Name)
                     {
                         DefaultRawDataFolder = reader.ReadString();
                     }
@@ -686,7 +705,7 @@ namespace Branelor.CMOS.FileIO
                     {
                         StopMode = (enStartStopMode)Enum.Parse(typeof(enStartStopMode), reader.ReadString());
                     }
-                    else if ("RepeatTimerRecording" == reader.Name)
+                    else if ("ReArmTimer" == reader.Name)
                     {
                         ReArmTimer = Boolean.Parse(reader.ReadString());
                     }
@@ -702,17 +721,29 @@ namespace Branelor.CMOS.FileIO
                     {
                         PauseTimerDuration = Int64.Parse(reader.ReadString());
                     }
+                    else if ("ReArmEvent" == reader.Name)
+                    {
+                        ReArmEvent = Boolean.Parse(reader.ReadString());
+                    }
                     else if ("StartEvent" == reader.Name)
                     {
                         InfoEvent e = new InfoEvent();
                         e.Read(reader);
                         StartEvent = e;
                     }
+                    else if ("StartEventOffset" == reader.Name)
+                    {
+                        StartEventOffset = Int64.Parse(reader.ReadString());
+                    }
                     else if ("StopEvent" == reader.Name)
                     {
                         InfoEvent e = new InfoEvent();
                         e.Read(reader);
                         StopEvent = e;
+                    }
+                    else if ("StopEventOffset" == reader.Name)
+                    {
+                        StopEventOffset = Int64.Parse(reader.ReadString());
                     }
                     else if ("StreamRecordMode" == reader.Name)
                     {
@@ -725,7 +756,7 @@ namespace Branelor.CMOS.FileIO
                             }
                             if (reader.NodeType == XmlNodeType.Element && !reader.IsEmptyElement)
                             {
-                                if ("Stream" == reader.Name)
+                                if ("StreamID" == reader.Name)
                                 {
                                     stream = new Guid(reader.ReadString());
                                 }
@@ -734,6 +765,7 @@ namespace Branelor.CMOS.FileIO
                                     enRecordMode mode = (enRecordMode)Enum.Parse(typeof(enRecordMode), reader.ReadString());
                                     if (stream != Guid.Empty)
                                     {
+                                        SetStreamRecordMode(stream, mode);
                                         stream = Guid.Empty;
                                     }
                                 }

@@ -404,7 +404,7 @@ namespace Branelor.CMOS.FileIO
                 }
             }
 
-            if (settings.StartMode == SettingsRecorder.enStartStopMode.Manually)
+            if (settings.StartMode == SettingsRecorder.enStartStopMode.Manual)
             {
                 toolStripDropDownButtonStart.Image = Resources.CMOS_MEA_Control_record_manually;
                 toolStripDropDownButtonStart.ToolTipText = "Start Manually";
@@ -472,7 +472,7 @@ namespace Branelor.CMOS.FileIO
                 }
             }
 
-            if (settings.StopMode == SettingsRecorder.enStartStopMode.Manually)
+            if (settings.StopMode == SettingsRecorder.enStartStopMode.Manual)
             {
                 toolStripDropDownButtonStop.Image = Resources.CMOS_MEA_Control_record_manually;
                 toolStripDropDownButtonStop.ToolTipText = "Stop Manually";
@@ -596,7 +596,7 @@ namespace Branelor.CMOS.FileIO
             triggerEvents.Clear();
             foreach (Guid stream in settings.EventStreams.Keys)
             {
-               if (settings.EventStreams[stream].DataSubType != enEventSubType.ANALOG)
+               if (settings.EventStreams[stream].DataSubType != enEventSubType.DataBased)
                 {
                     foreach (int id in settings.EventStreams[stream].Entities.GetIDs())
                     {

@@ -1216,7 +1216,7 @@ namespace Branelor.StimulationTool
         {
             switch (e.Command)
             {
-                case SelectionView.enCommand.Clear:
+                case SelectionView.enCommand.ClearSiteSelection:
                     var stimIDs = e.StimulusIDs;
                     if (stimIDs.Count == 1)
                     {

@@ -601,7 +601,7 @@ namespace Branelor.StimulationTool
 
     /// <summary>
     /// The clicked item's text has to be an enStartMode member name. Starting on data acquisition
-    /// with an Ignore retrigger action switches it to Gate. An immediate start always forces
+    /// with an Ignore retrigger action switches it to Gate. A manual start always forces
     /// Ignore. Other start modes keep the current action.
     /// </summary>
     private void OnToolStripDropDownButtonStartStimulusModeDropDownItemClicked(object sender, ToolStripItemClickedEventArgs e)
@@ -613,7 +613,7 @@ namespace Branelor.StimulationTool
         {
           settings.RetriggerAction = SettingsStimulator.enRetriggerAction.Gate;
         }
-        else if (settings.StartMode == SettingsStimulator.enStartMode.Immediately)
+        else if (settings.StartMode == SettingsStimulator.enStartMode.Manual)
         {
           settings.RetriggerAction = SettingsStimulator.enRetriggerAction.Ignore;
         }

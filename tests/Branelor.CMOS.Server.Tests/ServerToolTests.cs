@@ -13,6 +13,17 @@ namespace Branelor.CMOS.Server.Tests
 {
     public class ServerToolTests
     {
+        // the pipe's continuations run on this (UI) thread, as in the program: pump until done
+        private static bool Until(Func<bool> done)
+        {
+            for (int i = 0; i < 500 && !done(); i++)
+            {
+                Application.DoEvents();
+                Thread.Sleep(10);
+            }
+            return done();
+        }
+
         [Fact]
         public void ClientOnThisMachineReceivesSpikesAndEventsGivenToWork()
         {
@@ -22,24 +33,22 @@ namespace Branelor.CMOS.Server.Tests
             startStop.PerformClick();
 
             var client = new PipeClient();
-            var spikes = new BlockingCollection<Dictionary<int, List<DataSpike>>>();
-            var events = new BlockingCollection<Event>();
-            client.EvtDataSpikes += e => spikes.Add(e.Spikes);
-            client.EvtDataEvent += e => events.Add(e.Event);
+            var spikes = new ConcurrentQueue<Dictionary<int, List<DataSpike>>>();
+            var events = new ConcurrentQueue<Event>();
+            client.EvtDataSpikes += e => spikes.Enqueue(e.Spikes);
+            client.EvtDataEvent += e => events.Enqueue(e.Event);
             client.Start(".");
-            Assert.True(client.ConnectAsync(CancellationToken.None).Result);
+            var connect = client.ConnectAsync(CancellationToken.None);
+            Assert.True(Until(() => connect.IsCompleted) && connect.Result);
             var cts = new CancellationTokenSource();
             client.ListenAsync(cts.Token);
 
             // the server takes data once its side of the handshake is done
-            Event received = null;
-            for (int i = 0; i < 50 && received == null; i++)
+            Assert.True(Until(() =>
             {
-                tool.Work(new ServerPacket(new Event(Event.enSource.Timer, 1, i, 0, "Timer Tick")));
-                events.TryTake(out received, 100);
-            }
-            Assert.NotNull(received);
-            while (events.TryTake(out received, 200)) { }
+                tool.Work(new ServerPacket(new Event(Event.enSource.Timer, 1, 0, 0, "Timer Tick")));
+                return events.TryDequeue(out _);
+            }));
 
             // an empty first spike list must not stop the server
             var packet = new Dictionary<int, List<DataSpike>>
@@ -50,11 +59,13 @@ namespace Branelor.CMOS.Server.Tests
             tool.Work(new ServerPacket(new SpikePacket(Guid.NewGuid(), 1000, 2000, packet)));
             tool.Work(new ServerPacket(new Event(Event.enSource.DigitalIn, 3, 5678, 4, "Digital In")));
 
-            Assert.True(spikes.TryTake(out var got, 5000));
+            Dictionary<int, List<DataSpike>> got = null;
+            Assert.True(Until(() => spikes.TryDequeue(out got)));
             var spike = Assert.Single(Assert.Single(got).Value);
             Assert.Equal((7, 1234L), (spike.SensorID, spike.TimeStamp));
             Assert.Equal(new[] { 1.5, -2.5 }, spike.Waveform);
-            Assert.True(events.TryTake(out var evt, 5000));
+            Event evt = null;
+            Assert.True(Until(() => events.TryDequeue(out evt) && evt.Source != Event.enSource.Timer));
             Assert.Equal((Event.enSource.DigitalIn, 3, 5678L, 4u, "Digital In"), (evt.Source, evt.ID, evt.TimeStamp, evt.Data, evt.Label));
 
             cts.Cancel();

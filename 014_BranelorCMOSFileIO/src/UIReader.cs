@@ -1,0 +1,11 @@
+using System.Windows.Forms;
+
+namespace Branelor.CMOS.FileIO
+{
+    /// <summary>
+    /// User interface of the file reader.
+    /// </summary>
+    public class UIReader : UserControl
+    {
+    }
+}

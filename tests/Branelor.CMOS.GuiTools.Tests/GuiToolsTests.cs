@@ -1,0 +1,62 @@
+using System.Collections.Generic;
+using System.Drawing;
+using System.Linq;
+using Branelor.CMOS.GuiTools;
+using Branelor.DataStream;
+using Xunit;
+
+namespace Branelor.CMOS.GuiTools.Tests
+{
+    public class GuiToolsTests
+    {
+        [Fact]
+        public void MapCreatorColoursTheSensorWithTheHighestValueWithTheTopColour()
+        {
+            var mapCreator = new MapCreator("Test");
+            mapCreator.Settings.Min = 0;
+            mapCreator.Settings.Max = 100;
+            mapCreator.ChipRegion = new Frame(1, 1, 3, 2);
+            mapCreator.SensorRois = new Dictionary<int, InfoFrame> { { 4, new InfoFrame { Frame = new Frame(2, 1, 3, 2) } } };
+            MapCreator.DataEventArgs result = null;
+            mapCreator.EvtData += e => result = e;
+
+            // ROI data column by column: (x2,y1) (x2,y2) (x3,y1) (x3,y2)
+            var chunk = new DataChunk<int>(0, 1000, true, new[] { 10, 20, 100, 30 });
+            mapCreator.Work(new Dictionary<int, RawDataPacket<int>> { { 4, new RawDataPacket<int>(1000, 2000, new Dictionary<int, DataChunk<int>> { { 0, chunk } }) } });
+
+            Assert.Equal(1000, result.TimeStamp);
+            Assert.Equal(result.Colors.Last().ToArgb(), result.Map.GetPixel(2, 0).ToArgb());
+            Assert.NotEqual(result.Colors.Last().ToArgb(), result.Map.GetPixel(1, 0).ToArgb());
+        }
+
+        [Fact]
+        public void SensorArrayViewWithValuesAndRoiSetByCodeRaisesTheRoiEventWithThatRegion()
+        {
+            var view = new SensorArrayView();
+            view.SetChipRegion(new Roi(1, 1, 65, 65));
+            view.SetMap(new Bitmap(65, 65), false);
+            SettingsRois.SetRoisEventArgs set = null;
+            view.EvtSetRois += e => set = e;
+
+            view.SetRois(new List<Roi> { new Roi(5, 6, 3, 2) });
+
+            Assert.Equal(new Roi(5, 6, 3, 2), set.Settings.Values.Single().SensorRegion);
+            Assert.Equal(new Roi(5, 6, 3, 2), view.Rois.Single());
+        }
+
+        [Fact]
+        public void ResizingARoiThatIsNotSelectedReportsThatRoi()
+        {
+            var view = new SensorArrayView();
+            view.SettingsRois.AddRoi(new Roi(5, 5, 2, 2));
+            view.SettingsRois.AddRoi(new Roi(20, 20, 2, 2)); // the last added is selected
+            MeaField.RoiCursorEventArgs size = null;
+            view.EvtRoiCursorSize += e => size = e;
+
+            view.SettingsRois.GetRoi(1).SensorRegion = new Roi(5, 5, 4, 3);
+
+            Assert.Equal(1, size.ID);
+            Assert.Equal(new Roi(5, 5, 4, 3), size.SensorRegion);
+        }
+    }
+}
