@@ -32,10 +32,10 @@ namespace Branelor.CMOS.SpikeTool
                 for(int i = 0; i < settingsSpikeDetector.SelectableNoiseMeasureTimings.Count; i++)
                     comboBoxNoiseMeasureTiming.Items.Add(settingsSpikeDetector.SelectableNoiseMeasureTimings[i]);
                 comboBoxNoiseMeasureTiming.SelectedIndex = comboBoxNoiseMeasureTiming.FindStringExact(settingsSpikeDetector.NoiseMeasureTiming.ToString());
-                numericUpDownNoiseMeasureDuration.Enabled = settingsSpikeDetector.NoiseMeasureTiming == Branelor.CMOS.Tools.enNoiseMeasureTiming.OneShot || settingsSpikeDetector.NoiseMeasureTiming == Branelor.CMOS.Tools.enNoiseMeasureTiming.Repeat;
+                numericUpDownNoiseMeasureDuration.Enabled = settingsSpikeDetector.NoiseMeasureTiming == Branelor.CMOS.Tools.enNoiseMeasureTiming.SingleInterval || settingsSpikeDetector.NoiseMeasureTiming == Branelor.CMOS.Tools.enNoiseMeasureTiming.RepeatInterval;
                 numericUpDownNoiseMeasureDuration.Value = (decimal)(settingsSpikeDetector.NoiseMeasureDuration / 1000);
                 numericUpDownNoiseMeasureRepeat.Value = (decimal)(settingsSpikeDetector.NoiseMeasureRepeatInterval / 1000000);
-                numericUpDownNoiseMeasureRepeat.Enabled = settingsSpikeDetector.NoiseMeasureTiming == Branelor.CMOS.Tools.enNoiseMeasureTiming.Repeat;
+                numericUpDownNoiseMeasureRepeat.Enabled = settingsSpikeDetector.NoiseMeasureTiming == Branelor.CMOS.Tools.enNoiseMeasureTiming.RepeatInterval;
             }
 
             {
@@ -70,8 +70,8 @@ namespace Branelor.CMOS.SpikeTool
             if(notify)
             {
                 settingsSpikeDetector.NoiseMeasureTiming = (Tools.enNoiseMeasureTiming)System.Enum.Parse(typeof(Tools.enNoiseMeasureTiming), ((ComboBox)sender).SelectedItem.ToString());
-                numericUpDownNoiseMeasureDuration.Enabled = settingsSpikeDetector.NoiseMeasureTiming == Branelor.CMOS.Tools.enNoiseMeasureTiming.OneShot || settingsSpikeDetector.NoiseMeasureTiming == Branelor.CMOS.Tools.enNoiseMeasureTiming.Repeat;
-                numericUpDownNoiseMeasureRepeat.Enabled = settingsSpikeDetector.NoiseMeasureTiming == Branelor.CMOS.Tools.enNoiseMeasureTiming.Repeat;
+                numericUpDownNoiseMeasureDuration.Enabled = settingsSpikeDetector.NoiseMeasureTiming == Branelor.CMOS.Tools.enNoiseMeasureTiming.SingleInterval || settingsSpikeDetector.NoiseMeasureTiming == Branelor.CMOS.Tools.enNoiseMeasureTiming.RepeatInterval;
+                numericUpDownNoiseMeasureRepeat.Enabled = settingsSpikeDetector.NoiseMeasureTiming == Branelor.CMOS.Tools.enNoiseMeasureTiming.RepeatInterval;
 
             }
         }
@@ -107,9 +107,9 @@ namespace Branelor.CMOS.SpikeTool
                 settingsSpikeDetector.Polarity = (Tools.enSpikePolarity)System.Enum.Parse(typeof(Tools.enSpikePolarity), ((ComboBox)sender).SelectedItem.ToString());
                 
                 if( settingsSpikeDetector.Polarity == Tools.enSpikePolarity.Negative) {
-                    comboBoxWaveformAlignment.SelectedIndex = comboBoxWaveformAlignment.FindStringExact(Tools.enSpikeAlignment.Trough.ToString());
+                    comboBoxWaveformAlignment.SelectedIndex = comboBoxWaveformAlignment.FindStringExact(Tools.enSpikeAlignment.Min.ToString());
                 } else if(settingsSpikeDetector.Polarity == Tools.enSpikePolarity.Positive) {
-                    comboBoxWaveformAlignment.SelectedIndex = comboBoxWaveformAlignment.FindStringExact(Tools.enSpikeAlignment.Peak.ToString());
+                    comboBoxWaveformAlignment.SelectedIndex = comboBoxWaveformAlignment.FindStringExact(Tools.enSpikeAlignment.Max.ToString());
 
                 }
             }

@@ -163,19 +163,19 @@ namespace Branelor.CMOS.SpikeTool
             this.spikeDetector = new SpikeDetector();
 
             // spike detector noise measure
-            this.spikeDetector.Settings.NoiseMeasure = enNoiseMeasure.Once;
-            this.spikeDetector.Settings.NoiseMeasureTiming = enNoiseMeasureTiming.AfterFrameChanged;
+            this.spikeDetector.Settings.NoiseMeasure = enNoiseMeasure.StandardDeviation;
+            this.spikeDetector.Settings.NoiseMeasureTiming = enNoiseMeasureTiming.SingleInterval;
             this.spikeDetector.Settings.NoiseMeasureDuration = 100000;
             this.spikeDetector.Settings.NoiseMeasureRepeatInterval = 10000000;
 
             // spike detector settings
-            this.spikeDetector.Settings.SpikeDetectionMethod = enSpikeDetectionMethod.Rms;
+            this.spikeDetector.Settings.SpikeDetectionMethod = enSpikeDetectionMethod.Threshold;
             this.spikeDetector.Settings.Polarity = enSpikePolarity.Negative;
             this.spikeDetector.Settings.Threshold = 5;
             this.spikeDetector.Settings.ExtractWaveform = true;
 
             // spike cutout settings
-            this.spikeDetector.Settings.SpikeAlignment = enSpikeAlignment.OnMinimumPeak;
+            this.spikeDetector.Settings.SpikeAlignment = enSpikeAlignment.Min;
             this.spikeDetector.Settings.PreDetectionInterval = 1000;
             this.spikeDetector.Settings.PostDetectionInterval = 2000;
 
@@ -187,7 +187,7 @@ namespace Branelor.CMOS.SpikeTool
 
             #region Spike selection
             this.sensorSelectionPeakFinder = new PeakFinder();
-            this.sensorSelectionPeakFinder.Settings.ExtractMethod = enExtractMethod.MaximumSpikesSensor;
+            this.sensorSelectionPeakFinder.Settings.ExtractMethod = enExtractMethod.SpatialFilter;
             this.sensorSelectionPeakFinder.Settings.SpatialFilterSmoothing = 1.0M;
             this.sensorSelectionPeakFinder.Settings.MinimumSpikes = 10;
             this.sensorSelectionPeakFinder.Settings.EvtMinimumSpikes += this.OnSensorSelectionPeakFinderSettingsEvtMinimumSpikes;
@@ -202,7 +202,7 @@ namespace Branelor.CMOS.SpikeTool
 
             #region Array view - Array map display
             this.mapCreator = new MapCreator(name + " MapCreator");
-            this.mapCreator.Settings.ActivityType = Branelor.CMOS.Tools.enActivityType.SpikeEvents;
+            this.mapCreator.Settings.ActivityType = Branelor.CMOS.Tools.enActivityType.SpikeCount;
             this.mapCreator.Settings.Min = 0;
             this.mapCreator.Settings.Max = 20;
             this.mapCreator.Settings.ColorMap = GuiTools.enColorMap.Jet;
@@ -324,8 +324,8 @@ namespace Branelor.CMOS.SpikeTool
             SpikeEventDetector.Results spikeEventResults = this.spikeEventDetector.DetectEvents(
                      from: packetBeginTimeStamp,
                      to: packetEndTimeStamp,
-                     spikesAllSensors: spikes,
-                     sensorIDsToProcess: this.selectedSensors.Count > 0 ? this.selectedSensors.Values.ToList() : null);
+                     spikes: spikes,
+                     selectedSensors: this.selectedSensors.Count > 0 ? this.selectedSensors.Values.ToList() : null);
 
             // EventUIView and OutputStreamEvents
             foreach (KeyValuePair<long, int> timeStampCrossing in spikeEventResults.Crossings)
@@ -594,7 +594,7 @@ namespace Branelor.CMOS.SpikeTool
                break;
 
             case SpikeToolArrayView.enCommand.AbsolutSpikePolarity:
-               this.spikeDetector.Settings.Polarity = enSpikePolarity.Absolut;
+               this.spikeDetector.Settings.Polarity = enSpikePolarity.Absolute;
                break;
 
             case SpikeToolArrayView.enCommand.NegativeSpikePolarity:

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
 using Branelor.CMOS.Tools;
-using Branelor.CMOS.Tools.Calculation;
 using Branelor.CMOS.GuiTools;
 using Branelor.CMOS.GuiTools.MePlot2D;
 
@@ -123,7 +122,7 @@ namespace Branelor.CMOS.SpikeTool
                         toolStripDropDownButtonThresholdTypes.ToolTipText = "Negative Threshold";
                         toolStripDropDownButtonThresholdTypes.Image = global::Branelor.CMOS.SpikeTool.Properties.Resources.CMOS_MEA_Control_spike_detection_neg_24;
                         break;
-                    case enSpikePolarity.Absolut:
+                    case enSpikePolarity.Absolute:
                         toolStripDropDownButtonThresholdTypes.ToolTipText = "Absolute Threshold";
                         toolStripDropDownButtonThresholdTypes.Image = global::Branelor.CMOS.SpikeTool.Properties.Resources.CMOS_MEA_Control_spike_detection_abs_24;
                         break;
@@ -183,7 +182,7 @@ namespace Branelor.CMOS.SpikeTool
 
             enCommand command = enCommand.NegativeSpikePolarity;
 
-            if(type == enSpikePolarity.Absolut)
+            if(type == enSpikePolarity.Absolute)
                 command = enCommand.AbsolutSpikePolarity;
             else if(type == enSpikePolarity.Negative)
                 command = enCommand.NegativeSpikePolarity;

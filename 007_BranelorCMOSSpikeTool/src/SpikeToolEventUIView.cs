@@ -2,11 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Windows.Forms;
-using Branelor.CMOS.Tools.Calculation;
 using Branelor.DataStream;
 using Branelor.TChart.FastLine;
-using Branelor.TChart.FastLine.CursorTool;
-using Branelor.TChart.FastLine.MarkerTool;
+using static Branelor.TChart.FastLine.CursorTool;
+using static Branelor.TChart.FastLine.MarkerTool;
 using Branelor.CMOS.Tools;
 
 
@@ -27,7 +26,7 @@ namespace Branelor.CMOS.SpikeTool
         {
             InitializeComponent();
 
-            plot = new FastLine(plotID, FastLine.enStyle.Fast);
+            plot = new FastLine(plotID, FastLine.enStyle.FastLineTimeSpan);
             plot.ToolStripVisible = true;
             plot.Dock = DockStyle.Fill;
             plot.Enabled = false;
@@ -36,10 +35,10 @@ namespace Branelor.CMOS.SpikeTool
             plot.Settings.Tick = 1;
             plot.Settings.SettingsTrace[traceID].ConversionFactor = 1;
             plot.Settings.EnforceYAxesLabel = "Spikes/s"; // Not localized, because this is a Unit symbol
-            plot.Settings.SignalUnit = new Unit(enUnit.NONE);
-            plot.Settings.YAxesUnit = new Unit(enUnit.NONE);
-            plot.Settings.SignalTimeUnit = new Unit(enUnit.Unit, -6);
-            plot.Settings.XAxesUnit = new Unit(enUnit.Unit);
+            plot.Settings.SignalUnit = new Unit(enUnit.NoUnit);
+            plot.Settings.YAxesUnit = new Unit(enUnit.NoUnit);
+            plot.Settings.SignalTimeUnit = new Unit(enUnit.s, -6);
+            plot.Settings.XAxesUnit = new Unit(enUnit.s);
 
             plot.Cursors.AddCursor(cursorID, CursorTool.enCursorStyle.Horizontal, System.Drawing.Drawing2D.DashStyle.Solid);
             plot.Cursors.SetCursorColor(cursorID, Color.Red);

@@ -52,6 +52,7 @@ namespace Branelor.CMOS.FileIO.Tests
                 io.StimulationTool = new SettingsStimulationTool();
                 io.Recorder = Recorder.Settings;
 
+                EventTool.SetInputStream(Source.OutputStreamDigital);
                 Recorder.Settings.AddStream(Source.OutputStreamDigital);
                 Recorder.Settings.AddStream(Source.OutputStreamFrame);
                 Recorder.Settings.AddStream(Source.OutputStreamAnalog);

@@ -16,12 +16,14 @@ namespace Branelor.CMOS.Server.Tests
         // the pipe's continuations run on this (UI) thread, as in the program: pump until done
         private static bool Until(Func<bool> done)
         {
-            for (int i = 0; i < 500 && !done(); i++)
+            for (int i = 0; i < 500; i++)
             {
+                if (done())
+                    return true;
                 Application.DoEvents();
                 Thread.Sleep(10);
             }
-            return done();
+            return false;
         }
 
         [Fact]
