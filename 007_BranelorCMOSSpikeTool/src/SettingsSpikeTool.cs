@@ -30,7 +30,7 @@ namespace Branelor.CMOS.SpikeTool {
       // define input stream
       InputStream = new InfoStreamFrame {
         StreamType = enStreamType.Frame,
-        DataSubType = enFrameSubType.Generic,
+        DataSubType = enFrameSubType.CMosSensor,
         Label = "Sensor Data",
       };
       InputStream.EvtEntities += OnInputStreamEvtEntities;
@@ -39,7 +39,7 @@ namespace Branelor.CMOS.SpikeTool {
       // define spike stream
       OutputStreamSpikes = new InfoStreamSpike {
         StreamType = enStreamType.Spike,
-        DataSubType = enSpikeSubType.Supplemental,
+        DataSubType = enSpikeSubType.Single,
         Stream = OutputStreamSpikesID,
         SourceStream = InputStream.Stream,
         Label = "Spike Data",
@@ -48,7 +48,7 @@ namespace Branelor.CMOS.SpikeTool {
       // define event stream
       OutputStreamEvents = new InfoStreamEvent {
         StreamType = enStreamType.Event,
-        DataSubType = enEventSubType.Clustering,
+        DataSubType = enEventSubType.DataBased,
         Stream = OutputStreamSpikeEventsID,
         SourceStream = OutputStreamSpikes.Stream,
         Label = "Spike Data Events",
@@ -277,10 +277,10 @@ namespace Branelor.CMOS.SpikeTool {
     public override List<Tuple<string, enRawDataType>> GetH5DataType() {
       // representation
       var schemaElements = new List<Tuple<string, enRawDataType>> {
-        new Tuple<string, enRawDataType>("InputStream", enRawDataType.Guid),
-        new Tuple<string, enRawDataType>("OutputStream", enRawDataType.Guid),
-        new Tuple<string, enRawDataType>("SensorArrayUpdateInterval", enRawDataType.Int64),
-        new Tuple<string, enRawDataType>("AccumulateSpikeWindow", enRawDataType.Int64),
+        new Tuple<string, enRawDataType>("InputStream", enRawDataType.String),
+        new Tuple<string, enRawDataType>("OutputStream", enRawDataType.String),
+        new Tuple<string, enRawDataType>("SensorArrayUpdateInterval", enRawDataType.Long),
+        new Tuple<string, enRawDataType>("AccumulateSpikeWindow", enRawDataType.Long),
       };
       return schemaElements;
     }

@@ -509,7 +509,7 @@ namespace Branelor.CMOS.SpikeTool
                   infoSpike.PostInterval = 0;
                }
                infoSpike.Tick = infoFrame.Tick;
-               infoSpike.DataType = enRawDataType.SpikeFloat;
+               infoSpike.DataType = enRawDataType.Double;
                infoSpike.Unit = new Unit(enUnit.V, -9);
                list.Add(infoSpike);
 
@@ -522,13 +522,13 @@ namespace Branelor.CMOS.SpikeTool
             infoEvent.ID = 1;
             infoEvent.GroupID = 1;
             infoEvent.Label = "Spike Rate Threshold (pos)";
-            infoEvent.RawDataType = enRawDataType.FloatArray;
+            infoEvent.RawDataType = enRawDataType.Single;
             list2.Add(infoEvent);
             infoEvent = new InfoEvent();
             infoEvent.ID = 2;
             infoEvent.GroupID = 1;
             infoEvent.Label = "Spike Rate Threshold (neg)";
-            infoEvent.RawDataType = enRawDataType.FloatArray;
+            infoEvent.RawDataType = enRawDataType.Single;
             list2.Add(infoEvent);
             this.Settings.OutputStreamEvents.Entities.AddRange(list2);
             

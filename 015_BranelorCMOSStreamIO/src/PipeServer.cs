@@ -91,8 +91,9 @@ namespace Branelor.CMOS.StreamIO
         {
             if (this.State == enState.WaitForConnection)
             {
-                // Cancel here first
+                // Cancel here first; closing the pipe also ends the wait where cancelling doesn't (Mono)
                 this.cancellationTokenSource.Cancel();
+                this.server.Close();
                 return;
             }
 

@@ -74,5 +74,15 @@ namespace Branelor.CMOS.Server.Tests
             startStop.PerformClick();
             tool.Exit();
         }
+
+        [Fact]
+        public void StopWhileWaitingForAClientClosesThePipe()
+        {
+            var server = new PipeServer();
+            server.Start();
+            Assert.True(Until(() => server.State == PipeServer.enState.WaitForConnection));
+            server.Close();
+            Assert.True(Until(() => server.State == PipeServer.enState.Closed));
+        }
     }
 }
