@@ -205,7 +205,7 @@ namespace Branelor.CMOS.SpikeTool
             this.mapCreator.Settings.ActivityType = Branelor.CMOS.Tools.enActivityType.SpikeCount;
             this.mapCreator.Settings.Min = 0;
             this.mapCreator.Settings.Max = 20;
-            this.mapCreator.Settings.ColorMap = GuiTools.enColorMap.Jet;
+            this.mapCreator.Settings.ColorMap = GuiTools.enColorMap.Parula;
             this.mapCreator.EvtData += this.OnMapCreatorEvtData;
             #endregion Array view - Array map display
 
@@ -646,7 +646,7 @@ namespace Branelor.CMOS.SpikeTool
          switch (obj.Command)
          {
             case SensorArrayView.enCommand.Settings:
-               DlgSettingsSensorArray dlgArray = new DlgSettingsSensorArray(this.Settings, this.mapCreator.Settings)
+               DlgSettingsSensorArray dlgArray = new DlgSettingsSensorArray(this.mapCreator.Settings)
                {
                   Location = System.Windows.Forms.Control.MousePosition
                };
@@ -654,7 +654,7 @@ namespace Branelor.CMOS.SpikeTool
 
                this.mapCreator.Work(this.lastActivityPackets);
                break;
-            case SensorArrayView.enCommand.SensorSelection:
+            case SensorArrayView.enCommand.SensorSelectionSettings:
                System.Windows.Forms.Form sensorSelectionDlg = new DlgSettingsSensorSelection(this.sensorSelectionPeakFinder.Settings)
                {
                   Location = System.Windows.Forms.Control.MousePosition
@@ -663,7 +663,7 @@ namespace Branelor.CMOS.SpikeTool
                this.ArrayView.SensorArray.SetSensorSelectionThreshold(this.sensorSelectionPeakFinder.Settings.MinimumSpikes);
                break;
 
-            case SensorArrayView.enCommand.Evaluate:
+            case SensorArrayView.enCommand.SensorSelectionAutomatic:
                await this.ExtractActivityPeaksAsync();
                break;
          }

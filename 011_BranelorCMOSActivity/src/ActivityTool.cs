@@ -90,7 +90,7 @@ namespace Branelor.CMOS.Activity
             //displayOffset correction
             OffsetTool = new OffsetCorrection();
             //reset the activity type
-            Settings.ActivityType = enActivityType.AllLatestApb;
+            Settings.ActivityType = enActivityType.MaxAmplitude;
         }
 
         private Progress<int> progressHandler = new Progress<int>();
@@ -138,7 +138,7 @@ namespace Branelor.CMOS.Activity
                 //route the incommin data to the selected activityExtractor
                 //we provide information about the frame dimension, the stream rate and the output rate of this stream
                 //to the activity extractor
-                if (packet.Content == DataPacket.enContent.FrameBlock)
+                if (packet.Content == DataPacket.enContent.Frames)
                 {
                     activityExtractor.Process(packet.FrameBlocks);
 
@@ -162,7 +162,7 @@ namespace Branelor.CMOS.Activity
                         }
                     }
                 }
-                else if (packet.Content == DataPacket.enContent.AnalogChannel)
+                else if (packet.Content == DataPacket.enContent.AnalogChannels)
                 {
                     foreach (int roiKey in RoiTraceViews.Keys)
                     {
@@ -319,15 +319,15 @@ namespace Branelor.CMOS.Activity
             SensorArrayView.SetActivityThreshold(Settings.ActivityExtractor.ActivityThresholdFactor);
             SensorArrayView.SetDisplayOffsetCorrection(Settings.DisplayOffsetCorrection);
             //set signal unit
-            if (Settings.ActivityType == enActivityType.AllLatestApb || Settings.ActivityType == enActivityType.AllMean)
+            if (Settings.ActivityType == enActivityType.MaxAmplitude || Settings.ActivityType == enActivityType.MeanAmplitude)
             {
-                SensorArrayView.SensorArray.SignalUnit = new Unit(enUnit.MicroVolt, -9);
-                SensorArrayView.SensorArray.ColorMapUnit = new Unit(enUnit.MicroVolt, -6);
+                SensorArrayView.SensorArray.SignalUnit = new Unit(enUnit.V, -9);
+                SensorArrayView.SensorArray.ColorMapUnit = new Unit(enUnit.V, -6);
             }
-            else if (Settings.ActivityType == enActivityType.NumberOfSpikes)
+            else if (Settings.ActivityType == enActivityType.SpikeCount)
             {
-                SensorArrayView.SensorArray.SignalUnit = new Unit(enUnit.None, 0);
-                SensorArrayView.SensorArray.ColorMapUnit = new Unit(enUnit.None, 0);
+                SensorArrayView.SensorArray.SignalUnit = new Unit(enUnit.NoUnit, 0);
+                SensorArrayView.SensorArray.ColorMapUnit = new Unit(enUnit.NoUnit, 0);
             }
             //set toolStrip values
             SensorArrayView.SensorArray.SetToolStripRange(Settings.ColorMap.Max);
@@ -372,17 +372,17 @@ namespace Branelor.CMOS.Activity
             {
                 activityExtractor.InitializeWorker();
             }
-            else if (obj.Command == ActivityView.enCommand.AllLatestApb)
+            else if (obj.Command == ActivityView.enCommand.ActivityMaxAmplitude)
             {
-                Settings.ActivityType = enActivityType.AllLatestApb;
+                Settings.ActivityType = enActivityType.MaxAmplitude;
             }
             else if (obj.Command == ActivityView.enCommand.ActivityMeanAmplitude)
             {
-                Settings.ActivityType = enActivityType.AllMean;
+                Settings.ActivityType = enActivityType.MeanAmplitude;
             }
             else if (obj.Command == ActivityView.enCommand.ActivitySpikeCount)
             {
-                Settings.ActivityType = enActivityType.NumberOfSpikes;
+                Settings.ActivityType = enActivityType.SpikeCount;
             }
             else if (obj.Command == ActivityView.enCommand.DisplayOffsetCorrection)
             {
@@ -422,15 +422,15 @@ namespace Branelor.CMOS.Activity
             //toolStrip values are already set by view
             //set colormap values
             //color map is created in uV
-            if (Settings.ActivityType == enActivityType.AllLatestApb)
+            if (Settings.ActivityType == enActivityType.MaxAmplitude)
             {
                 Settings.ColorMap.MinMax = (long)(obj.Range * 1000);
             }
-            else if (Settings.ActivityType == enActivityType.AllMean)
+            else if (Settings.ActivityType == enActivityType.MeanAmplitude)
             {
                 Settings.ColorMap.MinMax = (long)(obj.Range * 1000);
             }
-            else if (Settings.ActivityType == enActivityType.NumberOfSpikes)
+            else if (Settings.ActivityType == enActivityType.SpikeCount)
             {
                 Settings.ColorMap.Min = (long)0;
                 Settings.ColorMap.Max = (long)obj.Range;
@@ -563,17 +563,17 @@ namespace Branelor.CMOS.Activity
             {
                 string minText = "";
                 string maxText = "";
-                if (activityExtractor.Settings.ActivityType == enActivityType.AllLatestApb)
+                if (activityExtractor.Settings.ActivityType == enActivityType.MaxAmplitude)
                 {
                     minText = (obj.MapMin / (double)(1000)).ToString() + " µV";
                     maxText = (obj.MapMax / (double)1000).ToString() + " µV";
                 }
-                else if (activityExtractor.Settings.ActivityType == enActivityType.AllMean)
+                else if (activityExtractor.Settings.ActivityType == enActivityType.MeanAmplitude)
                 {
                     minText = (obj.MapMin / (double)1000).ToString() + " µV";
                     maxText = (obj.MapMax / (double)1000).ToString() + " µV";
                 }
-                else if (activityExtractor.Settings.ActivityType == enActivityType.NumberOfSpikes)
+                else if (activityExtractor.Settings.ActivityType == enActivityType.SpikeCount)
                 {
                     minText = obj.MapMin.ToString();
                     maxText = obj.MapMax.ToString();

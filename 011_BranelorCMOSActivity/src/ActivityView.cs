@@ -71,8 +71,8 @@ namespace Branelor.CMOS.Activity
          SensorArray.ToolStripRoiVisible = true;
          SensorArray.ToolStripRangeVisible = true;
          SensorArray.ToolStripOpenSettingsDialogVisible = true;
-         SensorArray.SensorSelection = MeaField.enSensorSelection.ElectrodesOnly;
-         SensorArray.SiteSelection = MeaField.enSiteSelection.SelectedOnly;
+         SensorArray.SensorSelection = MeaField.enSensorSelection.Multiple;
+         SensorArray.SiteSelection = MeaField.enSiteSelection.Multiple;
          SensorArray.BitMapInterpolationMode = InterpolationMode.NearestNeighbor;
          SensorArray.EnableRoiResize = true;
          panel.Controls.Add (SensorArray);
@@ -192,6 +192,7 @@ namespace Branelor.CMOS.Activity
       }
       private void OnToolStripNumericUpDownActivityThreshold_ValueChanged(object sender, EventArgs e)
       {
+         EvtActivityThreshold?.Invoke(new ActivityThresholdEventArgs(toolStripNumericUpDownActivityThreshold.NumericUpDownControl.Value));
       }
       private void OnToolStripButtonUpdateStdDevMeasure(object sender, EventArgs e)
       {

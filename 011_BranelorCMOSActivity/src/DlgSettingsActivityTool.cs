@@ -37,19 +37,19 @@ namespace Branelor.CMOS.Activity
 
         void UpdateControls()
         {
-            if (this.settings.ActivityType == Tools.enActivityType.ZAmplitude)
+            if (this.settings.ActivityType == Tools.enActivityType.MeanAmplitude)
             {
                 numericUpDownAccumulate.Enabled = false;
                 numericUpDownDetectionDeadTime.Enabled = false;
             }
 
-            if (this.settings.ActivityType == Tools.enActivityType.VoltageAmplitude)
+            if (this.settings.ActivityType == Tools.enActivityType.MaxAmplitude)
             {
                 numericUpDownAccumulate.Enabled = false;
                 numericUpDownDetectionDeadTime.Enabled = false;
             }
 
-            if (this.settings.ActivityType == Tools.enActivityType.SpikeDetection)
+            if (this.settings.ActivityType == Tools.enActivityType.SpikeCount)
             {
                 numericUpDownAccumulate.Enabled = true;
                 numericUpDownDetectionDeadTime.Enabled = true;

@@ -86,34 +86,34 @@ namespace Branelor.CMOS.Activity
 
             SettingsMapCreator mapCreatorActivityTotal = new SettingsMapCreator("MapCreator")
             {
-                ActivityType = enActivityType.VoltageAmplitude,
+                ActivityType = enActivityType.MaxAmplitude,
                 Min = -10000,
                 Max = 10000,
-                ColorMap = GuiTools.enColorMap.Grayscale,
+                ColorMap = GuiTools.enColorMap.BlackWhite,
             };
             mapCreators.Add(mapCreatorActivityTotal.ActivityType, mapCreatorActivityTotal);
 
             mapCreatorActivityTotal = new SettingsMapCreator("MapCreator")
             {
-                ActivityType = enActivityType.ZAmplitude,
+                ActivityType = enActivityType.MeanAmplitude,
                 Min = -1000000,
                 Max = 1000000,
-                ColorMap = GuiTools.enColorMap.Grayscale,
+                ColorMap = GuiTools.enColorMap.BlackWhite,
             };
             mapCreators.Add(mapCreatorActivityTotal.ActivityType, mapCreatorActivityTotal);
 
             mapCreatorActivityTotal = new SettingsMapCreator("MapCreator")
             {
-                ActivityType = enActivityType.SpikeDetection,
+                ActivityType = enActivityType.SpikeCount,
                 Min = 0,
                 Max = 20,
-                ColorMap = GuiTools.enColorMap.Jet,
+                ColorMap = GuiTools.enColorMap.Parula,
             };
             mapCreators.Add(mapCreatorActivityTotal.ActivityType, mapCreatorActivityTotal);
 
             SettingsActivityExtractor extractorVoltageAmplitude = new SettingsActivityExtractor("ActivityExtractor")
             {
-                ActivityType = enActivityType.VoltageAmplitude,
+                ActivityType = enActivityType.MaxAmplitude,
                 ActivityThresholdFactor = 0.0m,
                 MeasureStdDevWindow = 100000,
                 MeasureStdDevWindowOffset = 0,
@@ -123,7 +123,7 @@ namespace Branelor.CMOS.Activity
 
             SettingsActivityExtractor extractorZAmplitude = new SettingsActivityExtractor("ActivityExtractor")
             {
-                ActivityType = enActivityType.ZAmplitude,
+                ActivityType = enActivityType.MeanAmplitude,
                 MeasureStdDevWindow = 100000,
                 MeasureStdDevWindowOffset = 0,
                 ActivityThresholdFactor = 0.0m,
@@ -132,7 +132,7 @@ namespace Branelor.CMOS.Activity
 
             SettingsActivityExtractor extractorSpikeDetection = new SettingsActivityExtractor("ActivityExtractor")
             {
-                ActivityType = enActivityType.SpikeDetection,
+                ActivityType = enActivityType.SpikeCount,
                 MeasureStdDevWindow = 100000,
                 MeasureStdDevWindowOffset = 0,
                 ActivityThresholdFactor = 5.0m,
@@ -241,6 +241,21 @@ namespace Branelor.CMOS.Activity
 				NotifyReset();
 			}
 		}
+
+        public override byte[] ToArray()
+        {
+            throw new NotSupportedException();
+        }
+
+        public override void ToObject(byte[] buffer, int version)
+        {
+            throw new NotSupportedException();
+        }
+
+        public override List<Tuple<string, enRawDataType>> GetH5DataType()
+        {
+            throw new NotSupportedException();
+        }
 
         public void WriteTemplate(XmlWriter writer)
         {

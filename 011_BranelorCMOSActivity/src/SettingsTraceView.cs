@@ -42,6 +42,21 @@ namespace Branelor.CMOS.Activity
 
 		}
 
+		public override byte[] ToArray()
+		{
+			throw new NotSupportedException();
+		}
+
+		public override void ToObject(byte[] buffer, int version)
+		{
+			throw new NotSupportedException();
+		}
+
+		public override List<Tuple<string, enRawDataType>> GetH5DataType()
+		{
+			throw new NotSupportedException();
+		}
+
 		public override void Copy(SettingsBase copyFrom)
 		{
 			

@@ -1,7 +1,7 @@
 using Branelor.CMOS.Base;
 using Branelor.MeaTrace;
 using Branelor.TChart.FastLine;
-using Branelor.TChart.FastLine.CursorTool;
+using static Branelor.TChart.FastLine.CursorTool;
 using Steema.TeeChart;
 using Steema.TeeChart.Drawing;
 using System;
@@ -78,15 +78,15 @@ namespace Branelor.CMOS.Activity
             roiTraces.ToolStripSelectControlVisible = false;
             roiTraces.ToolStripSelectDisplayModeVisible = false;
             roiTraces.ToolStripOverlayControlsVisible = false;
-            roiTraces.SetDisplayMode(enDisplayMode.SINGLE);
+            roiTraces.SetDisplayMode(enDisplayMode.ContinuousData);
             roiTraces.EvtChannelClicked += OnRoiTracesEvtChannelClicked;
 
 
-            zoomPlot = new FastLine(id, FastLine.enStyle.DASHBOARD);
+            zoomPlot = new FastLine(id, FastLine.enStyle.FastLineTimeSpan);
             zoomPlot.Dock = DockStyle.Fill;
             zoomPlot.LegendVisible = false;
             zoomPlot.Traces.AddTrace(zoomTraceID);
-            zoomPlot.Cursors.AddCursor(0, Branelor.TChart.FastLine.CursorTool.enCursorStyle.LINE, DashStyle.Dash);
+            zoomPlot.Cursors.AddCursor(0, Branelor.TChart.FastLine.CursorTool.enCursorStyle.Vertical, DashStyle.Dash);
             zoomPlot.Cursors.SetCursorX(0, 0);
             zoomPlot.Cursors.SetCursorColor(0, Color.Red);
             zoomPlot.Cursors.EvtCursorChanged += OnZoomPlotCursorsEvtCursorChanged;
@@ -416,7 +416,7 @@ namespace Branelor.CMOS.Activity
                 Settings.SelectedZoomChID = obj.ChannelID;
                 zoomPlot.Annotations.RemoveAnnotations();
                 zoomPlot.Traces.ClearData(zoomTraceID);
-                zoomPlot.Annotations.AddAnnotation(zoomTraceID, roiTraces.GetChannelLabel(Settings.SelectedZoomChID), Branelor.TChart.FastLine.AnnotationTool.enAnnotationPosition.TOP_CENTER);
+                zoomPlot.Annotations.AddAnnotation(zoomTraceID, roiTraces.GetChannelLabel(Settings.SelectedZoomChID), Branelor.TChart.FastLine.AnnotationTool.enAnnotationPosition.LeftTop);
                 zoomPlot.Traces.SetTraceConversionFactor(zoomTraceID, roiTraces.GetConversionFactor(Settings.SelectedZoomChID));
                 zoomPlot.Settings.Tick = roiTraces.GetTick(Settings.SelectedZoomChID);
                 zoomChannelExists = true;

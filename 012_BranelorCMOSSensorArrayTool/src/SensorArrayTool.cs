@@ -177,7 +177,7 @@ namespace Branelor.CMOS.SensorArrayTool
 
 				if (valueType == enSensorValueType.ConversionFactor)
 				{
-					mapCreator.Settings.ColorMap = enColorMap.SpectrumRevers;
+					mapCreator.Settings.ColorMap = enColorMap.Parula;
 
 					double median = FilterMath.Median(new List<double>(valArray));
 					double mad = FilterMath.MedianAbsoluteDeviation(valArray);
@@ -195,7 +195,7 @@ namespace Branelor.CMOS.SensorArrayTool
 				}
 				else if (valueType == enSensorValueType.FieldPotential)
 				{
-					mapCreator.Settings.ColorMap = enColorMap.Gray;
+					mapCreator.Settings.ColorMap = enColorMap.BlackWhite;
 
 					double median = FilterMath.Median(new List<double>(valArray));
 					double mad = FilterMath.MedianAbsoluteDeviation(valArray);
@@ -204,7 +204,7 @@ namespace Branelor.CMOS.SensorArrayTool
 				}
 				else if (valueType == enSensorValueType.SpikeCount)
 				{
-					mapCreator.Settings.ColorMap = enColorMap.SpectrumRevers;
+					mapCreator.Settings.ColorMap = enColorMap.Parula;
 
 					double median = FilterMath.Median(new List<double>(valArray));
 					double mad = FilterMath.MedianAbsoluteDeviation(valArray);
@@ -225,7 +225,7 @@ namespace Branelor.CMOS.SensorArrayTool
 			List<Roi> rois = new List<Roi>();
 			foreach (int channelID in peaks)
 			{
-				InfoSite sensorInfo = SettingsCMosMea.GetSensorInfo(channelID);
+				Branelor.InstrumentBase.InfoSite sensorInfo = SettingsCMosMea.GetSensorInfo(channelID);
 
 				Roi roi = new Roi();
 				if (Settings.SensorAutoSelectionRoiSize == SettingsSensorArrayTool.enSensorAutoSelectionRoiSize.Size3x3)
@@ -369,11 +369,11 @@ namespace Branelor.CMOS.SensorArrayTool
 
 		private void OnViewSensorArrayEvtControl(SensorArrayView.ControlEventArgs obj)
 		{
-			if (obj.Command == SensorArrayView.enCommand.SensorSelection)
+			if (obj.Command == SensorArrayView.enCommand.SensorSelectionAutomatic)
 			{
 				ExtractActivityPeaks();
 			}
-			else if (obj.Command == SensorArrayView.enCommand.ShowSensorSelectionSettings)
+			else if (obj.Command == SensorArrayView.enCommand.SensorSelectionSettings)
 			{
 				DlgSettingsSensorSelection dialog = new DlgSettingsSensorSelection(sensorSelectionPeakFinder.Settings);
 				dialog.Location = System.Windows.Forms.Control.MousePosition;

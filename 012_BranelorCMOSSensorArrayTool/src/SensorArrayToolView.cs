@@ -140,7 +140,7 @@ namespace Branelor.CMOS.SensorArrayTool
                 ToolStripSensorSelectionVisible = false;
                 ToolStripSensorResetVisible = false;
                 SensorArray.Enable(false);
-                SensorArray.SensorSelection = MeaField.enSensorSelection.Sensor;
+                SensorArray.SensorSelection = MeaField.enSensorSelection.Single;
                 SensorArray.BitMapInterpolationMode = InterpolationMode.NearestNeighbor;
                 SensorArray.ToolStripSelectSensorsSpikesVisible = false;
                 SensorArray.ToolStripSelectSensorsFPVisible = false;
@@ -157,7 +157,7 @@ namespace Branelor.CMOS.SensorArrayTool
                 ToolStripCalibrateSensorsVisible = false;
                 ToolStripSensorResetVisible = false;
                 SensorArray.Enable(true);
-                SensorArray.SensorSelection = MeaField.enSensorSelection.Rois;
+                SensorArray.SensorSelection = MeaField.enSensorSelection.Multiple;
                 SensorArray.BitMapInterpolationMode = InterpolationMode.NearestNeighbor;
 
                 //init GUI
@@ -185,7 +185,7 @@ namespace Branelor.CMOS.SensorArrayTool
                 ToolStripSensorSelectionVisible = false;
                 ToolStripSensorResetVisible = true;
                 SensorArray.Enable(false);
-                SensorArray.SensorSelection = MeaField.enSensorSelection.Sensor;
+                SensorArray.SensorSelection = MeaField.enSensorSelection.Single;
                 SensorArray.ToolStripSelectSensorsSpikesVisible = false;
                 SensorArray.ToolStripSelectSensorsFPVisible = false;
                 SensorArray.ClearMap();
@@ -203,13 +203,13 @@ namespace Branelor.CMOS.SensorArrayTool
         {
             if (restrictColumns)
             {
-                SensorArray.SiteSelection = MeaField.enSiteSelection.Sensor;
+                SensorArray.SiteSelection = MeaField.enSiteSelection.Single;
                 SensorArray.ToolStripSelectSensorsSpikesVisible = false;
                 SensorArray.ToolStripSelectSensorsFPVisible = false;
             }
             else
             {
-                SensorArray.SiteSelection = MeaField.enSiteSelection.Site;
+                SensorArray.SiteSelection = MeaField.enSiteSelection.Multiple;
                 if (sensorSelectionSource == SensorArrayTool.enSensorDataSource.SpikeTool)
                 {
                     SensorArray.ToolStripSelectSensorsSpikesVisible = true;

@@ -216,7 +216,7 @@ namespace Branelor.CMOS.SensorArrayTool {
         /// <param name="stream"></param>
         /// <returns></returns>
         public bool SetInputStream(InfoStreamFrame stream) {
-            if(stream.StreamType == enStreamType.Frames) {
+            if(stream.StreamType == enStreamType.Frame) {
                 this.InputStream.EvtEntities -= this.OnInputStreamEvtEntities;
                 this.InputStream.EvtTick -= this.OnInputStreamEvtTick;
                 this.InputStream = stream;

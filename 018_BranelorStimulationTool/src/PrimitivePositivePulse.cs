@@ -131,9 +131,9 @@ namespace Branelor.StimulationTool
         }
 
         /// <summary>
-        /// Adds the cycle lengths plus one ISI between neighbouring cycles, none after the last.
-        /// Example: DurationPulse1 100, DeltaDurationPulse1 10, Cycles 3, ISI 50 gives
-        /// 100+50+110+50+120 = 430. Zero cycles give 0.
+        /// Adds the cycle lengths with their trailing pauses plus one ISI between neighbouring
+        /// cycles, none after the last. Example: DurationPulse1 100, DeltaDurationPulse1 10,
+        /// DeltaDurationPause 0, Cycles 3, ISI 50 gives 100+50+110+50+120 = 430. Zero cycles give 0.
         /// </summary>
         public override long Duration()
         {
@@ -141,7 +141,7 @@ namespace Branelor.StimulationTool
 
             for (int c = 0; c < Cycles; c++)
             {
-                result += (DurationPulse1 + c * DeltaDurationPulse1);
+                result += (DurationPulse1 + c * DeltaDurationPulse1 + c * DeltaDurationPause);
                 if (c < Cycles - 1) result += ISI;
             }
 
@@ -149,12 +149,12 @@ namespace Branelor.StimulationTool
         }
 
         /// <summary>
-        /// Only the pulse length of the given cycle, with no ISI or pause; the cycle index is zero
-        /// based.
+        /// The pulse length of the given cycle with its trailing pause, without ISI; the cycle
+        /// index is zero based.
         /// </summary>
         public override long DurationOfCycle(int cycle)
         {
-            return 0 + (DurationPulse1 + (cycle * DeltaDurationPulse1));
+            return 0 + (DurationPulse1 + (cycle * DeltaDurationPulse1) + (cycle * DeltaDurationPause));
         }
 
         /// <summary>

@@ -281,7 +281,7 @@ namespace Branelor.StimulationTool
                         // offset.
                         spannungswert = (int)((Amplitude + cycle * DeltaAmplitude) * Math.Sin(phase + time * faktor));
                         spannungswert /= 2;
-                        spannungswert += shift;
+                        spannungswert += Shift;
                         list.Add(new DataPoint(Tick, spannungswert));
                     }
                     if (ISI > 0 && cycle < Cycles - 1 && list.Count > 0) list.Add(new DataPoint(ISI, list[0].Value));
@@ -297,7 +297,7 @@ namespace Branelor.StimulationTool
                 {
                     spannungswert = (int)(Amplitude * Math.Sin(phase + time * faktor));
                     spannungswert /= 2;
-                    spannungswert += shift;
+                    spannungswert += Shift;
                     list.Add(new DataPoint(Tick, spannungswert));
                 }
                 if (Cycles > 1) list.Add(new DataPoint(0, Cycles));

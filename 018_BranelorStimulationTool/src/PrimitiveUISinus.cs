@@ -125,7 +125,7 @@ namespace Branelor.StimulationTool
 			}
 
 			// Any other restriction leaves shift and phase as the designer set them.
-			if (primitive.OutputRestriction == enOutputRestriciton.Bidirectional)
+			if (primitive.OutputRestriction == enOutputRestriciton.None)
 			{
 				numericUpDownShift.Enabled = true;
 				numericUpDownPhase.Enabled = true;

@@ -141,7 +141,7 @@ namespace Branelor.StimulationTool
                 toolStripDropDownButtonStartStimulusMode.Image = Resources.CMOS_MEA_Control_digital_trigger;
                 toolStripDropDownButtonStartStimulusMode.ToolTipText = toolTips[settings.StartMode.ToString()];
                 toolStripLabelStartTriggerPort.Visible = true;
-                toolStripComboBoxTriggerPort.Visible = false;
+                toolStripComboBoxTriggerPort.Visible = true;
                 toolStripDropDownButtonRetriggerAction.DropDownItems.Clear();
                 toolStripDropDownButtonRetriggerAction.DropDownItems.Add(SettingsStimulator.enRetriggerAction.Stop.ToString());
                 toolStripDropDownButtonRetriggerAction.DropDownItems[0].ToolTipText = toolTips[SettingsStimulator.enStartMode.Feedback.ToString() + SettingsStimulator.enRetriggerAction.Stop.ToString()];

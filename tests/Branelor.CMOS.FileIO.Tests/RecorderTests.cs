@@ -5,6 +5,7 @@ using System.Linq;
 using System.Reflection;
 using System.Text;
 using System.Threading;
+using System.Threading.Tasks;
 using System.Windows.Forms;
 using System.Xml;
 using Branelor.CMOS.Base;
@@ -40,17 +41,8 @@ namespace Branelor.CMOS.FileIO.Tests
                 Recorder.Settings.SettingFileExtension = FileExtensions.RawDataSetting;
                 Recorder.Settings.WriterH5FileExtension = FileExtensions.ControlRawData;
                 Recorder.LabBook.MeaType = enChipType.CMOS_1EL.ToString();
-                SettingsIO io = Recorder.SettingsIO;
-                io.Environment.ProgramName = "CMOS-MEA-Control";
-                io.Device = new SettingsDevice();
-                io.DeviceCMosMea = new SettingsCMOSMea();
-                io.DeviceDataSource = Source;
-                io.DeviceStimulator = new SettingsStimulator();
-                io.DeviceCalibration = new SettingsCalibration();
-                io.DigitalEventDetector = EventTool;
-                io.StgSidebandEventDetector = new SettingsDigitalEventTool();
-                io.StimulationTool = new SettingsStimulationTool();
-                io.Recorder = Recorder.Settings;
+                Recorder.SettingsIO.Environment.ProgramName = "CMOS-MEA-Control";
+                Wire(Recorder.SettingsIO, Source, EventTool, Recorder.Settings);
 
                 EventTool.SetInputStream(Source.OutputStreamDigital);
                 Recorder.Settings.AddStream(Source.OutputStreamDigital);
@@ -117,6 +109,21 @@ namespace Branelor.CMOS.FileIO.Tests
             }
         }
 
+        // The settings 008 Control hands the SettingsIO.
+        private static SettingsIO Wire(SettingsIO io, SettingsDataSource source, SettingsDigitalEventTool events, SettingsRecorder recorder)
+        {
+            io.Device = new SettingsDevice();
+            io.DeviceCMosMea = new SettingsCMOSMea();
+            io.DeviceDataSource = source;
+            io.DeviceStimulator = new SettingsStimulator();
+            io.DeviceCalibration = new SettingsCalibration();
+            io.DigitalEventDetector = events;
+            io.StgSidebandEventDetector = new SettingsDigitalEventTool();
+            io.StimulationTool = new SettingsStimulationTool();
+            io.Recorder = recorder;
+            return io;
+        }
+
         private static short[] Frames(string file, out long duration)
         {
             H5Reader reader = new H5Reader();
@@ -152,13 +159,7 @@ namespace Branelor.CMOS.FileIO.Tests
             Assert.Equal(new long[] { 800, 1800 }, spikes.Select(s => s.TimeStamp));
             Assert.Equal(2000, duration);
 
-            SettingsIO settings = new SettingsIO()
-            {
-                Device = new SettingsDevice(), DeviceCMosMea = new SettingsCMOSMea(), DeviceDataSource = new SettingsDataSource(),
-                DeviceStimulator = new SettingsStimulator(), DeviceCalibration = new SettingsCalibration(),
-                DigitalEventDetector = new SettingsDigitalEventTool(), StgSidebandEventDetector = new SettingsDigitalEventTool(),
-                StimulationTool = new SettingsStimulationTool(), Recorder = new SettingsRecorder("SettingsRecorder", Guid.NewGuid()),
-            };
+            SettingsIO settings = Wire(new SettingsIO(), new SettingsDataSource(), new SettingsDigitalEventTool(), new SettingsRecorder("SettingsRecorder", Guid.NewGuid()));
             Assert.True(settings.Read(rig.Recorder.CurrentFileName + "." + FileExtensions.RawDataSetting));
             Assert.Equal(fileID, settings.Environment.Guid);
             Assert.Equal("CMOS-MEA-Control", settings.Environment.ProgramName);
@@ -221,8 +222,9 @@ namespace Branelor.CMOS.FileIO.Tests
 
             Reader reader = new Reader();
             reader.Settings.CorrectSensorOffsets = true;
-            Assert.True(reader.OpenFile(rig.File).Result);
-            reader.LoadSelectedSensorDataAsync(new Frame(1, 1, 2, 2), CancellationToken.None).Wait();
+            // off the thread the recorder's controls gave a WinForms synchronization context
+            Assert.True(Task.Run(() => reader.OpenFile(rig.File)).Result);
+            Task.Run(() => reader.LoadSelectedSensorDataAsync(new Frame(1, 1, 2, 2), CancellationToken.None)).Wait();
             DataBlock<double> block = reader.OutSensorData.Entities[1];
             reader.CloseFile();
 
