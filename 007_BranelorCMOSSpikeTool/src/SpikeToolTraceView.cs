@@ -63,7 +63,7 @@ namespace Branelor.CMOS.SpikeTool
         private delegate void DelegateClear();
 
         /// <summary>
-        /// Contols event
+        /// Control event
         /// </summary>
         public class ControlEventArgs : EventArgs
         {
