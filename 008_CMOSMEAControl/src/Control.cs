@@ -102,8 +102,8 @@ namespace CMOS_MEA_Control
             #region StimulationTool
             //create Stimulation Tool
             ConfigStimulationTool config = new ConfigStimulationTool();
-            config.StimulatorProtocol = enStimulatorProtocol.Voltage;
-            config.OutputRestriction = enOutputRestriciton.BlockStimulus;
+            config.StimulatorProtocol = enStimulatorProtocol.Step;
+            config.OutputRestriction = enOutputRestriciton.PositiveRange;
             config.ElectrodeStyle = Branelor.FormsTools.SelectionGrid.enStyle.Hexagon;
             config.ToggleElectrodeSelection = true;
             config.ShowSelectionViewButtonDisplayActivityMap = true;
@@ -113,13 +113,12 @@ namespace CMOS_MEA_Control
             config.ExternalStimulationPanelVisible = false;
             config.MeaLayoutTitlePanelVisible = false;
             config.SelectableStartModes.Clear();
-            config.SelectableStartModes.Add(Branelor.StimulationTool.SettingsStimulator.enStartMode.OnDemandOnly);
+            config.SelectableStartModes.Add(Branelor.StimulationTool.SettingsStimulator.enStartMode.Manual);
             config.SupportedPrimitives.Clear();
-            config.SupportedPrimitives.Add(enPrimitiveType.Rectangular);
-            config.SupportedPrimitives.Add(enPrimitiveType.Discharge);
-            config.SupportedPrimitives.Add(enPrimitiveType.SinusApproximation);
+            config.SupportedPrimitives.Add(enPrimitiveType.PositivePulse);
+            config.SupportedPrimitives.Add(enPrimitiveType.BiPhasicPulse);
             config.SupportedPrimitives.Add(enPrimitiveType.Sinus);
-            config.SupportedPrimitives.Add(enPrimitiveType.Triangle);
+            config.SupportedPrimitives.Add(enPrimitiveType.BiPhasicRamp);
             config.SelectableDigitalInputBits = new List<int>() { 1, 2, 3, 4 };
             config.SelectableMarkerPortIDs = new List<int>() { 1, 2, 3, 4 };
 
@@ -559,7 +558,7 @@ namespace CMOS_MEA_Control
                 Device.Stimulator.StartStimulus(obj.StimulusIDs);
             else if (obj.Command == StimulationTool.enCommand.Stop)
                 Device.Stimulator.StopStimulus(obj.StimulusIDs);
-            else if (obj.Command == StimulationTool.enCommand.RequestActivityMap)
+            else if (obj.Command == StimulationTool.enCommand.NeedBackgroundImage)
                 StimulationTool.SetActivityMap(ActivityTool.CurrentActivityMap);
         }
 
@@ -628,11 +627,11 @@ namespace CMOS_MEA_Control
         {
             if (obj.State == Device.enTaskState.SET_CURRENT_CHIP)
             {
-                ActivityTool.Settings.ActivityType = enActivityType.Reset_Activity;
+                ActivityTool.Settings.ActivityType = enActivityType.MeanAmplitude;
             }
             else if (obj.State == Device.enTaskState.STOP_CHIP)
             {
-                ActivityTool.Settings.ActivityType = enActivityType.Contineous_Activity;
+                ActivityTool.Settings.ActivityType = enActivityType.MaxAmplitude;
             }
             else if (obj.State == Device.enTaskState.FIRSTDATA_ACQ_START)
             {
@@ -711,7 +710,7 @@ namespace CMOS_MEA_Control
             {
                 StimulationTool.ClearStimulatorStimuli();
                 StimulationTool.SelectionView.Enabled = false;
-                StimulationTool.SetStimulatorState(StimulationTool.enState.Undefined);
+                StimulationTool.SetStimulatorState(StimulationTool.enState.Disconnected);
             }
 
             else if (obj.State == Device.enState.Overloaded)
@@ -832,9 +831,9 @@ namespace CMOS_MEA_Control
                     if (obj.State[stimulatorID] == Branelor.CMOS.Device.Stimulator.enState.Idle)
                         list.Add(stimulatorID, Branelor.StimulationTool.StimulationTool.enState.Idle);
                     else if (obj.State[stimulatorID] == Branelor.CMOS.Device.Stimulator.enState.Started)
-                        list.Add(stimulatorID, Branelor.StimulationTool.StimulationTool.enState.Busy);
+                        list.Add(stimulatorID, Branelor.StimulationTool.StimulationTool.enState.Running);
                     else if (obj.State[stimulatorID] == Branelor.CMOS.Device.Stimulator.enState.Stopped)
-                        list.Add(stimulatorID, Branelor.StimulationTool.StimulationTool.enState.Undefined);
+                        list.Add(stimulatorID, Branelor.StimulationTool.StimulationTool.enState.Disconnected);
                 }
             }
             StimulationTool.SetStimulatorState(list);
@@ -1096,20 +1095,20 @@ namespace CMOS_MEA_Control
 
         private void OnSensorArrayToolEvtNeedData(SensorArrayTool.NeedDataEventArgs obj)
         {
-            if (obj.Source == SensorArrayTool.enSensorDataSource.ReadSelectedSensors)
+            if (obj.Source == SensorArrayTool.enSensorDataSource.SpikeTool)
             {
                 Dictionary<int, int> sensors = SpikeTool.GetAccumulatedSpikesCount();
-                SensorArrayTool.SetSensorValues(SensorArrayTool.enSensorValueType.ApiProvided, sensors);
+                SensorArrayTool.SetSensorValues(SensorArrayTool.enSensorValueType.SpikeCount, sensors);
             }
-            else if (obj.Source == SensorArrayTool.enSensorDataSource.ReadCurrentActivity)
+            else if (obj.Source == SensorArrayTool.enSensorDataSource.ActivityTool)
             {
-                if (ActivityTool.Settings.ActivityType == enActivityType.Contineous_Activity || ActivityTool.Settings.ActivityType == enActivityType.Reset_Activity)
-                    SensorArrayTool.SetSensorValues(SensorArrayTool.enSensorValueType.Activity, ActivityTool.GetSensorActivity());
+                if (ActivityTool.Settings.ActivityType == enActivityType.MaxAmplitude || ActivityTool.Settings.ActivityType == enActivityType.MeanAmplitude)
+                    SensorArrayTool.SetSensorValues(SensorArrayTool.enSensorValueType.FieldPotential, ActivityTool.GetSensorActivity());
 
-                if (ActivityTool.Settings.ActivityType == enActivityType.Stimulated_Activity)
-                    SensorArrayTool.SetSensorValues(SensorArrayTool.enSensorValueType.ApiProvided, ActivityTool.GetSensorActivity());
+                if (ActivityTool.Settings.ActivityType == enActivityType.SpikeCount)
+                    SensorArrayTool.SetSensorValues(SensorArrayTool.enSensorValueType.SpikeCount, ActivityTool.GetSensorActivity());
             }
-            else if (obj.Source == SensorArrayTool.enSensorDataSource.ReadConversionFactors)
+            else if (obj.Source == SensorArrayTool.enSensorDataSource.Calibration)
             {
                 Dictionary<int, int> conversionfactors = new Dictionary<int, int>();
 
@@ -1147,11 +1146,11 @@ namespace CMOS_MEA_Control
 
         private void OnSensorArrayToolEvtSensorReset(SensorArrayTool.SensorResetEventArgs obj)
         {
-            if (obj.Command == SensorArrayTool.SensorResetEventArgs.enCommand.ResetSensor)
+            if (obj.Command == SensorArrayTool.SensorResetEventArgs.enCommand.SingleReset)
                 Device.ResetSensors(obj.ResetDuration, obj.FilterOff);
-            else if (obj.Command == SensorArrayTool.SensorResetEventArgs.enCommand.ResetSensorStart)
+            else if (obj.Command == SensorArrayTool.SensorResetEventArgs.enCommand.RepeatResetStart)
                 Device.ResetSensorsStart(obj.ResetDuration, obj.RepeatInterval, obj.FilterOff);
-            else if (obj.Command == SensorArrayTool.SensorResetEventArgs.enCommand.ResetSensorStop)
+            else if (obj.Command == SensorArrayTool.SensorResetEventArgs.enCommand.RepeatResetStop)
                 Device.ResetSensorsStop();
         }
 
