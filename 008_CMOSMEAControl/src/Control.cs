@@ -12,6 +12,7 @@ using Branelor.DigitalEventTool;
 using Branelor.InstrumentBase;
 using Branelor.StimulationTool;
 using Branelor.TraceView;
+using TraceView = Branelor.TraceView.TraceView;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -625,39 +626,39 @@ namespace CMOS_MEA_Control
 
         private void OnDeviceEvtTaskState(Device.TaskStateEventArgs obj)
         {
-            if (obj.State == Device.enTaskState.SET_CURRENT_CHIP)
+            if (obj.State == Device.enTaskState.SetCurrentChip)
             {
                 ActivityTool.Settings.ActivityType = enActivityType.MeanAmplitude;
             }
-            else if (obj.State == Device.enTaskState.STOP_CHIP)
+            else if (obj.State == Device.enTaskState.StopChip)
             {
                 ActivityTool.Settings.ActivityType = enActivityType.MaxAmplitude;
             }
-            else if (obj.State == Device.enTaskState.FIRSTDATA_ACQ_START)
+            else if (obj.State == Device.enTaskState.EstimateADCInputOffset)
             {
                 spikeToolActive = SpikeTool.On;
                 serverToolActive = ServerTool.On;
                 SpikeTool.On = false;
                 ServerTool.On = false;
             }
-            else if (obj.State == Device.enTaskState.FIRSTDATA_ACQ_ENDED)
+            else if (obj.State == Device.enTaskState.FinishedEstimateADCInputOffset)
             {
                 SpikeTool.On = spikeToolActive;
                 ServerTool.On = serverToolActive;
             }
-            else if (obj.State == Device.enTaskState.FIRSTDATA_DATA_SOURCE_START)
+            else if (obj.State == Device.enTaskState.StartMonitorSensorDrift)
             {
                 spikeToolActive = SpikeTool.On;
                 serverToolActive = ServerTool.On;
                 SpikeTool.On = false;
                 ServerTool.On = false;
             }
-            else if (obj.State == Device.enTaskState.FIRSTDATA_DATA_SOURCE_START_ENDED)
+            else if (obj.State == Device.enTaskState.FinishedMonitorSensorDrift)
             {
                 SpikeTool.On = spikeToolActive;
                 ServerTool.On = serverToolActive;
             }
-            else if (obj.State == Device.enTaskState.CALIBRATION_START)
+            else if (obj.State == Device.enTaskState.StartCalibrateSensors)
             {
                 spikeToolActive = SpikeTool.On;
                 serverToolActive = ServerTool.On;
@@ -668,7 +669,7 @@ namespace CMOS_MEA_Control
                 Recorder.UserInterface.Enable(false);
                 Device.UserInterface.Enable(false);
             }
-            else if (obj.State == Device.enTaskState.CALIBRATION_END)
+            else if (obj.State == Device.enTaskState.FinishedCalibrateSensors)
             {
                 SpikeTool.On = spikeToolActive;
                 ServerTool.On = serverToolActive;
@@ -677,11 +678,11 @@ namespace CMOS_MEA_Control
                 Recorder.UserInterface.Enable(true);
                 Device.UserInterface.Enable(true);
             }
-            else if (obj.State == Device.enTaskState.SENSORRESET_START)
+            else if (obj.State == Device.enTaskState.StartSensorReset)
             {
                 SensorArrayTool.SetSensorResetSate(true);
             }
-            else if (obj.State == Device.enTaskState.SENSORRESET_END)
+            else if (obj.State == Device.enTaskState.FinishedSensorReset)
             {
                 SensorArrayTool.SetSensorResetSate(false);
             }
@@ -691,7 +692,7 @@ namespace CMOS_MEA_Control
         {
             LogMessage(obj.Message);
 
-            if (obj.State == Device.enState.Exercised)
+            if (obj.State == Device.enState.DeviceConnected)
             {
                 if (SettingsApp.DefaultCMOSMEASerialNumber != Device.SettingsDevice.SerialNumber)
                     SettingsApp.DefaultCMOSMEASerialNumber = Device.SettingsDevice.SerialNumber;                
@@ -706,14 +707,14 @@ namespace CMOS_MEA_Control
                 SetStreams();
             }
 
-            else if (obj.State == Device.enState.Error)
+            else if (obj.State == Device.enState.DeviceDisconnected)
             {
                 StimulationTool.ClearStimulatorStimuli();
                 StimulationTool.SelectionView.Enabled = false;
                 StimulationTool.SetStimulatorState(StimulationTool.enState.Disconnected);
             }
 
-            else if (obj.State == Device.enState.Overloaded)
+            else if (obj.State == Device.enState.DeviceError)
             {
                 string overloadMessage = obj.Message;
 
@@ -815,7 +816,7 @@ namespace CMOS_MEA_Control
             for (int i = 0; i < obj.Duration.Length; ++i)
             {
                 BitArray pb = new BitArray(BitConverter.GetBytes(obj.Value[i]));
-                int dividend = Convert.ToInt32(pb.Get(2));
+                int dividend = System.Convert.ToInt32(pb.Get(2));
                 list.Add(new Branelor.StimulationTool.DataPoint((long)obj.Duration[i], dividend));
             }
             StimulationTool.SetUnrolledMarker(obj.StimulusID, list);
@@ -830,9 +831,9 @@ namespace CMOS_MEA_Control
                 {
                     if (obj.State[stimulatorID] == Branelor.CMOS.Device.Stimulator.enState.Idle)
                         list.Add(stimulatorID, Branelor.StimulationTool.StimulationTool.enState.Idle);
-                    else if (obj.State[stimulatorID] == Branelor.CMOS.Device.Stimulator.enState.Started)
+                    else if (obj.State[stimulatorID] == Branelor.CMOS.Device.Stimulator.enState.Running)
                         list.Add(stimulatorID, Branelor.StimulationTool.StimulationTool.enState.Running);
-                    else if (obj.State[stimulatorID] == Branelor.CMOS.Device.Stimulator.enState.Stopped)
+                    else if (obj.State[stimulatorID] == Branelor.CMOS.Device.Stimulator.enState.Disconnected)
                         list.Add(stimulatorID, Branelor.StimulationTool.StimulationTool.enState.Disconnected);
                 }
             }
@@ -841,9 +842,9 @@ namespace CMOS_MEA_Control
 
         private void OnDeviceStimulatorEvtDownloadState(Branelor.CMOS.Device.Stimulator.DownloadStateEventArgs obj)
         {
-            if (obj.State == Branelor.CMOS.Device.Stimulator.enDownloadState.Started)
+            if (obj.State == Branelor.CMOS.Device.Stimulator.enDownloadState.Downloaded)
                 StimulationTool.SetDownloadState(obj.StimulatorID, true);
-            if (obj.State == Branelor.CMOS.Device.Stimulator.enDownloadState.Completed)
+            if (obj.State == Branelor.CMOS.Device.Stimulator.enDownloadState.Cleared)
                 StimulationTool.SetDownloadState(obj.StimulatorID, false);
         }
 
@@ -939,14 +940,14 @@ namespace CMOS_MEA_Control
 
         private void OnDataSourceEvtState(Branelor.CMOS.Device.DataSource.StateEventArgs e)
         {
-            if (e.State == Branelor.CMOS.Device.DataSource.enState.Started)
+            if (e.State == Branelor.CMOS.Device.DataSource.enState.Start)
             {
                 ClearToolsData();
                 HandleStateChange(0, enAppStateChange.AcquisitionStart, "");
                 Recorder.EnableStart(true);
 
             }
-            else if (e.State == Branelor.CMOS.Device.DataSource.enState.Stopped)
+            else if (e.State == Branelor.CMOS.Device.DataSource.enState.Finished)
             {
                 SensorArrayTool.StopSensorResetRepeat();
                 Recorder.EnableStart(false);

@@ -389,37 +389,37 @@ namespace CMOS_MEA_Control
         return;
       }
 
-      if (obj.State == Device.enTaskState.AutoCalibrateSystem_Start)
+      if (obj.State == Device.enTaskState.StartAutomaticSystemCalibration)
       {
         toolStripButtonSetupAutomaticSystemCalibration.Enabled = false;
         toolStripButtonSetupSensorOffsetMimimazation.Enabled = false;
         toolStripButtonSetupSensorCalibration.Enabled = false;
       }
-      else if (obj.State == Device.enTaskState.AutoCalibrateSystem_Finished)
+      else if (obj.State == Device.enTaskState.FinishedAutomaticSystemCalibration)
       {
         toolStripButtonSetupAutomaticSystemCalibration.Enabled = true;
         toolStripButtonSetupSensorOffsetMimimazation.Enabled = true;
         toolStripButtonSetupSensorCalibration.Enabled = true;
       }
-      else if (obj.State == Device.enTaskState.AdjustSensorOffset_Start)
+      else if (obj.State == Device.enTaskState.StartSensorOffsetAdjustment)
       {
         toolStripButtonSetupAutomaticSystemCalibration.Enabled = false;
         toolStripButtonSetupSensorOffsetMimimazation.Enabled = false;
         toolStripButtonSetupSensorCalibration.Enabled = false;
       }
-      else if (obj.State == Device.enTaskState.AdjustSensorOffset_Finished)
+      else if (obj.State == Device.enTaskState.FinishedSensorOffsetAdjustment)
       {
         toolStripButtonSetupAutomaticSystemCalibration.Enabled = true;
         toolStripButtonSetupSensorOffsetMimimazation.Enabled = true;
         toolStripButtonSetupSensorCalibration.Enabled = true;
       }
-      else if (obj.State == Device.enTaskState.CalibrateSensors_Start)
+      else if (obj.State == Device.enTaskState.StartCalibrateSensors)
       {
         toolStripButtonSetupAutomaticSystemCalibration.Enabled = false;
         toolStripButtonSetupSensorOffsetMimimazation.Enabled = false;
         toolStripButtonSetupSensorCalibration.Enabled = false;
       }
-      else if (obj.State == Device.enTaskState.CalibrateSensors_Finished)
+      else if (obj.State == Device.enTaskState.FinishedCalibrateSensors)
       {
         toolStripButtonSetupAutomaticSystemCalibration.Enabled = true;
         toolStripButtonSetupSensorOffsetMimimazation.Enabled = true;

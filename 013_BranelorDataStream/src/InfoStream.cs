@@ -158,9 +158,19 @@ namespace Branelor.DataStream
 
 	public class InfoStreamFrame : InfoStream<enFrameSubType, InfoFrame>
 	{
+		/// <summary>
+		/// Raised when the filter entries of the frame entities changed.
+		/// </summary>
+		public event Action<InfoStreamFrame> EvtFilter;
+
 		public void Copy(InfoStreamFrame source)
 		{
 			CopyBase(source);
+		}
+
+		public void SendEvtFilter()
+		{
+			EvtFilter?.Invoke(this);
 		}
 	}
 

@@ -253,6 +253,8 @@ namespace Branelor.CMOS.Device
             FinishedSensorReset,
             EstimateADCInputOffset,
             FinishedEstimateADCInputOffset,
+            SetCurrentChip,
+            StopChip,
         }
 
         private enum ConnectState
@@ -2108,6 +2110,7 @@ namespace Branelor.CMOS.Device
         {
             UserInterface.SetCMOSMea(on, settings.ChipName, settings.SerialNumber);
             EvtCMOSChip?.Invoke(new CMOSChipEventArgs(on, SettingsCMosMea));
+            SendTaskState(0, on ? enTaskState.SetCurrentChip : enTaskState.StopChip, on ? "Chip set" : "Chip stopped");
         }
 
         #endregion
