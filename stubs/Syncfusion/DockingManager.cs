@@ -1,6 +1,7 @@
 // Stand-in for Syncfusion's DockingManager (Syncfusion.Windows.Forms.Tools), which can't be had here.
-// It places each docked control so it is visible: beside its host (a docked control, or the host
-// control itself) for Top/Bottom/Left/Right, and as a tab page with its dock label for Tabbed.
+// It places each docked control so it is visible: the first one docked into the host control fills it,
+// later ones are docked at the host's edges (Top/Bottom/Left/Right) outside the earlier ones, and
+// Tabbed ones become tab pages, with their dock labels, beside their host.
 // Floating, dragging and saving the layout are not rebuilt.
 using System;
 using System.Collections.Generic;
@@ -28,6 +29,7 @@ namespace Syncfusion.Windows.Forms.Tools
     readonly Dictionary<Control, string> labels = new Dictionary<Control, string>();
     readonly Dictionary<Control, TabPage> pages = new Dictionary<Control, TabPage>();
     readonly HashSet<Control> hidden = new HashSet<Control>();
+    bool hostFilled;
 
     public DockingManager()
     {
@@ -105,17 +107,23 @@ namespace Syncfusion.Windows.Forms.Tools
         Control outer = pages.TryGetValue(host, out hostPage) ? hostPage.Parent : host;
         container = outer.Parent;
       }
+      // the first control docked into the host fills what the later ones, docked outside it, leave
+      if (container == HostControl && !hostFilled)
+      {
+        hostFilled = true;
+        control.Dock = DockStyle.Fill;
+        container.Controls.Add(control);
+        return;
+      }
       control.Dock = style == DockingStyle.Top ? DockStyle.Top
         : style == DockingStyle.Bottom ? DockStyle.Bottom
-        : style == DockingStyle.Left ? DockStyle.Left
-        : style == DockingStyle.Right ? DockStyle.Right : DockStyle.Fill;
+        : style == DockingStyle.Left ? DockStyle.Left : DockStyle.Right;
       if (style == DockingStyle.Top || style == DockingStyle.Bottom)
         control.Height = size;
-      else if (style == DockingStyle.Left || style == DockingStyle.Right)
+      else
         control.Width = size;
       container.Controls.Add(control);
-      if (style != DockingStyle.Fill)
-        control.BringToFront();
+      control.SendToBack();
     }
 
     void AddPage(TabControl tabs, Control control)

@@ -2,6 +2,7 @@
 // A plain control that draws Value between Minimum and Maximum as a bar with its percentage;
 // the appearance properties are stored and otherwise ignored.
 using System;
+using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
 
@@ -11,7 +12,7 @@ namespace Syncfusion.Windows.Forms.Tools
   public enum ProgressBarStyles { Button }
   public enum ProgressBarTextStyles { Percentage }
 
-  public class ProgressBarAdv : Control
+  public class ProgressBarAdv : Control, ISupportInitialize
   {
     int value;
     int maximum = 100;
@@ -44,6 +45,14 @@ namespace Syncfusion.Windows.Forms.Tools
     public ProgressBarTextStyles TextStyle { get; set; }
     public bool ThemesEnabled { get; set; }
     public int WaitingGradientWidth { get; set; }
+
+    public void BeginInit()
+    {
+    }
+
+    public void EndInit()
+    {
+    }
 
     protected override void OnPaint(PaintEventArgs e)
     {
