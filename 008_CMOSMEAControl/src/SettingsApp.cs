@@ -317,9 +317,9 @@ namespace CMOS_MEA_Control
             break;
           }
 
-          // Only start tags with content are handled, so an element written as a self-closing tag
-          // leaves its property unchanged.
-          if (xmlReader.NodeType == XmlNodeType.Element && !xmlReader.IsEmptyElement)
+          // Start tags with content are handled, and self-closing tags with attributes (Write closes
+          // each tool element that way); a self-closing text element leaves its property unchanged.
+          if (xmlReader.NodeType == XmlNodeType.Element && (!xmlReader.IsEmptyElement || xmlReader.HasAttributes))
           {
             if ("DefaultCMOSMEASerialNumber" == xmlReader.Name)
             {

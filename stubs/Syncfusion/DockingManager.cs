@@ -124,6 +124,15 @@ namespace Syncfusion.Windows.Forms.Tools
         control.Width = size;
       container.Controls.Add(control);
       control.SendToBack();
+      // the size keeps its share of the host when the host is resized (the main window maximized)
+      double share = (double)size / (control.Dock == DockStyle.Top || control.Dock == DockStyle.Bottom ? container.Height : container.Width);
+      container.Resize += (sender, e) =>
+      {
+        if (control.Dock == DockStyle.Top || control.Dock == DockStyle.Bottom)
+          control.Height = (int)(container.Height * share);
+        else
+          control.Width = (int)(container.Width * share);
+      };
     }
 
     void AddPage(TabControl tabs, Control control)

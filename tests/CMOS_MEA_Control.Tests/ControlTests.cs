@@ -1,0 +1,131 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using Branelor.CMOS.DeviceSettings;
+using Branelor.CMOS.FileIO;
+using Branelor.CMOS.GuiTools;
+using Branelor.CMOS.SensorArrayTool;
+using Branelor.DataStream;
+using Xunit;
+using H5Reader = Branelor.Hdf5.FileIO.Reader;
+
+namespace CMOS_MEA_Control.Tests
+{
+    public class ControlTests
+    {
+        // Control as MainForm creates it, with its settings folder (ApplicationData: XDG_CONFIG_HOME under Mono)
+        // in a new temporary folder holding an ApplicationSettings.xml whose folders exist, so that the ctor
+        // opens no DlgSettingsApp.
+        internal static Control NewControl()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", folder);
+            string appData = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), @"Northwind Labs\CMOS-MEA-Control");
+            Directory.CreateDirectory(appData);
+            SettingsApp settings = new SettingsApp(Path.Combine(appData, "ApplicationSettings.xml"));
+            settings.DefaultRawDataFolder = settings.DefaultTemplateFolder = settings.DefaultStimulationFileFolder = Directory.CreateDirectory(Path.Combine(folder, "data")).FullName;
+            Assert.True(settings.Write());
+            Control control = new Control();
+            // MainForm docks the ROI trace views the activity tool adds
+            control.ActivityTool.EvtTracePlotAdded += (sender, e) => { };
+            control.ActivityTool.EvtTracePlotRemove += (sender, e) => { };
+            return control;
+        }
+
+        static void WaitFor(Func<bool> condition)
+        {
+            for (int i = 0; i < 200 && !condition(); i++)
+                Thread.Sleep(50);
+            Assert.True(condition());
+        }
+
+        // a button of a view: raises its private event with the button's arguments
+        static void Press(object view, string evt, object args)
+        {
+            ((Delegate)view.GetType().GetField(evt, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(view)).DynamicInvoke(args);
+        }
+
+        static T Find<T>(System.Windows.Forms.Control parent) where T : System.Windows.Forms.Control =>
+            parent.Controls.OfType<T>().FirstOrDefault() ?? parent.Controls.Cast<System.Windows.Forms.Control>().Select(Find<T>).FirstOrDefault(c => c != null);
+
+        [Fact]
+        public void Simulator_FramesReachTheToolsAndARecording()
+        {
+            Control control = NewControl();
+            control.Initialize();
+            try
+            {
+                // Setup > Device > Simulator, the device view's power-on button, an acquisition ROI of 8x6 sensors,
+                // Settings > Tools > Spike Tool, the device view's start button
+                control.Device.Set(enDeviceMode.Simulation, enSourceType.Simulator);
+                Assert.True(control.Device.SetChipPowerOn(true));
+                Frame roi = new Frame(10, 10, 17, 15);
+                control.Device.DataSource.Settings.SelectRois(new Dictionary<int, Frame> { { 1, roi } });
+                control.SpikeTool.On = true;
+                int spikePackets = 0;
+                control.SpikeTool.EvtSpikeData += e => Interlocked.Increment(ref spikePackets);
+                control.Device.DataSource.StartAcq();
+                Assert.Equal(Control.enAppState.Acquiering, control.State);
+
+                // the recorder's Record button, on and off
+                ManualResetEvent off = new ManualResetEvent(false);
+                control.Recorder.EvtState += e => { if (e.State == Recorder.enState.Off) off.Set(); };
+                MethodInfo record = typeof(UIRecorder).GetMethod("SendCommand", BindingFlags.NonPublic | BindingFlags.Instance);
+                record.Invoke(control.Recorder.UserInterface, new object[] { UIRecorder.enCommand.RecordOnOff });
+                WaitFor(() => control.State == Control.enAppState.Recording);
+                Thread.Sleep(1000);
+                record.Invoke(control.Recorder.UserInterface, new object[] { UIRecorder.enCommand.RecordOnOff });
+                Assert.True(off.WaitOne(10000));
+
+                WaitFor(() => spikePackets > 0 && control.ActivityTool.GetSensorActivity().Count == 48);
+                // the sensor array tool's "fetch from activity tool": Control hands it the activity, which it maps
+                MeaField field = Find<MeaField>(control.SensorArrayTool.View);
+                Image map = field.BackgroundImage;
+                Press(control.SensorArrayTool.View, "EvtControl", new SensorArrayToolView.ControlEventArgs(SensorArrayToolView.enCommand.SensorSelectionFetchFromActivityTool));
+                Assert.NotSame(map, field.BackgroundImage);
+
+                H5Reader reader = new H5Reader();
+                Assert.True(reader.Open(control.Recorder.CurrentFileName + "." + Branelor.CMOS.Base.FileExtensions.ControlRawData));
+                DataBlock<short> frames = reader.ReadSensorDataAsync<short>(control.Device.DataSource.Settings.OutputStreamFrame.Stream, 1, 1, roi).Result;
+                reader.Close();
+                // about 1 s at 20 kHz
+                Assert.InRange(frames.Dims[0], 10000, 60000);
+            }
+            finally
+            {
+                control.Device.DataSource.StopAcq();
+                control.Device.SetChipPowerOff();
+                control.PrepareExit();
+            }
+        }
+
+        [Fact]
+        public void TemplateIO_WritesAndReadsBackTheToolSettings()
+        {
+            Control control = NewControl();
+            control.Initialize();
+            try
+            {
+                // File > Save Template and Open Template are enabled with the chip on
+                control.Device.Set(enDeviceMode.Simulation, enSourceType.Simulator);
+                Assert.True(control.Device.SetChipPowerOn(true));
+                string file = Path.Combine(control.SettingsApp.DefaultTemplateFolder, "t." + Branelor.CMOS.Base.FileExtensions.ContolTemplate);
+                control.ActivityTool.Settings.ActivityType = Branelor.CMOS.Tools.enActivityType.SpikeCount;
+                Assert.True(control.TemplateIO.Write(file));
+                control.ActivityTool.Settings.ActivityType = Branelor.CMOS.Tools.enActivityType.MaxAmplitude;
+
+                Assert.True(control.TemplateIO.Read(file));
+                Assert.Equal(Branelor.CMOS.Tools.enActivityType.SpikeCount, control.ActivityTool.Settings.ActivityType);
+            }
+            finally
+            {
+                control.Device.SetChipPowerOff();
+                control.PrepareExit();
+            }
+        }
+    }
+}
