@@ -802,7 +802,6 @@ namespace CMOS_MEA_Control
       string helpFileUrl = "http://www.vendex.example/files/documents/manuals/Vendex_CMOS-MEA5000-System_Manual.pdf";
 
       ResultTuple remoteFileExists = await Task.Run(() => { return CheckRemoteHelpExists(helpFileUrl); });
-      String browserExe = GetDefaultBrowserPath();
       String errorMessage = remoteFileExists.Message;
 
       if (remoteFileExists.IsOK())
@@ -810,7 +809,7 @@ namespace CMOS_MEA_Control
         try
         {
           // The weblink gets enclosed in quotes, because else the "#" will be cut off.
-          Process.Start(browserExe, "\"" + helpFileUrl + "\"");
+          Process.Start(GetDefaultBrowserPath(), "\"" + helpFileUrl + "\"");
           return;
         }
         catch (Exception ex)
