@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Windows.Forms;
 using Branelor.CMOS.Tools;
 using Branelor.CMOS.GuiTools;
-using Branelor.CMOS.GuiTools.MePlot2D;
 
 namespace Branelor.CMOS.SpikeTool
 {
