@@ -917,6 +917,7 @@ namespace CMOS_MEA_Control
         
         private void OnDataSourceEvtSensorCurrentData(Branelor.CMOS.Device.DataSource.ChannelDataEventArgs<int> obj)
         {
+            Recorder.Work(new DataPacket(obj.Stream, obj.DataPacket));
 
             Dictionary<int, Branelor.DataStream.RawDataPacket<int>> dp = new Dictionary<int, RawDataPacket<int>>();
             dp.Add(1, obj.DataPacket);
