@@ -125,13 +125,17 @@ namespace Syncfusion.Windows.Forms.Tools
       container.Controls.Add(control);
       control.SendToBack();
       // the size keeps its share of the host when the host is resized (the main window maximized)
-      double share = (double)size / (control.Dock == DockStyle.Top || control.Dock == DockStyle.Bottom ? container.Height : container.Width);
+      // (the control or the tabs that later take its place)
+      bool vertical = style == DockingStyle.Top || style == DockingStyle.Bottom;
+      double share = (double)size / (vertical ? container.Height : container.Width);
       container.Resize += (sender, e) =>
       {
-        if (control.Dock == DockStyle.Top || control.Dock == DockStyle.Bottom)
-          control.Height = (int)(container.Height * share);
+        TabPage page;
+        Control docked = pages.TryGetValue(control, out page) && page.Parent != null ? page.Parent : control;
+        if (vertical)
+          docked.Height = (int)(container.Height * share);
         else
-          control.Width = (int)(container.Width * share);
+          docked.Width = (int)(container.Width * share);
       };
     }
 
@@ -156,7 +160,7 @@ namespace Syncfusion.Windows.Forms.Tools
     public void SetTabPosition(Control control, int position)
     {
       TabPage page;
-      if (pages.TryGetValue(control, out page) && page.Parent is TabControl)
+      if (pages.TryGetValue(control, out page) && page.Parent is TabControl && ((TabControl)page.Parent).TabPages.IndexOf(page) != position)
       {
         var tabs = (TabControl)page.Parent;
         tabs.TabPages.Remove(page);
