@@ -118,15 +118,15 @@ namespace Syncfusion.Windows.Forms.Tools
       control.Dock = style == DockingStyle.Top ? DockStyle.Top
         : style == DockingStyle.Bottom ? DockStyle.Bottom
         : style == DockingStyle.Left ? DockStyle.Left : DockStyle.Right;
-      if (style == DockingStyle.Top || style == DockingStyle.Bottom)
+      bool vertical = style == DockingStyle.Top || style == DockingStyle.Bottom;
+      if (vertical)
         control.Height = size;
       else
         control.Width = size;
       container.Controls.Add(control);
       control.SendToBack();
-      // the size keeps its share of the host when the host is resized (the main window maximized)
-      // (the control or the tabs that later take its place)
-      bool vertical = style == DockingStyle.Top || style == DockingStyle.Bottom;
+      // the size keeps its share of the host when the host is resized (the main window maximized),
+      // for the control or the tabs that later take its place
       double share = (double)size / (vertical ? container.Height : container.Width);
       container.Resize += (sender, e) =>
       {
