@@ -96,7 +96,7 @@ namespace Branelor.CMOS.Base
         /// <summary>Adds a data block to the DataBufferSta.</summary>
         public void Add(int unitID, UnitInfo unitInfo, int roiID, DataBlock<Double> dataBlock, int sweeps = 1)
         {
-            if (UnitsInfo.ContainsKey(unitID) && !UnitsInfo[unitID].Equals(unitID))
+            if (UnitsInfo.ContainsKey(unitID) && !UnitsInfo[unitID].Equals(unitInfo))
             {
                 throw new ArgumentException("ID must be unique!");
             }

@@ -122,6 +122,7 @@ namespace CMOS_MEA_Control
             config.SupportedPrimitives.Add(enPrimitiveType.BiPhasicRamp);
             config.SelectableDigitalInputBits = new List<int>() { 1, 2, 3, 4 };
             config.SelectableMarkerPortIDs = new List<int>() { 1, 2, 3, 4 };
+            config.PathToStimulusPatternFiles = SettingsApp.DefaultStimulationFileFolder;
 
             StimulationTool = new StimulationTool(config);
             StimulationTool.EvtSelection += OnStimulationToolEvtSelection;
@@ -469,6 +470,7 @@ namespace CMOS_MEA_Control
                 Recorder.Settings.SettingFileExtension = Branelor.CMOS.Base.FileExtensions.RawDataSetting;
                 Recorder.Settings.WriterH5FileExtension = Branelor.CMOS.Base.FileExtensions.ControlRawData;
                 Recorder.Settings.EnableStreamRecording(Device.DataSource.Settings.OutputStreamCurrent.Stream, SettingsApp.EnableCurrentRecording);
+                StimulationTool.SetPathToStimulusFiles(SettingsApp.DefaultStimulationFileFolder);
             }
         }
 

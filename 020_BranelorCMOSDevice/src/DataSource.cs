@@ -744,6 +744,7 @@ namespace Branelor.CMOS.Device
                                 analogChannels.Add(channel);
                             }
                             Settings.InputStreamAnalog.Entities.AddRange(analogChannels);
+                            Settings.SelectAnalogChannels(Settings.InputStreamAnalog.Entities.GetIDs());
                         }
                         else if (hwGroup == DacqGroupChannelEnumNet.HeadstageNC_1_Col_2)
                         {

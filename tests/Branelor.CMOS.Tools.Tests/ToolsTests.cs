@@ -177,14 +177,15 @@ namespace Branelor.CMOS.Tools.Tests
         }
 
         [Fact]
-        public void StaCreatorAveragesWindowsAroundTimestamps()
+        public void StaCreatorAveragesWindowsAroundTimestampsInEachRoi()
         {
-            // 100 ms at 100 us; peak 10 at 20 ms, peak 30 at 60 ms
+            // 100 ms at 100 us; peak 10 at 20 ms, peak 30 at 60 ms; a second ROI of one unit with peaks of -6
             var block = Block(new Frame(1, 1, 1, 1), 1000, 0, 100, (t, x, y) => t == 200 ? 10.0 : t == 600 ? 30.0 : t == 201 ? 4.0 : 0.0);
             var timeStamps = new DataBufferTimestamp(new Identifier(), "ts");
             timeStamps.Add(new UnitInfo(1, Id(1, 1), "U1"), new List<long> { 20000, 60000 });
             var sensors = new DataBufferSensor<double>(new Identifier(), "raw");
             sensors.Entities.Add(1, block);
+            sensors.Entities.Add(2, Block(new Frame(5, 5, 6, 5), 1000, 0, 100, (t, x, y) => t == 200 || t == 600 ? -6.0 : 0.0));
             var stas = new DataBufferSta();
 
             new StaCreator().Process(timeStamps, sensors, stas, CancellationToken.None);
@@ -194,6 +195,8 @@ namespace Branelor.CMOS.Tools.Tests
             Assert.Equal(20.0, sta.Get(20, 0, 0));
             Assert.Equal(2.0, sta.Get(21, 0, 0));
             Assert.Equal(0.0, sta.Get(19, 0, 0));
+            Assert.Equal(new[] { 40, 2, 1 }, stas.Get(1, 2).Dims);
+            Assert.Equal(-6.0, stas.Get(1, 2).Get(20, 1, 0));
         }
 
         [Fact]

@@ -127,5 +127,33 @@ namespace CMOS_MEA_Control.Tests
                 control.PrepareExit();
             }
         }
+
+        [Fact]
+        public void Control_HandsTheStimulationFolderToTheStimulationTool()
+        {
+            Control control = NewControl();
+            // Define Stimulus > Load/Save open in the Application Settings' stimulation file folder
+            Assert.Equal(control.SettingsApp.DefaultStimulationFileFolder, control.StimulationTool.Configuration.PathToStimulusPatternFiles);
+        }
+
+        [Fact]
+        public void UsbDevice_AnalogChannelsReachTheAnalogChannelView()
+        {
+            Control control = NewControl();
+            control.Initialize();
+            try
+            {
+                control.Device.Set(enDeviceMode.BranelorDevice, enSourceType.SensorChip);
+                Assert.True(control.Device.SetChipPowerOn(false));
+                List<int> analog = control.Device.DataSource.Settings.InputStreamAnalog.Entities.GetIDs();
+                Assert.NotEmpty(analog);
+                Assert.Equal(analog, control.AnalogChannelView.Settings.SelectableEntities);
+            }
+            finally
+            {
+                control.Device.SetChipPowerOff();
+                control.PrepareExit();
+            }
+        }
     }
 }
