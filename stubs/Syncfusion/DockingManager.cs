@@ -1,7 +1,8 @@
 // Stand-in for Syncfusion's DockingManager (Syncfusion.Windows.Forms.Tools), which can't be had here.
 // It places each docked control so it is visible: the first one docked into the host control fills it,
 // later ones are docked at the host's edges (Top/Bottom/Left/Right) outside the earlier ones, and
-// Tabbed ones become tab pages, with their dock labels, beside their host.
+// Tabbed ones become tab pages, with their dock labels, beside their host; a control shows in one tab at
+// most, and leaves its tab when its docking is disabled.
 // Floating, dragging and saving the layout are not rebuilt.
 using System;
 using System.Collections.Generic;
@@ -48,6 +49,15 @@ namespace Syncfusion.Windows.Forms.Tools
     {
       if (!labels.ContainsKey(control))
         labels[control] = control.Text;
+      TabPage page;
+      if (!enable && pages.TryGetValue(control, out page))
+      {
+        // the control leaves the manager, and its tab goes with it
+        if (page.Parent is TabControl)
+          ((TabControl)page.Parent).TabPages.Remove(page);
+        pages.Remove(control);
+        labels.Remove(control);
+      }
     }
 
     public void SetDockLabel(Control control, string label)
@@ -141,6 +151,10 @@ namespace Syncfusion.Windows.Forms.Tools
 
     void AddPage(TabControl tabs, Control control)
     {
+      // a control docked again leaves its former tab: no control shows twice
+      TabPage old;
+      if (pages.TryGetValue(control, out old) && old.Parent is TabControl)
+        ((TabControl)old.Parent).TabPages.Remove(old);
       var page = new TabPage(labels.ContainsKey(control) ? labels[control] : control.Text);
       control.Dock = DockStyle.Fill;
       page.Controls.Add(control);
