@@ -2,7 +2,8 @@
 // can't be had here. It takes every call, keeps what is set and answers with plain values: a SuperSpeed
 // connection on an Intel root hub, a powered chip of type CHIP_CMOS_1EL, voltages as last set. After
 // StartDacq a timer raises ChannelDataEvent each time the set number of frames has passed at the set
-// rate, and the data calls hand out zero-filled samples for the set regions and enabled channels.
+// rate, and the data calls hand out zero-filled samples for the set regions and enabled channels. It starts
+// with a DSP high-pass and low-pass filter loaded.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -68,6 +69,15 @@ namespace Branelor.Usb
         {
             CMosMea = new CCMOSMeaFunctionNet();
             Stimulus = new CStimulusFunctionNet();
+
+            // the device holds its DSP filters from the start: a 1 Hz high pass and a 3.5 kHz low pass, second-order Bessel
+            var filters = new CFilterConfigurationNet(this);
+            filters.SetFilterParameter(DacqGroupChannelEnumNet.DACQ_GROUP_CHANNEL_INVERTING_AMPLIFIER, 1,
+                new BesselFilterHighPassNet(2, 2, 25000, 1, 1).GetBiQuads()[0], new BesselFilterHighPassNet(1, 1, 25000, 1, 1).GetBiQuads()[0],
+                new CFilterPropertyNet(1000, 2, FilterBandEnumNet.FILTER_BAND_HIGH_PASS, FilterFamilyEnumNet.FILTER_FAMILY_BESSEL, FilterTypeEnumNet.FILTER_TYPE_DSP, true));
+            filters.SetFilterParameter(DacqGroupChannelEnumNet.DACQ_GROUP_CHANNEL_INVERTING_AMPLIFIER, 2,
+                new BesselFilterLowPassNet(2, 2, 25000, 3500, 1).GetBiQuads()[0],
+                new CFilterPropertyNet(3500000, 2, FilterBandEnumNet.FILTER_BAND_LOW_PASS, FilterFamilyEnumNet.FILTER_FAMILY_BESSEL, FilterTypeEnumNet.FILTER_TYPE_DSP, true));
         }
 
         public CCMOSMeaFunctionNet CMosMea { get; private set; }
