@@ -2,8 +2,9 @@
 // can't be had here. It takes every call, keeps what is set and answers with plain values: a SuperSpeed
 // connection on an Intel root hub, a powered chip of type CHIP_CMOS_1EL, voltages as last set. After
 // StartDacq a timer raises ChannelDataEvent each time the set number of frames has passed at the set
-// rate, and the data calls hand out zero-filled samples for the set regions and enabled channels. It starts
-// with a DSP high-pass and low-pass filter loaded.
+// rate, and the data calls hand out samples for the set regions and enabled channels: the frames carry the
+// offset that the set ADC input offset gives, the channels zeros. It starts with a DSP high-pass and
+// low-pass filter loaded.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -207,9 +208,10 @@ namespace Branelor.Usb
             {
                 int sensors = (region.Value.Right - region.Value.Left + 1) * (region.Value.Bottom - region.Value.Top + 1);
                 var frames = new short[samples][];
+                short offset = CMosMea.SensorOffset;
                 for (int i = 0; i < samples; i++)
                 {
-                    frames[i] = new short[sensors];
+                    frames[i] = Enumerable.Repeat(offset, sensors).ToArray();
                 }
                 data.Add(region.Key, frames);
             }
@@ -282,7 +284,10 @@ namespace Branelor.Usb
 
         public void VOPSTimerSetResetTimes(uint resetDuration, uint repeatInterval, uint overwriteHighpass) { }
 
-        public void SetADCInputOffset(int offset) { }
+        // the sensors read 1 ADC unit per 100 µV that the ADC input offset (in µV) lies below 160 mV, where they read zero
+        private int adcInputOffset;
+        internal short SensorOffset { get { return (short)((160000 - adcInputOffset) / 100); } }
+        public void SetADCInputOffset(int offset) { adcInputOffset = offset; }
         public bool IsGateFloating() { return gateFloating; }
         public void SetGateFloating() { gateFloating = true; }
         public void SetGateToVOP() { gateFloating = false; }

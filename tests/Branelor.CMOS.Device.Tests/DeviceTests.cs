@@ -139,6 +139,22 @@ namespace Branelor.CMOS.Device.Tests
         }
 
         [Fact]
+        public void UsbDevice_SensorOffsetAdjustmentEndsAtTheInputOffsetWhereTheSensorsReadZero()
+        {
+            Device device = new Device();
+            device.Set(enDeviceMode.BranelorDevice, enSourceType.SensorChip);
+            Assert.True(device.SetChipPowerOn(false));
+            var finished = new ManualResetEventSlim();
+            device.EvtTaskState += e => { if (e.State == Device.enTaskState.FinishedSensorOffsetAdjustment) finished.Set(); };
+
+            device.AdjustSensorOffset();
+
+            Assert.True(finished.Wait(60000));
+            // the stand-in's sensors read zero at 160 mV, 1 ADC unit per 100 µV: the search ends within 50 units
+            Assert.InRange(device.SettingsDevice.ADCShift, 155000, 165000);
+        }
+
+        [Fact]
         public void Calibration_ConversionFactorFromTheHarmonicRegressionOfTheBathSine()
         {
             // 3000 mV peak-to-peak at 70 Hz: a period of 14280 µs, 119 samples at 120 µs
