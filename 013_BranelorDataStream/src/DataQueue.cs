@@ -42,6 +42,11 @@ namespace Branelor.DataStream
 
 		public void Start()
 		{
+			// a queue broken off ends its dispatch before it starts again
+			if (halt && dispatchThread != null)
+			{
+				dispatchThread.Join();
+			}
 			if (!Running)
 			{				
 				finish = false;
