@@ -1,5 +1,8 @@
+using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.Drawing;
+using System.IO;
 using System.Linq;
 using Branelor.CMOS.GuiTools;
 using Branelor.DataStream;
@@ -42,6 +45,25 @@ namespace Branelor.CMOS.GuiTools.Tests
 
             Assert.Equal(new Roi(5, 6, 3, 2), set.Settings.Values.Single().SensorRegion);
             Assert.Equal(new Roi(5, 6, 3, 2), view.Rois.Single());
+        }
+
+        [Fact]
+        public void VideoCreatorWritesTheFramesAddedToAnMp4OfTheSettingsSize()
+        {
+            string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".mp4");
+            var video = new VideoCreator();
+            video.Settings.FrameSize = new Size(320, 240);
+            video.Prepare(file);
+
+            video.Start();
+            for (int i = 0; i < 4; i++)
+            {
+                video.Add(new Bitmap(65, 65), i * 40000);
+            }
+            video.Stop();
+
+            var probe = Process.Start(new ProcessStartInfo("ffprobe", "-v error -count_frames -show_entries stream=width,height,nb_read_frames -of csv=p=0 " + file) { RedirectStandardOutput = true, UseShellExecute = false });
+            Assert.Equal("320,240,4", probe.StandardOutput.ReadToEnd().Trim());
         }
 
         [Fact]
