@@ -455,10 +455,10 @@ namespace Branelor.CMOS.Device
 
         private void OnTimerDataTick(object o)
         {
-            if (!this.running)
-                return;
             lock (this.lockObject)
             {
+                if (!this.running)
+                    return;
                 if (EvtData != null)
                     EvtData();
             }
