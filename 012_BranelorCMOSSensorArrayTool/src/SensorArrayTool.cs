@@ -173,6 +173,8 @@ namespace Branelor.CMOS.SensorArrayTool
 						i++;
 					}
 				}
+				if (i > 0)
+					Array.Resize(ref valArray, i);
 
 
 				if (valueType == enSensorValueType.ConversionFactor)
