@@ -979,6 +979,13 @@ namespace Branelor.CMOS.Device
         private void InitializeDataFile()
         {
             Settings.ClearInputStreams();
+            Settings.OutputStreamAnalog.Entities.Clear();
+            Settings.OutputStreamDigital.Entities.Clear();
+            Settings.OutputStreamCurrent.Entities.Clear();
+            Settings.OutputStreamTemperature.Entities.Clear();
+            Settings.OutputStreamStgSideband.Entities.Clear();
+            Settings.OutputStreamStgWaveform.Entities.Clear();
+            Settings.OutputStreamAcquisitionInfo.Entities.Clear();
         }
         private long GetConversioFactor(DacqGroupChannelEnumNet groupType)
         {

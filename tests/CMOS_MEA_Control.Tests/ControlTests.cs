@@ -11,6 +11,7 @@ using Branelor.CMOS.GuiTools;
 using Branelor.CMOS.SensorArrayTool;
 using Branelor.DataStream;
 using Xunit;
+using Forms = System.Windows.Forms;
 using H5Reader = Branelor.Hdf5.FileIO.Reader;
 
 namespace CMOS_MEA_Control.Tests
@@ -152,6 +153,59 @@ namespace CMOS_MEA_Control.Tests
             finally
             {
                 control.Device.SetChipPowerOff();
+                control.PrepareExit();
+            }
+        }
+
+        [Fact]
+        public void SimulatorThenDataFile_ReplaysTheFileFrames()
+        {
+            Control control = NewControl();
+            control.Initialize();
+            try
+            {
+                // a recording made with the Recorder from the simulator, the chip switched off
+                control.Device.Set(enDeviceMode.Simulation, enSourceType.Simulator);
+                Assert.True(control.Device.SetChipPowerOn(true));
+                control.Device.DataSource.StartAcq();
+                ManualResetEvent off = new ManualResetEvent(false);
+                control.Recorder.EvtState += e => { if (e.State == Recorder.enState.Off) off.Set(); };
+                MethodInfo record = typeof(UIRecorder).GetMethod("SendCommand", BindingFlags.NonPublic | BindingFlags.Instance);
+                record.Invoke(control.Recorder.UserInterface, new object[] { UIRecorder.enCommand.RecordOnOff });
+                WaitFor(() => control.State == Control.enAppState.Recording);
+                Thread.Sleep(500);
+                record.Invoke(control.Recorder.UserInterface, new object[] { UIRecorder.enCommand.RecordOnOff });
+                Assert.True(off.WaitOne(10000));
+                control.Device.DataSource.StopAcq();
+                // the data source ends the packet it dispatches
+                Thread.Sleep(500);
+                control.Device.SetChipPowerOff();
+
+                // Setup > Device > Data File; the power-on button opens the file dialog, where the recording is picked
+                control.Device.Set(enDeviceMode.Simulation, enSourceType.DataFile);
+                string file = control.Recorder.CurrentFileName + "." + Branelor.CMOS.Base.FileExtensions.ControlRawData;
+                Forms.Timer pick = new Forms.Timer { Interval = 200 };
+                pick.Tick += (sender, e) =>
+                {
+                    Forms.ComboBox name = Forms.Application.OpenForms.Cast<Forms.Form>().SelectMany(f => f.Controls.OfType<Forms.ComboBox>()).FirstOrDefault(c => c.DropDownStyle == Forms.ComboBoxStyle.DropDown);
+                    if (name != null)
+                    {
+                        pick.Stop();
+                        name.Text = file;
+                        ((Forms.Button)name.FindForm().AcceptButton).PerformClick();
+                    }
+                };
+                pick.Start();
+                Assert.True(control.Device.SetChipPowerOn(true));
+                int frames = 0;
+                control.Device.DataSource.EvtFrameDataBlock += e => Interlocked.Add(ref frames, e.DataPackets.Values.Sum(b => b.Dims[0]));
+                control.Device.DataSource.StartAcq();
+                WaitFor(() => frames >= 4000);
+            }
+            finally
+            {
+                // the chip stays on: a replay tick still running after Stop would find the frames it replays gone
+                control.Device.DataSource.StopAcq();
                 control.PrepareExit();
             }
         }
