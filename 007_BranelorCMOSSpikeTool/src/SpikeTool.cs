@@ -847,8 +847,8 @@ namespace Branelor.CMOS.SpikeTool
          #region Accumulate time stamps
          lock (this.accumulatedSpikeTimeStamps)
          {
-            // accumulate all new timestamps
-            foreach (int id in spikes.Keys)
+            // accumulate all new timestamps; packets queued before the table was rebuilt (chip off) may hold sensors it lacks
+            foreach (int id in spikes.Keys.Where(this.accumulatedSpikeTimeStamps.ContainsKey))
             {
                for (int i = 0; i < spikes[id].Count; i++)
                {

@@ -209,5 +209,48 @@ namespace CMOS_MEA_Control.Tests
                 control.PrepareExit();
             }
         }
+
+        [Fact]
+        public void DeviceThenSimulator_SpikeToolOn_DeliversSpikes()
+        {
+            Control control = NewControl();
+            control.Initialize();
+            try
+            {
+                // a simulator run with the spike tool on, stopped and the chip switched off while the spike tool,
+                // seconds behind the source, still holds packets in its queue
+                control.Device.Set(enDeviceMode.Simulation, enSourceType.Simulator);
+                Assert.True(control.Device.SetChipPowerOn(true));
+                control.SpikeTool.On = true;
+                int spikes = 0;
+                long queued = -1;
+                control.SpikeTool.EvtSpikeData += e => Interlocked.Add(ref spikes, e.DataPacket.Spikes.Values.Sum(l => l.Count));
+                control.SpikeTool.EvtQueueWatchdog += e => queued = e.DataQueueSize;
+                control.Device.DataSource.StartAcq();
+                WaitFor(() => spikes > 0);
+                control.Device.DataSource.StopAcq();
+                // the data source ends the packet it dispatches
+                Thread.Sleep(500);
+                control.Device.SetChipPowerOff();
+                WaitFor(() => queued == 0);
+
+                // device mode: chip on, Settings > Save as Defaults, chip off; Setup > Device > Simulator, chip on, Start
+                control.Device.Set(enDeviceMode.BranelorDevice, enSourceType.SensorChip);
+                Assert.True(control.Device.SetChipPowerOn(false));
+                Assert.True(control.TemplateIO.Write(control.DefaultTemplateFile));
+                control.Device.SetChipPowerOff();
+                control.Device.Set(enDeviceMode.Simulation, enSourceType.Simulator);
+                Assert.True(control.Device.SetChipPowerOn(true));
+                spikes = 0;
+                control.Device.DataSource.StartAcq();
+                WaitFor(() => spikes > 0);
+            }
+            finally
+            {
+                control.Device.DataSource.StopAcq();
+                control.Device.SetChipPowerOff();
+                control.PrepareExit();
+            }
+        }
     }
 }
