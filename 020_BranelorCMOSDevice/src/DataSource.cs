@@ -850,6 +850,7 @@ namespace Branelor.CMOS.Device
 
         private void InitializeSimulator()
         {
+            InfoFrame chipFrame = Settings.InputStreamFrame.Entities.GetItem(Settings.ChipFrameID);
             Settings.ClearInputStreams();
             simulator.ConversionFactor = 1000;
             simulator.NoisePeak2Peak = 100000;
@@ -879,7 +880,7 @@ namespace Branelor.CMOS.Device
                     LowPassFilterOrder = -1,
                     LowPassFilterCutOffFrequency = -1
                 };
-                frames.Add(frame);
+                frames.Add(chipFrame ?? frame);
             }
             Settings.InputStreamFrame.Entities.AddRange(frames);
 

@@ -252,5 +252,29 @@ namespace CMOS_MEA_Control.Tests
                 control.PrepareExit();
             }
         }
+
+        [Fact]
+        public void OpenTemplate_SimulatedChipOn_KeepsTheConversionFactors()
+        {
+            Control control = NewControl();
+            control.Initialize();
+            try
+            {
+                control.Device.Set(enDeviceMode.Simulation, enSourceType.Simulator);
+                Assert.True(control.Device.SetChipPowerOn(true));
+                string file = Path.Combine(control.SettingsApp.DefaultTemplateFolder, "t." + Branelor.CMOS.Base.FileExtensions.ContolTemplate);
+                Assert.True(control.TemplateIO.Write(file));
+                long[,] factors = (long[,])control.Device.DataSource.Settings.OutputStreamFrame.Entities[1].SensorConversionFactors.Clone();
+
+                // File > Open Template
+                Assert.True(control.TemplateIO.Read(file));
+                Assert.Equal(factors, control.Device.DataSource.Settings.OutputStreamFrame.Entities[1].SensorConversionFactors);
+            }
+            finally
+            {
+                control.Device.SetChipPowerOff();
+                control.PrepareExit();
+            }
+        }
     }
 }
