@@ -619,7 +619,7 @@ namespace Branelor.CMOS.FileIO
                                             if (StreamRecordInfo.ContainsKey(stream))
                                             {
                                                 UpdateStreamRecording(type, stream);
-                                                StreamRecordInfo[stream].RecordMode = mode;
+                                                SetStreamRecordMode(stream, mode);
                                             }
                                             break;
                                         }

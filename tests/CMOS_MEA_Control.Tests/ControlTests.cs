@@ -50,6 +50,19 @@ namespace CMOS_MEA_Control.Tests
             ((Delegate)view.GetType().GetField(evt, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(view)).DynamicInvoke(args);
         }
 
+        // the recorder's Record button, on and, after a while, off
+        static void Record(Control control, int milliseconds)
+        {
+            ManualResetEvent off = new ManualResetEvent(false);
+            control.Recorder.EvtState += e => { if (e.State == Recorder.enState.Off) off.Set(); };
+            MethodInfo record = typeof(UIRecorder).GetMethod("SendCommand", BindingFlags.NonPublic | BindingFlags.Instance);
+            record.Invoke(control.Recorder.UserInterface, new object[] { UIRecorder.enCommand.RecordOnOff });
+            WaitFor(() => control.State == Control.enAppState.Recording);
+            Thread.Sleep(milliseconds);
+            record.Invoke(control.Recorder.UserInterface, new object[] { UIRecorder.enCommand.RecordOnOff });
+            Assert.True(off.WaitOne(10000));
+        }
+
         static T Find<T>(System.Windows.Forms.Control parent) where T : System.Windows.Forms.Control =>
             parent.Controls.OfType<T>().FirstOrDefault() ?? parent.Controls.Cast<System.Windows.Forms.Control>().Select(Find<T>).FirstOrDefault(c => c != null);
 
@@ -72,15 +85,7 @@ namespace CMOS_MEA_Control.Tests
                 control.Device.DataSource.StartAcq();
                 Assert.Equal(Control.enAppState.Acquiering, control.State);
 
-                // the recorder's Record button, on and off
-                ManualResetEvent off = new ManualResetEvent(false);
-                control.Recorder.EvtState += e => { if (e.State == Recorder.enState.Off) off.Set(); };
-                MethodInfo record = typeof(UIRecorder).GetMethod("SendCommand", BindingFlags.NonPublic | BindingFlags.Instance);
-                record.Invoke(control.Recorder.UserInterface, new object[] { UIRecorder.enCommand.RecordOnOff });
-                WaitFor(() => control.State == Control.enAppState.Recording);
-                Thread.Sleep(1000);
-                record.Invoke(control.Recorder.UserInterface, new object[] { UIRecorder.enCommand.RecordOnOff });
-                Assert.True(off.WaitOne(10000));
+                Record(control, 1000);
 
                 WaitFor(() => spikePackets > 0 && control.ActivityTool.GetSensorActivity().Count == 48);
                 // the sensor array tool's "fetch from activity tool": Control hands it the activity, which it maps
@@ -121,9 +126,14 @@ namespace CMOS_MEA_Control.Tests
 
                 Assert.True(control.TemplateIO.Read(file));
                 Assert.Equal(Branelor.CMOS.Tools.enActivityType.SpikeCount, control.ActivityTool.Settings.ActivityType);
+                // a recording after the template: the recorder writes the streams the template leaves switched on
+                control.Device.DataSource.StartAcq();
+                Record(control, 500);
             }
             finally
             {
+                control.Device.DataSource.StopAcq();
+                Thread.Sleep(500);
                 control.Device.SetChipPowerOff();
                 control.PrepareExit();
             }
@@ -168,14 +178,7 @@ namespace CMOS_MEA_Control.Tests
                 control.Device.Set(enDeviceMode.Simulation, enSourceType.Simulator);
                 Assert.True(control.Device.SetChipPowerOn(true));
                 control.Device.DataSource.StartAcq();
-                ManualResetEvent off = new ManualResetEvent(false);
-                control.Recorder.EvtState += e => { if (e.State == Recorder.enState.Off) off.Set(); };
-                MethodInfo record = typeof(UIRecorder).GetMethod("SendCommand", BindingFlags.NonPublic | BindingFlags.Instance);
-                record.Invoke(control.Recorder.UserInterface, new object[] { UIRecorder.enCommand.RecordOnOff });
-                WaitFor(() => control.State == Control.enAppState.Recording);
-                Thread.Sleep(500);
-                record.Invoke(control.Recorder.UserInterface, new object[] { UIRecorder.enCommand.RecordOnOff });
-                Assert.True(off.WaitOne(10000));
+                Record(control, 500);
                 control.Device.DataSource.StopAcq();
                 // the data source ends the packet it dispatches
                 Thread.Sleep(500);
