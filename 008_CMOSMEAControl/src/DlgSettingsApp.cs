@@ -1,11 +1,13 @@
 using System;
 using System.Drawing;
+using System.IO;
 using System.Windows.Forms;
 
 namespace CMOS_MEA_Control
 {
   /// <summary>
   /// Edits the application settings: the default folders and the flags. OK writes the settings file.
+  /// The dialog closes only with three existing folders: the ones entered on OK, the settings' own otherwise.
   /// </summary>
   public class DlgSettingsApp : Form
   {
@@ -66,6 +68,8 @@ namespace CMOS_MEA_Control
 
     void OnButtonOKClick(object sender, EventArgs e)
     {
+      if (FolderMissing(textBoxRawDataFolder.Text, textBoxTemplateFolder.Text, textBoxStimulationFileFolder.Text))
+        return;
       settings.DefaultRawDataFolder = textBoxRawDataFolder.Text;
       settings.DefaultTemplateFolder = textBoxTemplateFolder.Text;
       settings.DefaultStimulationFileFolder = textBoxStimulationFileFolder.Text;
@@ -78,6 +82,24 @@ namespace CMOS_MEA_Control
         return;
       }
       DialogResult = DialogResult.OK;
+    }
+
+    protected override void OnFormClosing(FormClosingEventArgs e)
+    {
+      if (DialogResult != DialogResult.OK && FolderMissing(settings.DefaultRawDataFolder, settings.DefaultTemplateFolder, settings.DefaultStimulationFileFolder))
+        e.Cancel = true;
+      base.OnFormClosing(e);
+    }
+
+    /// <summary>
+    /// Tells the user the first of the raw data, template and stimulation file folders that does not exist.
+    /// </summary>
+    bool FolderMissing(params string[] folders)
+    {
+      int missing = Array.FindIndex(folders, folder => !Directory.Exists(folder));
+      if (missing >= 0)
+        MessageBox.Show(new[] { "Raw Data Folder", "Template Folder", "Stimulation File Folder" }[missing] + " does not exist.", Text);
+      return missing >= 0;
     }
   }
 }
