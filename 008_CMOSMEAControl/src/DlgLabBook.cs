@@ -34,6 +34,7 @@ namespace CMOS_MEA_Control
         if (property.Name == "Notes")
         {
           textBox.Multiline = true;
+          textBox.AcceptsReturn = true;
           textBox.Height = 60;
         }
         Controls.Add(new Label { Text = property.Name, Location = new Point(12, top + 3), AutoSize = true });
