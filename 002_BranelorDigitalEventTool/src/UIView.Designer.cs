@@ -99,10 +99,11 @@ namespace Branelor.DigitalEventTool
             // 
             // flowLayoutPanelBits
             // 
+            this.flowLayoutPanelBits.AutoScroll = true;
             this.flowLayoutPanelBits.Dock = System.Windows.Forms.DockStyle.Top;
             this.flowLayoutPanelBits.Location = new System.Drawing.Point(0, 25);
             this.flowLayoutPanelBits.Name = "flowLayoutPanelBits";
-            this.flowLayoutPanelBits.Size = new System.Drawing.Size(560, 60);
+            this.flowLayoutPanelBits.Size = new System.Drawing.Size(560, 78);
             this.flowLayoutPanelBits.TabIndex = 1;
             this.flowLayoutPanelBits.WrapContents = false;
             // 
