@@ -282,6 +282,7 @@ namespace Branelor.CMOS.Activity
          this.contextMenuStripActivitySelection.Name = "contextMenuStripActivitySelection";
          this.contextMenuStripActivitySelection.OwnerItem = this.toolStripDropDownButtonActivity;
          this.contextMenuStripActivitySelection.Size = new System.Drawing.Size(61, 4);
+         this.contextMenuStripActivitySelection.ItemClicked += new System.Windows.Forms.ToolStripItemClickedEventHandler(this.OnToolStripButtonActivityDropDownItemClicked);
          // 
          // toolStripSeparatorThreshold
          // 
@@ -362,7 +363,6 @@ namespace Branelor.CMOS.Activity
          this.toolStripDropDownButtonActivity.Name = "toolStripDropDownButtonActivity";
          this.toolStripDropDownButtonActivity.Size = new System.Drawing.Size(29, 32);
          this.toolStripDropDownButtonActivity.Text = "toolStripDropDownButton1";
-         this.toolStripDropDownButtonActivity.DropDownItemClicked += new System.Windows.Forms.ToolStripItemClickedEventHandler(this.OnToolStripButtonActivityDropDownItemClicked);
          // 
          // toolStripButtonUpdateStdDevMeasure
          // 
