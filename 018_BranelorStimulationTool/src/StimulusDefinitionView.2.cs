@@ -405,8 +405,9 @@ namespace Branelor.StimulationTool
             {
                 if (Math.Abs(e.Location.X - mouseDownLocation.X) > 10 || Math.Abs(e.Location.Y - mouseDownLocation.Y) > 10)
                 {
-                    ((PrimitiveItem)sender).DoDragDrop((PrimitiveItem)sender, DragDropEffects.Copy);
+                    // cleared before the drag: under Mono its loop hands further moves to this item, which would start a second drag
                     mouseDownOnPaletteItem = false;
+                    ((PrimitiveItem)sender).DoDragDrop((PrimitiveItem)sender, DragDropEffects.Copy);
                 }
             }
         }
@@ -438,8 +439,9 @@ namespace Branelor.StimulationTool
             {
                 if (Math.Abs(e.Location.X - mouseDownLocation.X) > 10 || Math.Abs(e.Location.Y - mouseDownLocation.Y) > 10)
                 {
-                    ((PrimitiveItem)sender).DoDragDrop((PrimitiveItem)sender, DragDropEffects.Copy | DragDropEffects.Move);
+                    // cleared before the drag, as for palette items
                     mouseDownOnPrimitiveItem = false;
+                    ((PrimitiveItem)sender).DoDragDrop((PrimitiveItem)sender, DragDropEffects.Copy | DragDropEffects.Move);
                     flowLayoutPanelStimulus.AllowDrop = true;
                 }
             }

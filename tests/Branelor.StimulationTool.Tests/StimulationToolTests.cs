@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
 using System.Xml;
 using Branelor.InstrumentBase;
 using Xunit;
@@ -83,6 +85,21 @@ namespace Branelor.StimulationTool.Tests
             var step = p.GetAsStep();
             Assert.All(step, d => Assert.InRange(d.Value, 0, 100000));
             Assert.Equal(100000, step.Max(d => d.Value));
+        }
+
+        [Fact]
+        public void DropFromThePaletteAddsThePrimitiveToTheStimulus()
+        {
+            var s = new SettingsStimulator(1) { Tick = 20, Range = 2000000 };
+            var view = new StimulusDefinitionView(s);
+            view.InitializePalettePanel(new List<enPrimitiveType> { enPrimitiveType.Sinus });
+            Control palette = view.Controls.Find("flowLayoutPanelPalette", true).Single();
+            Control sequence = view.Controls.Find("flowLayoutPanelStimulus", true).Single();
+            // the palette item dropped on the sequence panel's empty space
+            var drop = new DragEventArgs(new DataObject(palette.Controls[0]), 0, -1, -1, DragDropEffects.Copy, DragDropEffects.Copy);
+            typeof(Control).GetMethod("OnDragDrop", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(sequence, new object[] { drop });
+            Assert.Equal(enPrimitiveType.Sinus, s.GetPrimitive(s.GetPrimitiveCount() - 1).PrimitiveType);
+            Assert.Single(sequence.Controls);
         }
 
         [Fact]
