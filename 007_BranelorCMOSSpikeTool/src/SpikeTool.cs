@@ -456,6 +456,8 @@ namespace Branelor.CMOS.SpikeTool
 
       private void OnSettingsEvtInputStreamFrameEntities()
       {
+         // packets queued for the former frames are dropped with the table they were detected for
+         this.ClearQueue();
          lock (this.accumulatedSpikeTimeStamps)
          {
             this.accumulatedSpikeTimeStamps.Clear();
@@ -847,7 +849,7 @@ namespace Branelor.CMOS.SpikeTool
          #region Accumulate time stamps
          lock (this.accumulatedSpikeTimeStamps)
          {
-            // accumulate all new timestamps; packets queued before the table was rebuilt (chip off) may hold sensors it lacks
+            // accumulate all new timestamps; a packet in dispatch while the table was rebuilt (chip off) may hold sensors it lacks
             foreach (int id in spikes.Keys.Where(this.accumulatedSpikeTimeStamps.ContainsKey))
             {
                for (int i = 0; i < spikes[id].Count; i++)

@@ -119,6 +119,9 @@ namespace Branelor.DataStream
 
 					lock (dataQueue)
 					{
+						// a Clear since the count leaves nothing to hand out
+						if (dataQueue.Count == 0)
+							continue;
 						data = dataQueue.Dequeue();
 					}
 

@@ -50,6 +50,14 @@ namespace CMOS_MEA_Control.Tests
             ((Delegate)view.GetType().GetField(evt, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(view)).DynamicInvoke(args);
         }
 
+        // the device view's Stop and chip power-off buttons; the data source ends the packet it dispatches in between
+        internal static void StopAndPowerOff(Control control)
+        {
+            control.Device.DataSource.StopAcq();
+            Thread.Sleep(500);
+            control.Device.SetChipPowerOff();
+        }
+
         // the recorder's Record button, on and, after a while, off
         static void Record(Control control, int milliseconds)
         {
@@ -103,8 +111,7 @@ namespace CMOS_MEA_Control.Tests
             }
             finally
             {
-                control.Device.DataSource.StopAcq();
-                control.Device.SetChipPowerOff();
+                StopAndPowerOff(control);
                 control.PrepareExit();
             }
         }
@@ -132,9 +139,7 @@ namespace CMOS_MEA_Control.Tests
             }
             finally
             {
-                control.Device.DataSource.StopAcq();
-                Thread.Sleep(500);
-                control.Device.SetChipPowerOff();
+                StopAndPowerOff(control);
                 control.PrepareExit();
             }
         }
@@ -179,10 +184,7 @@ namespace CMOS_MEA_Control.Tests
                 Assert.True(control.Device.SetChipPowerOn(true));
                 control.Device.DataSource.StartAcq();
                 Record(control, 500);
-                control.Device.DataSource.StopAcq();
-                // the data source ends the packet it dispatches
-                Thread.Sleep(500);
-                control.Device.SetChipPowerOff();
+                StopAndPowerOff(control);
 
                 // Setup > Device > Data File; the power-on button opens the file dialog, where the recording is picked
                 control.Device.Set(enDeviceMode.Simulation, enSourceType.DataFile);
@@ -231,10 +233,7 @@ namespace CMOS_MEA_Control.Tests
                 control.SpikeTool.EvtQueueWatchdog += e => queued = e.DataQueueSize;
                 control.Device.DataSource.StartAcq();
                 WaitFor(() => spikes > 0);
-                control.Device.DataSource.StopAcq();
-                // the data source ends the packet it dispatches
-                Thread.Sleep(500);
-                control.Device.SetChipPowerOff();
+                StopAndPowerOff(control);
                 WaitFor(() => queued == 0);
 
                 // device mode: chip on, Settings > Save as Defaults, chip off; Setup > Device > Simulator, chip on, Start
@@ -250,8 +249,7 @@ namespace CMOS_MEA_Control.Tests
             }
             finally
             {
-                control.Device.DataSource.StopAcq();
-                control.Device.SetChipPowerOff();
+                StopAndPowerOff(control);
                 control.PrepareExit();
             }
         }

@@ -52,8 +52,7 @@ namespace CMOS_MEA_Control.Tests
             }
             finally
             {
-                control.Device.DataSource.StopAcq();
-                control.Device.SetChipPowerOff();
+                ControlTests.StopAndPowerOff(control);
                 control.PrepareExit();
             }
         }
