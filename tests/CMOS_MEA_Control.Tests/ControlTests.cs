@@ -187,6 +187,8 @@ namespace CMOS_MEA_Control.Tests
                 StopAndPowerOff(control);
 
                 // Setup > Device > Data File; the power-on button opens the file dialog, where the recording is picked
+                // Mono's file dialog falls back to the desktop folder when the folder it last used is gone
+                Directory.CreateDirectory(Environment.GetFolderPath(Environment.SpecialFolder.DesktopDirectory));
                 control.Device.Set(enDeviceMode.Simulation, enSourceType.DataFile);
                 string file = control.Recorder.CurrentFileName + "." + Branelor.CMOS.Base.FileExtensions.ControlRawData;
                 Forms.Timer pick = new Forms.Timer { Interval = 200 };
