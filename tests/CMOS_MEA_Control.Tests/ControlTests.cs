@@ -71,7 +71,7 @@ namespace CMOS_MEA_Control.Tests
             Assert.True(off.WaitOne(10000));
         }
 
-        static T Find<T>(System.Windows.Forms.Control parent) where T : System.Windows.Forms.Control =>
+        internal static T Find<T>(System.Windows.Forms.Control parent) where T : System.Windows.Forms.Control =>
             parent.Controls.OfType<T>().FirstOrDefault() ?? parent.Controls.Cast<System.Windows.Forms.Control>().Select(Find<T>).FirstOrDefault(c => c != null);
 
         [Fact]
@@ -130,9 +130,12 @@ namespace CMOS_MEA_Control.Tests
                 control.ActivityTool.Settings.ActivityType = Branelor.CMOS.Tools.enActivityType.SpikeCount;
                 Assert.True(control.TemplateIO.Write(file));
                 control.ActivityTool.Settings.ActivityType = Branelor.CMOS.Tools.enActivityType.MaxAmplitude;
+                long[,] factors = (long[,])control.Device.DataSource.Settings.OutputStreamFrame.Entities[1].SensorConversionFactors.Clone();
 
                 Assert.True(control.TemplateIO.Read(file));
                 Assert.Equal(Branelor.CMOS.Tools.enActivityType.SpikeCount, control.ActivityTool.Settings.ActivityType);
+                // the frames keep the conversion factors of the calibration at chip on
+                Assert.Equal(factors, control.Device.DataSource.Settings.OutputStreamFrame.Entities[1].SensorConversionFactors);
                 // a recording after the template: the recorder writes the streams the template leaves switched on
                 control.Device.DataSource.StartAcq();
                 Record(control, 500);
@@ -252,30 +255,6 @@ namespace CMOS_MEA_Control.Tests
             finally
             {
                 StopAndPowerOff(control);
-                control.PrepareExit();
-            }
-        }
-
-        [Fact]
-        public void OpenTemplate_SimulatedChipOn_KeepsTheConversionFactors()
-        {
-            Control control = NewControl();
-            control.Initialize();
-            try
-            {
-                control.Device.Set(enDeviceMode.Simulation, enSourceType.Simulator);
-                Assert.True(control.Device.SetChipPowerOn(true));
-                string file = Path.Combine(control.SettingsApp.DefaultTemplateFolder, "t." + Branelor.CMOS.Base.FileExtensions.ContolTemplate);
-                Assert.True(control.TemplateIO.Write(file));
-                long[,] factors = (long[,])control.Device.DataSource.Settings.OutputStreamFrame.Entities[1].SensorConversionFactors.Clone();
-
-                // File > Open Template
-                Assert.True(control.TemplateIO.Read(file));
-                Assert.Equal(factors, control.Device.DataSource.Settings.OutputStreamFrame.Entities[1].SensorConversionFactors);
-            }
-            finally
-            {
-                control.Device.SetChipPowerOff();
                 control.PrepareExit();
             }
         }

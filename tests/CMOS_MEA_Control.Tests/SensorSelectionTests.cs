@@ -48,7 +48,7 @@ namespace CMOS_MEA_Control.Tests
                 control.Device.DataSource.StartAcq();
                 WaitFor(() => control.ActivityTool.GetSensorActivity().Count == 65 * 65);
                 Press(control.SensorArrayTool.View, SensorArrayToolView.enCommand.SwitchToSensorSelectionTool);
-                test(control, FindField(control.SensorArrayTool.View));
+                test(control, ControlTests.Find<MeaField>(control.SensorArrayTool.View));
             }
             finally
             {
@@ -56,9 +56,6 @@ namespace CMOS_MEA_Control.Tests
                 control.PrepareExit();
             }
         }
-
-        static MeaField FindField(System.Windows.Forms.Control parent) =>
-            parent.Controls.OfType<MeaField>().FirstOrDefault() ?? parent.Controls.Cast<System.Windows.Forms.Control>().Select(FindField).FirstOrDefault(c => c != null);
 
         [Fact]
         public void FetchFromActivityTool_MapShowsTheActivity()
