@@ -1,4 +1,5 @@
 using System;
+using System.Drawing;
 using System.Windows.Forms;
 
 namespace Branelor.FormsTools
@@ -49,6 +50,11 @@ namespace Branelor.FormsTools
         {
             get { return NumericUpDownControl.DecimalPlaces; }
             set { NumericUpDownControl.DecimalPlaces = value; }
+        }
+
+        public override Size GetPreferredSize(Size constrainingSize)
+        {
+            return AutoSize ? base.GetPreferredSize(constrainingSize) : Size;
         }
 
         protected override void OnSubscribeControlEvents(Control control)
