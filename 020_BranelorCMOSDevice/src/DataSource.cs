@@ -584,7 +584,7 @@ namespace Branelor.CMOS.Device
             }
             else if (Settings.SourceType == enSourceType.DataFile)
             {
-                InitializeDataFile();
+                DataFileUpdate();
             }
         }
 

@@ -176,7 +176,7 @@ namespace CMOS_MEA_Control.Tests
         }
 
         [Fact]
-        public void SimulatorThenDataFile_ReplaysTheFileFrames()
+        public void SimulatorThenDataFile_ReplaysTheFileFramesAfterATemplate()
         {
             Control control = NewControl();
             control.Initialize();
@@ -207,6 +207,10 @@ namespace CMOS_MEA_Control.Tests
                 };
                 pick.Start();
                 Assert.True(control.Device.SetChipPowerOn(true));
+                // File > Save Template and Open Template with the file open: the replay keeps the file's frames
+                string template = Path.Combine(control.SettingsApp.DefaultTemplateFolder, "t." + Branelor.CMOS.Base.FileExtensions.ContolTemplate);
+                Assert.True(control.TemplateIO.Write(template));
+                Assert.True(control.TemplateIO.Read(template));
                 int frames = 0;
                 control.Device.DataSource.EvtFrameDataBlock += e => Interlocked.Add(ref frames, e.DataPackets.Values.Sum(b => b.Dims[0]));
                 control.Device.DataSource.StartAcq();
