@@ -54,7 +54,7 @@ namespace Branelor.FormsTools
 
         public override Size GetPreferredSize(Size constrainingSize)
         {
-            return AutoSize ? base.GetPreferredSize(constrainingSize) : Size;
+            return Size;
         }
 
         protected override void OnSubscribeControlEvents(Control control)
