@@ -110,6 +110,7 @@ namespace Branelor.CMOS.Tools
         public void Initialize()
         {
             results = new Dictionary<int, RawDataPacket<int>>();
+            sumFrames = new Int32[] { };
             InitializeWorker();
             foreach (int id in SensorRois.Keys)
             {
