@@ -150,6 +150,8 @@ namespace Branelor.CMOS.Tools
 
             Initialize();
 
+            spikeTimeStamps.Clear();
+            lastSpikeTimeStamp.Clear();
             for (int i = 0; i < sensors; i++)
             {
                 signalSTD[i] = new AveResult();
