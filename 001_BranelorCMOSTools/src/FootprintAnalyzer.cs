@@ -514,7 +514,7 @@ namespace Branelor.CMOS.Tools
                 edges.Add(sensorID.ID, new List<Tuple<int, double>>());
                 foreach (var adjacentSensor in adjacentSensors)
                 {
-                    double distance = scores[sensorID.Index] - scores[adjacentSensor.Index];
+                    double distance = Math.Abs(scores[sensorID.Index] - scores[adjacentSensor.Index]);
                     if (Math.Abs(scores[sensorID.Index]) < outsideScoreThreshold && Math.Abs(scores[adjacentSensor.Index]) < outsideScoreThreshold)
                     {
                         int adjacentXPos = SettingsCMosMea.GetSensorInfo(adjacentSensor.ID).GridX;
