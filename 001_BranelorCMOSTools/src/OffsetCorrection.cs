@@ -114,7 +114,7 @@ namespace Branelor.CMOS.Tools
             short offset = Get(sensorID);
             for (int i = 0; i < trace.Length; i++)
             {
-                correctedTrace[i] = (short)(trace[i] - offset);
+                correctedTrace[i] = (short)System.Math.Max(short.MinValue, System.Math.Min(short.MaxValue, trace[i] - offset));
             }
             return correctedTrace;
         }
@@ -127,14 +127,21 @@ namespace Branelor.CMOS.Tools
                 var x = SettingsCMosMea.GetSensorInfo(sensorID).GridX;
                 var y = SettingsCMosMea.GetSensorInfo(sensorID).GridY;
                 int roiID = 0;
+                bool roiFound = false;
                 List<DataSpike> correctedTrace = new List<DataSpike>();
                 foreach (var id in sensorRois.Keys)
                 {
                     if (sensorRois[id].Frame.Containes(x,y))
                     {
                         roiID = id;
+                        roiFound = true;
                         break;
                     }
+                }
+                if (!roiFound)
+                {
+                    correctedSpikes.Add(sensorID, spikes[sensorID]);
+                    continue;
                 }
                 double offset = Get(x, y)*sensorRois[roiID].GetSensorConversionFactor(x,y);
                 foreach(var spike in spikes[sensorID])
