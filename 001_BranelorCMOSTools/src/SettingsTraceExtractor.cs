@@ -53,7 +53,10 @@ namespace Branelor.CMOS.Tools
 
 		public bool HasRoi(int id)
 		{
-			return Rois.ContainsKey(id);
+			lock(UpdateSettings)
+			{
+				return Rois.ContainsKey(id);
+			}
 		}
 		public void AddRoi(int id, List<InfoSensor> sensors)
 		{
