@@ -112,13 +112,13 @@ namespace Branelor.CMOS.Tools
               results.SpikeRates.Add(from, spikeRate);
 
               // detect departure
-              if (previousSpikeRate < Settings.Threshold && spikeRate > Settings.Threshold)
+              if (previousSpikeRate <= Settings.Threshold && spikeRate > Settings.Threshold)
               {
                   results.Crossings.Add(from, SettingsSpikeEventDetector.EventIDposThresholdCrossing);
             }
 
               // detect falling
-              if (previousSpikeRate > Settings.Threshold && spikeRate < Settings.Threshold)
+              if (previousSpikeRate > Settings.Threshold && spikeRate <= Settings.Threshold)
               {
                   results.Crossings.Add(from, SettingsSpikeEventDetector.EventIDnegThresholdCrossing);
               }
