@@ -91,13 +91,15 @@ namespace Branelor.CMOS.Tools
                  {
                      stas.Sum(sourceInfo.ID, roiID, block, timeStamp, -Settings.PreSpikeInterval, Settings.PostSpikeInterval);
 
-                     progressCounter++;
-                     progress?.Report(progressCounter * 100 / ids.Count);
                      if (cancellationToken.IsCancellationRequested)
                      {
                          loopstate.Stop();
+                         return;
                      }
                  }
+
+                 int processedUnits = Interlocked.Increment(ref progressCounter);
+                 progress?.Report(processedUnits * 100 / ids.Count);
              });
         }
     }
