@@ -132,7 +132,9 @@ namespace Branelor.DigitalEventTool
 		/// </summary>
 		public void RemoveInputStream()
 		{
+			InputStreamDigital.EvtEntities			-=		OnInputStreamDigitalEvtEntities;
 			InputStreamDigital						=		new InfoStreamAnalog();
+			InputStreamDigital.EvtEntities			+=		OnInputStreamDigitalEvtEntities;
 			OutputStreamEvent.SourceStream			=		Guid.Empty;
 		}
 
