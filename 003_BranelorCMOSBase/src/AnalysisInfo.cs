@@ -40,7 +40,7 @@ namespace Branelor.CMOS.Base
             {
                 if(other is Interval oInterval)
                 {
-                    if(oInterval.ID == this.ID && oInterval.From == this.From && oInterval.To == this.To)
+                    if(oInterval.ID == this.ID && oInterval.Label == this.Label && oInterval.From == this.From && oInterval.To == this.To)
                     {
                         return true;
                     }
