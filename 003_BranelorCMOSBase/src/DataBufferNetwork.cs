@@ -94,15 +94,18 @@ namespace Branelor.CMOS.Base
         public ulong[] GetDimension()
         {
             UInt64 length = 0;
-            foreach (var unit in footprints.Values)
+            lock (update)
             {
-                length++;
-
-                foreach (var axonID in unit.Axons.Keys)
+                foreach (var unit in footprints.Values)
                 {
-                    foreach (var segmentID in unit.Axons[axonID].Segments.Keys)
+                    length++;
+
+                    foreach (var axonID in unit.Axons.Keys)
                     {
-                        length += (UInt64)unit.Axons[axonID].Segments[segmentID].SmoothedPath.Count;
+                        foreach (var segmentID in unit.Axons[axonID].Segments.Keys)
+                        {
+                            length += (UInt64)unit.Axons[axonID].Segments[segmentID].SmoothedPath.Count;
+                        }
                     }
                 }
             }
