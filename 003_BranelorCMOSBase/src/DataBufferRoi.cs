@@ -41,7 +41,7 @@ namespace Branelor.CMOS.Base
         {
             lock (update)
             {
-                return rois;
+                return new List<SpatialRoi>(rois);
             }
         }
 
