@@ -19,13 +19,16 @@ namespace Branelor.CMOS.Base
         {
             get
             {
-                var result = 0;
-                foreach (var sensorID in spikes.Values)
+                lock (update)
                 {
-                    result += sensorID.Count;
-                }
+                    var result = 0;
+                    foreach (var sensorID in spikes.Values)
+                    {
+                        result += sensorID.Count;
+                    }
 
-                return result;
+                    return result;
+                }
             }
         }
 
@@ -192,7 +195,13 @@ namespace Branelor.CMOS.Base
                     return new byte[0];
                 }
 
-                var dataTypeSize = spikes.First().Value[0].ToArray().Length;
+                var firstList = spikes.Values.FirstOrDefault(l => l.Count > 0);
+                if (firstList == null)
+                {
+                    return new byte[0];
+                }
+
+                var dataTypeSize = firstList[0].ToArray().Length;
 
                 byte[] buffer = new byte[dataTypeSize * Count];
 
