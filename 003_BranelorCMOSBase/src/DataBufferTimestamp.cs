@@ -21,11 +21,14 @@ namespace Branelor.CMOS.Base
             {
                 var units = new List<UnitInfo>();
 
-                foreach (var id in timeStamps.Keys)
+                lock (update)
                 {
-                    if (timeStamps[id].UnitInfo.Selected)
+                    foreach (var id in timeStamps.Keys)
                     {
-                        units.Add(timeStamps[id].UnitInfo.Copy());
+                        if (timeStamps[id].UnitInfo.Selected)
+                        {
+                            units.Add(timeStamps[id].UnitInfo.Copy());
+                        }
                     }
                 }
 
@@ -107,9 +110,12 @@ namespace Branelor.CMOS.Base
         }
         public void SelectUnits(List<int> unitIDs)
         {
-            foreach (var id in unitIDs)
+            lock (update)
             {
-                if (timeStamps.ContainsKey(id)) { timeStamps[id].UnitInfo.Selected = true; }
+                foreach (var id in unitIDs)
+                {
+                    if (timeStamps.ContainsKey(id)) { timeStamps[id].UnitInfo.Selected = true; }
+                }
             }
             EvtUnitSelectionSelectCollection?.Invoke(unitIDs);
         }
