@@ -128,7 +128,7 @@ namespace Branelor.CMOS.Base
         {
             this.peaks = peaks;
             Tick = tick;
-            if (peaks[0].Cutout!=null)
+            if (peaks.Count > 0 && peaks[0].Cutout!=null)
             {
                 NumSamples = peaks[0].Cutout.Length;
                 CutoutWidth = NumSamples * Tick;
@@ -139,7 +139,7 @@ namespace Branelor.CMOS.Base
             }
             else
             {
-                threshold = peaks.Where(x => x.IncludePeak).Max(x => x.Amplitude);
+                threshold = peaks.Where(x => x.IncludePeak).Select(x => x.Amplitude).DefaultIfEmpty(threshold).Max();
             }
         }
 
