@@ -92,12 +92,12 @@ namespace Branelor.CMOS.Base
                 {
                     if (!Axons.ContainsKey(axonID))
                     {
-                        Axons.Add(axonID, new Axon());
+                        Axons.Add(axonID, new Axon(axonID));
                     }
 
                     if (!Axons[axonID].Segments.ContainsKey(axonSegBinID))
                     {
-                        Axons[axonID].Segments.Add(axonSegBinID, new AxonSegment());
+                        Axons[axonID].Segments.Add(axonSegBinID, new AxonSegment(axonSegBinID));
                     }
 
                     Axons[axonID].Segments[axonSegBinID].SmoothedPath.Add(new BranelorXY(posX, posY));
@@ -114,7 +114,7 @@ namespace Branelor.CMOS.Base
 
         public void AddAxonSegment(int axonID, int segmentID, List<BranelorXY> smoothedPath, double conductionVelocity)
         {
-            if (!Axons.ContainsKey(axonID)) { Axons.Add(axonID, new Axon()); }
+            if (!Axons.ContainsKey(axonID)) { Axons.Add(axonID, new Axon(axonID)); }
             if (!Axons[axonID].Segments.ContainsKey(segmentID)) { Axons[axonID].Segments.Add(segmentID, new AxonSegment(segmentID, smoothedPath, conductionVelocity)); }
 
             Axons[axonID].Segments[segmentID] = new AxonSegment(segmentID, smoothedPath, conductionVelocity);
@@ -122,7 +122,7 @@ namespace Branelor.CMOS.Base
 
         public void AddAxonSegment(int axonID, AxonSegment axonSegment)
         {
-            if (!Axons.ContainsKey(axonID)) { Axons.Add(axonID, new Axon()); }
+            if (!Axons.ContainsKey(axonID)) { Axons.Add(axonID, new Axon(axonID)); }
             if (!Axons[axonID].Segments.ContainsKey(axonSegment.ID)) { Axons[axonID].Segments.Add(axonSegment.ID, axonSegment); }
 
             Axons[axonID].Segments[axonSegment.ID] = axonSegment;
@@ -140,6 +140,7 @@ namespace Branelor.CMOS.Base
             writer.Write(SomaCenter.Item1);
             writer.Write(SomaCenter.Item2);
 
+            var axonTypePtr = IntPtr.Zero;
             foreach (var axonID in Axons.Keys)
             {
                 foreach (var segmentID in Axons[axonID].Segments.Keys)
@@ -147,7 +148,8 @@ namespace Branelor.CMOS.Base
                     foreach (var point in Axons[axonID].Segments[segmentID].SmoothedPath)
                     {
                         writer.Write(ID);
-                        writer.Write(Marshal.StringToHGlobalAnsi(enDataType.Axon.ToString()).ToInt64());
+                        if (axonTypePtr == IntPtr.Zero) { axonTypePtr = Marshal.StringToHGlobalAnsi(enDataType.Axon.ToString()); }
+                        writer.Write(axonTypePtr.ToInt64());
                         writer.Write(axonID);
                         writer.Write(segmentID);
                         writer.Write(point.Item1);
