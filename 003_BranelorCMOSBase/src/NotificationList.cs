@@ -46,8 +46,8 @@ namespace Branelor.CMOS.Base
         
         public void Remove(T value) 
         { 
-            list.Remove(value); 
-            EvtRemovedItem?.Invoke(new ValueEventArgs(value));
+            if (list.Remove(value))
+                EvtRemovedItem?.Invoke(new ValueEventArgs(value));
         }
 
         public void Set(List<T> values) 
