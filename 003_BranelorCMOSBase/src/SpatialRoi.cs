@@ -145,6 +145,7 @@ namespace Branelor.CMOS.Base
       if (name != reader.Name) { throw new FieldAccessException("Cannot read SpatialRoi from settings file."); }
       int count = int.Parse(reader.GetAttribute("Count"));
       sensors.Clear();
+      if (reader.IsEmptyElement) return;
       for (int i = 0; i < count; i++)
       {
         while (reader.Read())
@@ -199,7 +200,12 @@ namespace Branelor.CMOS.Base
       }
       else
       {
-        return sensors.GetHashCode();
+        int hash = 0;
+        foreach (var sensor in sensors)
+        {
+          unchecked { hash += sensor.GetHashCode(); }
+        }
+        return hash;
       }
     }
   }
