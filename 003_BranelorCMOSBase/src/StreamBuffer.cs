@@ -25,6 +25,7 @@ namespace Branelor.CMOS.Base
         private long                  dispatchFrom = Int64.MaxValue;
         private long                  dispatchTo   = Int64.MaxValue;
         private readonly object       timing       = new object();
+        private bool                  resetCompletedPending;
 
         // Dyna only in Running state
         private readonly object                      streamBufferAccess = new object(); // access to dictionaries below        
@@ -156,7 +157,7 @@ namespace Branelor.CMOS.Base
         {
             lock (timing)
             {
-                ResetBufferCompleted();
+                resetCompletedPending = true;
                 dispatchFrom = from;
                 updateTimingStartStop = true;
             }
@@ -175,7 +176,7 @@ namespace Branelor.CMOS.Base
         {
             lock (timing)
             {
-                ResetBufferCompleted();
+                resetCompletedPending = true;
                 dispatchFrom = from;
                 dispatchTo   = to;
                 updateTimingStartStop = true;
@@ -204,6 +205,11 @@ namespace Branelor.CMOS.Base
                     localSyncQueuesTo = syncQueuesTo;
                     if (updateTimingStartStop)
                     {
+                        if (resetCompletedPending)
+                        {
+                            ResetBufferCompleted();
+                            resetCompletedPending = false;
+                        }
                         localDispatchFrom     = dispatchFrom;
                         localDispatchTo       = dispatchTo;
                         updateTimingStartStop = false;
@@ -303,7 +309,7 @@ namespace Branelor.CMOS.Base
                                     {
                                         streamBufferCompleted[keyPair.Key] = true;
                                     }
-                                    else if (d.To <= localDispatchFrom)
+                                    else
                                     {
                                         q.TryDequeue(out trashDataPacket);
                                     }
@@ -389,12 +395,15 @@ namespace Branelor.CMOS.Base
             if (EvtWatchdog != null)
             {
                 List<long> times = new List<long>();
-                foreach(var buffer in streamBuffer.Values)
+                lock (streamBufferAccess)
                 {
-                    if(buffer.Count > 0)
+                    foreach(var buffer in streamBuffer.Values)
                     {
-                        times.Add(buffer.From);
-                        times.Add(buffer.To);
+                        if(buffer.Count > 0)
+                        {
+                            times.Add(buffer.From);
+                            times.Add(buffer.To);
+                        }
                     }
                 }
 
@@ -406,8 +415,14 @@ namespace Branelor.CMOS.Base
                 {
                     EvtWatchdog(new WatchdogEventArgs(watchdogTimeStamp, ID, Name, 0, 0));
                 }
-                watchdogTimeStamp += WatchdogTick;
+            }
+            watchdogTimeStamp += WatchdogTick;
+            try
+            {
                 watchdogTimer?.Change(WatchdogTick / 1000, Timeout.Infinite);
+            }
+            catch (ObjectDisposedException)
+            {
             }
         }
 
@@ -472,6 +487,10 @@ namespace Branelor.CMOS.Base
             {
                 lock (timing)
                 {
+                    if (buffer.IsEmpty)
+                    {
+                        From = data.From;
+                    }
                     To = data.To;
                 }
                 buffer.Enqueue(data);
