@@ -201,11 +201,26 @@ namespace Branelor.CMOS.Base
 
         public async Task CancelProcessing()
         {
+            try
+            {
+                cancellationTokenSource.Cancel();
+            }
+            catch (ObjectDisposedException)
+            {
+            }
+
             await Task.Run(() =>
             {
                 lock (processData)
                 {
                     ClearQueue();
+
+                    // Renew cancellation token for following data
+                    if (cancellationTokenSource.IsCancellationRequested)
+                    {
+                        cancellationTokenSource.Dispose();
+                        cancellationTokenSource   = new CancellationTokenSource();
+                    }
                 }
             });
         }
