@@ -173,16 +173,36 @@ namespace Branelor.TChart.FastLine
         private void OnEndDragLine(object sender)
         {
             ColorLineWithID line = (ColorLineWithID)sender;
-            lines[line.ID].Annotation.Active = false;
-            EvtLineDragged?.Invoke(new LinePositionEventArgs(line.ID, GetLinePosition(line.ID), true));
+            long position;
+            lock (lineAccess)
+            {
+                LineWithAnnotation lwa;
+                if (!lines.TryGetValue(line.ID, out lwa) || lwa.Line != line)
+                {
+                    return;
+                }
+                lwa.Annotation.Active = false;
+                position = GetLinePosition(line.ID);
+            }
+            EvtLineDragged?.Invoke(new LinePositionEventArgs(line.ID, position, true));
         }
 
         private void OnDragLine(object sender, EventArgs eventArgs)
         {
             ColorLineWithID line = (ColorLineWithID)sender;
-            PositionAnnotation(line.ID);
-            lines[line.ID].Annotation.Active = true;
-            EvtLineDragged?.Invoke(new LinePositionEventArgs(line.ID, GetLinePosition(line.ID), false));
+            long position;
+            lock (lineAccess)
+            {
+                LineWithAnnotation lwa;
+                if (!lines.TryGetValue(line.ID, out lwa) || lwa.Line != line)
+                {
+                    return;
+                }
+                PositionAnnotation(line.ID);
+                lwa.Annotation.Active = true;
+                position = GetLinePosition(line.ID);
+            }
+            EvtLineDragged?.Invoke(new LinePositionEventArgs(line.ID, position, false));
         }
 
         /// <summary>
@@ -209,6 +229,10 @@ namespace Branelor.TChart.FastLine
                 {
                     lines[id].Line.Active = false;
                     lines[id].Annotation.Active = false;
+                    lines[id].Line.DragLine -= OnDragLine;
+                    lines[id].Line.EndDragLine -= OnEndDragLine;
+                    fastLine.tChart.Tools.Remove(lines[id].Line);
+                    fastLine.tChart.Tools.Remove(lines[id].Annotation);
                     lines.Remove(id);
                 }
             }
