@@ -299,7 +299,7 @@ namespace Branelor.TChart.FastLine
         {
             set
             {
-                this.tChart.Axes.Right.Labels.Text = value;
+                this.tChart.Axes.Left.Labels.Text = value;
             }
         }
 
@@ -641,6 +641,10 @@ namespace Branelor.TChart.FastLine
             // The legend hit test turns the mouse position into a series index, which is then used
             // directly to index the chart's series collection.
             int seriesID = this.tChart.Legend.Clicked(e.X, e.Y);
+            if (seriesID < 0)
+            {
+                return;
+            }
             Series series = this.tChart.Series[seriesID];
             String type;
             if (series is Points)
@@ -912,6 +916,8 @@ namespace Branelor.TChart.FastLine
             // Repainting is switched off for the whole batch so each trace addition does not
             // trigger its own paint. One Invalidate follows at the end.
             tChart.AutoRepaint = false;
+            try
+            {
             foreach (int traceID in data.Keys)
             {
                 // Dictionary keys with no matching trace are skipped without error.
@@ -933,7 +939,11 @@ namespace Branelor.TChart.FastLine
                     this.Traces.AddData(traceID, dataDouble, startPoint);
                 }
             }
-            tChart.AutoRepaint = true;
+            }
+            finally
+            {
+                tChart.AutoRepaint = true;
+            }
             tChart.Invalidate();
             // Runs once, on the first batch that passes the pause check, and enables the Y zoom
             // buttons.
@@ -1222,6 +1232,7 @@ namespace Branelor.TChart.FastLine
             MemoryStream ms = new MemoryStream();
 
             ExportToStream(ms, format, this.tChart.Width, this.tChart.Height);
+            ms.Position = 0;
             return Image.FromStream(ms);
         }
 
@@ -1352,17 +1363,17 @@ namespace Branelor.TChart.FastLine
                         {
                             case (2):
                                 {
-                                    GetImage(enImageFormat.bmp).Save(dialog.FileName);
+                                    using (Image image = GetImage(enImageFormat.bmp)) image.Save(dialog.FileName);
                                     break;
                                 }
                             case (3):
                                 {
-                                    GetImage(enImageFormat.jpg).Save(dialog.FileName);
+                                    using (Image image = GetImage(enImageFormat.jpg)) image.Save(dialog.FileName);
                                     break;
                                 }
                             case (4):
                                 {
-                                    GetImage(enImageFormat.png).Save(dialog.FileName);
+                                    using (Image image = GetImage(enImageFormat.png)) image.Save(dialog.FileName);
                                     break;
                                 }
                             case (1):
