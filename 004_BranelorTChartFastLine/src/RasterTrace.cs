@@ -171,6 +171,17 @@ namespace Branelor.TChart.FastLine
                 }
             }
             selectedTraces.Add(traceID, false);
+            UpdateColorBands();
+        }
+        private void UpdateColorBands()
+        {
+            SettingsRasterTrace settings = (SettingsRasterTrace)control.Settings;
+            foreach (KeyValuePair<int, ColorBand> band in colorBands)
+            {
+                double yValue = (traceSequence.IndexOf(band.Key) + 0.5) * settings.TraceDistance;
+                band.Value.Start = yValue + settings.TraceDistance * settings.SelectedTraceColorBandRatio / 2;
+                band.Value.End = yValue - settings.TraceDistance * settings.SelectedTraceColorBandRatio / 2;
+            }
         }
         /// <summary>
         /// Add a vector of data values to the trace with the specified time stamp.
@@ -213,7 +224,7 @@ namespace Branelor.TChart.FastLine
             {
                 for (int j = 0; j < traces[traceSequence[i]].YValues.Count; j++)
                 {
-                    traces[traceSequence[i]].YValues[j] -= 1;
+                    traces[traceSequence[i]].YValues[j] -= ((SettingsRasterTrace)control.Settings).TraceDistance;
                 }
             }
             traceSequence.RemoveAt(tracesYIndex);
@@ -225,6 +236,7 @@ namespace Branelor.TChart.FastLine
                 colorBands[traceID].Dispose();
                 colorBands.Remove(traceID);
             }
+            UpdateColorBands();
 
             AdjustYAxis();
             UpdateZoomHistory();
@@ -400,7 +412,7 @@ namespace Branelor.TChart.FastLine
 
                 foreach (int traceID in traces.Keys)
                 {
-                    double yValue = traceSequence.IndexOf(traceID) + 0.5;
+                    double yValue = (traceSequence.IndexOf(traceID) + 0.5) * ((SettingsRasterTrace)control.Settings).TraceDistance;
                     control.tChart.Axes.Left.Labels.Items.Add(yValue, control.Settings.SettingsTrace[traceID].Label);
                     labelsInYAxisRange.Add(traceID, control.tChart.Axes.Left.Labels.Items[control.tChart.Axes.Left.Labels.Items.Count - 1]);
                     labelsInYAxisRange[traceID].Tag = traceID;
