@@ -65,6 +65,7 @@ namespace Branelor.TChart.FastLine
             XAxesSpan = source.XAxesSpan;
             YAxesMin = source.YAxesMin;
             YAxesMax = source.YAxesMax;
+            UpdateXAxes = source.UpdateXAxes;
 
             Notify = true;
             EvtReset?.Invoke(new ResetEventArgs(this));
@@ -127,6 +128,8 @@ namespace Branelor.TChart.FastLine
             int signalTimeUnitExponent;
             enUnit xAxesUnitType;
             int xAxesUnitExponent;
+            long? yAxesMinRead = null;
+            long? yAxesMaxRead = null;
             reader.Read();
             reader.IsStartElement();
             if (name == reader.Name)
@@ -187,12 +190,14 @@ namespace Branelor.TChart.FastLine
                     else if ("XAxesUnit" == reader.Name) { xAxesUnitType = (enUnit)System.Enum.Parse(typeof(enUnit), reader.ReadString()); }
                     else if ("XAxesUnitExponent" == reader.Name) { xAxesUnitExponent = Int32.Parse(reader.ReadString()); }
                     else if ("XAxesSpan" == reader.Name) { XAxesSpan = Int64.Parse(reader.ReadString()); }
-                    else if ("YAxesMin" == reader.Name) { YAxesMin = Int64.Parse(reader.ReadString()); }
-                    else if ("YAxesMax" == reader.Name) { YAxesMax = Int64.Parse(reader.ReadString()); }
+                    else if ("YAxesMin" == reader.Name) { yAxesMinRead = Int64.Parse(reader.ReadString()); }
+                    else if ("YAxesMax" == reader.Name) { yAxesMaxRead = Int64.Parse(reader.ReadString()); }
                     else if ("UpdateXAxes" == reader.Name) { UpdateXAxes = bool.Parse(reader.ReadString()); }
                 }
             }
             SignalUnit = new Unit(signalUnitType, signalUnitExponent);
+            if (yAxesMinRead.HasValue) { YAxesMin = yAxesMinRead.Value; }
+            if (yAxesMaxRead.HasValue) { YAxesMax = yAxesMaxRead.Value; }
             SignalTimeUnit = new Unit(signalTimeUnitType, signalTimeUnitExponent);
             XAxesUnit = new Unit(xAxesUnitType, xAxesUnitExponent);
 
