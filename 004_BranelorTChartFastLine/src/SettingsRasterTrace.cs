@@ -70,6 +70,19 @@ namespace Branelor.TChart.FastLine
         public override void Copy(SettingsFastLine source)
         {
             base.Copy(source);
+            SettingsRasterTrace src = source as SettingsRasterTrace;
+            if (src == null)
+                return;
+            traceDistance = src.traceDistance;
+            lineHeightRatio = src.lineHeightRatio;
+            StackDirection = src.StackDirection;
+            YAxisAdjustMode = src.YAxisAdjustMode;
+            ShowTraceLabels = src.ShowTraceLabels;
+            MaximumLinesPerTrace = src.MaximumLinesPerTrace;
+            SelectOnLabelClick = src.SelectOnLabelClick;
+            SelectedTraceLabelColor = src.SelectedTraceLabelColor;
+            SelectedTraceBackColor = src.SelectedTraceBackColor;
+            SelectedTraceColorBandRatio = src.SelectedTraceColorBandRatio;
         }
     }
 }
