@@ -90,8 +90,8 @@ namespace Branelor.TChart.FastLine
                         }
                         else
                         {
-                            top = yMaxBefore - val * ZoomTool.zoomOutFactor;
-                            bottom = yMinBefore + val * ZoomTool.zoomOutFactor;
+                            top = yMaxBefore;
+                            bottom = yMinBefore;
                             zoomInAllowed = false;
                             fastLine.toolStripButtonYZoomIn.Enabled = false;
                         }
@@ -193,7 +193,7 @@ namespace Branelor.TChart.FastLine
                         break;
                     }
                 }
-                while (Math.Abs(yMin) < 1 || Math.Abs(yMax) < 1)
+                while (Math.Abs(yMin) < 1 && Math.Abs(yMax) < 1)
                 {
                     if (fastLine.Settings.YAxesUnit.Exponent > fastLine.Settings.SignalUnit.Exponent)
                     {
@@ -359,6 +359,8 @@ namespace Branelor.TChart.FastLine
             double smax = zh.Y.MaxAfter;
                 
             int scaleSteps = 0;
+            if (fastLine.Settings.YAxesUnit.Type != enUnit.NoUnit)
+            {
             while (Math.Abs(ymin) > 1000 || Math.Abs(ymax) > 1000)
             {
                 if (fastLine.Settings.YAxesUnit.Exponent < 0)
@@ -373,7 +375,7 @@ namespace Branelor.TChart.FastLine
                     break;
                 }
             }
-            while (Math.Abs(ymin) < 1 || Math.Abs(ymax) < 1)
+            while (Math.Abs(ymin) < 1 && Math.Abs(ymax) < 1)
             {
                 if (fastLine.Settings.YAxesUnit.Exponent > fastLine.Settings.SignalUnit.Exponent)
                 {
@@ -388,6 +390,7 @@ namespace Branelor.TChart.FastLine
                 }
             }
            
+            }
             SetYAxisMinMax(ymin, ymax);
             ZoomTool.AxesInfo X = new AxesInfo(xmin, xmax, fastLine.tChart.Axes.Bottom.Minimum, fastLine.tChart.Axes.Bottom.Maximum);
             ZoomTool.AxesInfo Y = new AxesInfo(smin, smax, ymin, ymax); 
