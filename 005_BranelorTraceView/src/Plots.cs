@@ -86,6 +86,7 @@ namespace Branelor.TraceView
                     FastLine fastLine = new FastLine(plotID, style);
                     fastLine.Pause = Pause;
                     fastLine.ToolStripVisible = PlotToolStripVisible;
+                    fastLine.LegendVisible = PlotChannelLabelVisible;
                     fastLine.XSpan(XSpan);
                     plots.Add(plotID, fastLine);
                     panelPlots.Controls.Add(fastLine);
@@ -127,6 +128,8 @@ namespace Branelor.TraceView
             else
             {
                 panelPlots.Controls.Clear();
+                foreach (int key in plots.Keys)
+                    plots[key].Dispose();
                 plots.Clear();
             }
         }
@@ -193,9 +196,9 @@ namespace Branelor.TraceView
             }
             else
             {
-                Dictionary<int, int[]> data = new Dictionary<int, int[]>();
                 foreach (int key in packets.Keys)
                 {
+                    Dictionary<int, int[]> data = new Dictionary<int, int[]>();
                     RawDataPacket<int> packet = packets[key];
                     foreach (int trace in new List<int>(packet.Data.Keys))
                         data.Add(trace, packet.Data[trace].Data);
@@ -244,8 +247,9 @@ namespace Branelor.TraceView
                 toolStripNumericUpDownXSpan.NumericUpDownControl.Value = 1;
             else
             {
+                XSpan = (long)(toolStripNumericUpDownXSpan.NumericUpDownControl.Value * 1000000);
                 foreach (int key in plots.Keys)
-                    plots[key].XSpan((long)(toolStripNumericUpDownXSpan.NumericUpDownControl.Value * 1000000));
+                    plots[key].XSpan(XSpan);
             }
         }
         private void OnToolStripButtonStartStopClick(object sender, EventArgs e)
