@@ -59,7 +59,7 @@ namespace Branelor.TraceView
                 InputStream = stream;
                 InputStream.EvtEntities += OnInputStreamEvtEntities;
                 InputStream.EvtTick += OnInputStreamEvtTick;
-                SelectedEntities.Clear();
+                SelectedEntities = new List<int>();
                 return true;
             }
             else
@@ -72,7 +72,9 @@ namespace Branelor.TraceView
             InputStream = new InfoStreamAnalog();
             InputStream.EvtEntities += OnInputStreamEvtEntities;
             InputStream.EvtTick += OnInputStreamEvtTick;
-            SelectedEntities.Clear();
+            SelectedEntities = new List<int>();
+            if (EvtRemoveInputStream != null)
+                EvtRemoveInputStream(new ResetEventArgs(this));
         }
         #endregion
 
@@ -92,6 +94,8 @@ namespace Branelor.TraceView
                     selectedEntities.Add(selectedEntity);
             }
             SelectedEntities = selectedEntities;
+            if (EvtInputStreamEntities != null)
+                EvtInputStreamEntities(obj);
         }
         #endregion
 
