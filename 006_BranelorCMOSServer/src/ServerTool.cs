@@ -55,6 +55,11 @@ namespace Branelor.CMOS.Server
 
     protected override void DoExit()
     {
+      this.timerTransferedBytes?.Dispose();
+      if (this.pipeServer.State != PipeServer.enState.Closed)
+      {
+        this.pipeServer.Close();
+      }
     }
 
     protected override void HandleData(ServerPacket packet, CancellationToken cancellationToken)
