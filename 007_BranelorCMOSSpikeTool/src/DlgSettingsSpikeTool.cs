@@ -33,8 +33,8 @@ namespace Branelor.CMOS.SpikeTool
                     comboBoxNoiseMeasureTiming.Items.Add(settingsSpikeDetector.SelectableNoiseMeasureTimings[i]);
                 comboBoxNoiseMeasureTiming.SelectedIndex = comboBoxNoiseMeasureTiming.FindStringExact(settingsSpikeDetector.NoiseMeasureTiming.ToString());
                 numericUpDownNoiseMeasureDuration.Enabled = settingsSpikeDetector.NoiseMeasureTiming == Branelor.CMOS.Tools.enNoiseMeasureTiming.SingleInterval || settingsSpikeDetector.NoiseMeasureTiming == Branelor.CMOS.Tools.enNoiseMeasureTiming.RepeatInterval;
-                numericUpDownNoiseMeasureDuration.Value = (decimal)(settingsSpikeDetector.NoiseMeasureDuration / 1000);
-                numericUpDownNoiseMeasureRepeat.Value = (decimal)(settingsSpikeDetector.NoiseMeasureRepeatInterval / 1000000);
+                numericUpDownNoiseMeasureDuration.Value = (decimal)settingsSpikeDetector.NoiseMeasureDuration / 1000;
+                numericUpDownNoiseMeasureRepeat.Value = (decimal)settingsSpikeDetector.NoiseMeasureRepeatInterval / 1000000;
                 numericUpDownNoiseMeasureRepeat.Enabled = settingsSpikeDetector.NoiseMeasureTiming == Branelor.CMOS.Tools.enNoiseMeasureTiming.RepeatInterval;
             }
 
