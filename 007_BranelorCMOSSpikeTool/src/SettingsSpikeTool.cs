@@ -35,6 +35,7 @@ namespace Branelor.CMOS.SpikeTool {
       };
       InputStream.EvtEntities += OnInputStreamEvtEntities;
       InputStream.EvtTick += OnInputStreamEvtTick;
+      InputStream.EvtConversionFactor += OnInputStreamEvtConversionFactor;
 
       // define spike stream
       OutputStreamSpikes = new InfoStreamSpike {
@@ -223,7 +224,7 @@ namespace Branelor.CMOS.SpikeTool {
         if ("OutputStreams" == reader.Name) {
           var outputStreamSpikes = new InfoStreamSpike();
           outputStreamSpikes.Read(reader);
-          if (outputStreamSpikes.Entities.Count < 0) {
+          if (outputStreamSpikes.Entities.Count > 0) {
             var tmpEntities = new List<InfoSpike>();
             foreach (var streamElecID in outputStreamSpikes.Entities.GetIDs()) {
               tmpEntities.Add(outputStreamSpikes.Entities[streamElecID]);
