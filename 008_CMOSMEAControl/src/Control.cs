@@ -362,6 +362,7 @@ namespace CMOS_MEA_Control
         {
             ExitTools();
             systemLoadTimer.Dispose();
+            cpuCounter.Dispose();
         }
         #endregion
 
@@ -385,32 +386,40 @@ namespace CMOS_MEA_Control
             StgSidebandEventTool.Settings.SetInputStream(Device.DataSource.Settings.OutputStreamStgSideband);
             StgSidebandEventTool.Settings.SetOutputStreamID(StgSidebandEventToolOutputStreamID);
             StgSidebandEventTool.Settings.SetOutputStreamDataSubType(enEventSubType.StgSideband);
+            StgSidebandEventTool.Settings.EvtInputStreamEntities -= OnStgSidebandEventToolSettingsEvtInputStreamEntities;
             StgSidebandEventTool.Settings.EvtInputStreamEntities += OnStgSidebandEventToolSettingsEvtInputStreamEntities;
+            StgSidebandEventTool.Settings.EvtSelectedChannels -= OnStgSidebandEventToolSettingsEvtSelectedChannels;
             StgSidebandEventTool.Settings.EvtSelectedChannels += OnStgSidebandEventToolSettingsEvtSelectedChannels;
 
             AcquisitionInfoEventTool.Settings.SetInputStream(Device.DataSource.Settings.OutputStreamAcquisitionInfo);            
             AcquisitionInfoEventTool.Settings.SetOutputStreamID(AcquisitionInfoEventToolOutputStreamID);
             AcquisitionInfoEventTool.Settings.SetOutputStreamDataSubType(enEventSubType.Acquisition);
+            AcquisitionInfoEventTool.Settings.EvtInputStreamEntities -= OnAcquisitionInfoEventToolSettingsEvtInputStreamEntities;
             AcquisitionInfoEventTool.Settings.EvtInputStreamEntities += OnAcquisitionInfoEventToolSettingsEvtInputStreamEntities;
+            AcquisitionInfoEventTool.Settings.EvtSelectedChannels -= OnAcquisitionInfoEventToolSettingsEvtSelectedChannels;
             AcquisitionInfoEventTool.Settings.EvtSelectedChannels += OnAcquisitionInfoEventToolSettingsEvtSelectedChannels;
 
             //Views
             BathCurrentView.Settings.SetInputStream(Device.DataSource.Settings.OutputStreamCurrent);
+            BathCurrentView.Settings.InputStream.EvtEntities -= OnBathCurrentViewInputStreamEvtEntities;
             BathCurrentView.Settings.InputStream.EvtEntities += OnBathCurrentViewInputStreamEvtEntities;
             if (BathCurrentView.Settings.SelectableEntities.Contains(Device.DataSource.Settings.BathCurrentChannelID))
                 BathCurrentView.Settings.SelectedEntities = new List<int>() { Device.DataSource.Settings.BathCurrentChannelID };
 
             SensorCurrentView.Settings.SetInputStream(Device.DataSource.Settings.OutputStreamCurrent);
+            SensorCurrentView.Settings.InputStream.EvtEntities -= OnSensorCurrentViewInputStreamEvtEntities;
             SensorCurrentView.Settings.InputStream.EvtEntities += OnSensorCurrentViewInputStreamEvtEntities;
             if (SensorCurrentView.Settings.SelectableEntities.Contains(Device.DataSource.Settings.SensorCurrentChannelID))
                 SensorCurrentView.Settings.SelectedEntities = new List<int>() { Device.DataSource.Settings.SensorCurrentChannelID };
 
             TemperatureView.Settings.SetInputStream(Device.DataSource.Settings.OutputStreamTemperature);
+            TemperatureView.Settings.InputStream.EvtEntities -= OnTemperatureViewInputStreamEvtEntities;
             TemperatureView.Settings.InputStream.EvtEntities += OnTemperatureViewInputStreamEvtEntities;
             if (TemperatureView.Settings.SelectableEntities.Contains(Device.DataSource.Settings.ChipTemperatureChannelID))
                 TemperatureView.Settings.SelectedEntities = new List<int>() { Device.DataSource.Settings.ChipTemperatureChannelID };
 
             AnalogChannelView.Settings.SetInputStream(Device.DataSource.Settings.OutputStreamAnalog);
+            AnalogChannelView.Settings.InputStream.EvtEntities -= OnAnalogChannelViewSettingsInputStreamEvtEntities;
             AnalogChannelView.Settings.InputStream.EvtEntities += OnAnalogChannelViewSettingsInputStreamEvtEntities;
             AnalogChannelView.Settings.SelectedEntities = AnalogChannelView.Settings.SelectableEntities;
 
