@@ -262,13 +262,15 @@ namespace CMOS_MEA_Control
         dockData.DockingManager.SetCloseButtonVisibility(view, false);
         dockData.DockingManager.DockControl(view, control.SpikeTool.TraceView, Syncfusion.Windows.Forms.Tools.DockingStyle.Tabbed, 0);
         dockData.DockingManager.ActivateControl(control.ActivityTool.RoiTraceViews[id]);
-
-        dockData.DockingManager.UnlockDockPanelsUpdate();
-        dockData.DockingManager.UnlockHostFormUpdate();
       }
       catch (Exception e)
       {
         MessageBox.Show("Docking failed: " + e.Message);
+      }
+      finally
+      {
+        dockData.DockingManager.UnlockDockPanelsUpdate();
+        dockData.DockingManager.UnlockHostFormUpdate();
       }
     }
     #endregion
@@ -700,7 +702,10 @@ namespace CMOS_MEA_Control
         //---
 
         //close the control;
-        Close();
+        if (this.InvokeRequired)
+          this.BeginInvoke(new MethodInvoker(Close));
+        else
+          Close();
       }
     }
 
