@@ -59,7 +59,8 @@ namespace CMOS_MEA_Control
       roSaveFileDialog.Filter = "Log files (*.xml)|*.xml";
       if (roSaveFileDialog.ShowDialog() == DialogResult.OK)
       {
-        StreamWriter sw = new StreamWriter(roSaveFileDialog.FileName, false);
+        using (StreamWriter sw = new StreamWriter(roSaveFileDialog.FileName, false))
+        {
         foreach (string line in textBoxLog.Lines)
         {
           // TrimStart with no characters removes leading whitespace, so each saved line starts at
@@ -67,6 +68,7 @@ namespace CMOS_MEA_Control
           sw.WriteLine(line.TrimStart(new char[] { }));
         }
         sw.Close();
+        }
       }
     }
 
