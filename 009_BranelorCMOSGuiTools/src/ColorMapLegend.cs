@@ -101,7 +101,7 @@ namespace Branelor.CMOS.GuiTools
             int y = (int)(colorBarY * Height);
 
             g.DrawImage(colorBar, new Point(x, y));
-            g.DrawRectangle(new Pen(Color.Black, 1.0F), x, y, colorBar.Width, colorBar.Height);
+            g.DrawRectangle(Pens.Black, x, y, colorBar.Width, colorBar.Height);
         }
     }
 }
