@@ -30,7 +30,10 @@ namespace Branelor.CMOS.GuiTools
 
         public static DialogResult Show(string caption, string message, string details = "")
         {
-            return (new DlgError(caption, message, details)).ShowDialog();
+            using (var dlg = new DlgError(caption, message, details))
+            {
+                return dlg.ShowDialog();
+            }
         }
 
         private void OnDlgErrorLoad(object sender, EventArgs e)
