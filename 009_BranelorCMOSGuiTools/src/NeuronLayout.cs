@@ -174,8 +174,8 @@ namespace Branelor.CMOS.GuiTools
             if (ViewMode == enViewMode.Somas || ViewMode == enViewMode.Network)
             { 
                 this.bitmapSize = bitmapSize;
-                int scaleX = bitmapSize.Width / SensorFrame.Width;
-                int scaleY = bitmapSize.Height / SensorFrame.Height;
+                float scaleX = (float)bitmapSize.Width / SensorFrame.Width;
+                float scaleY = (float)bitmapSize.Height / SensorFrame.Height;
                 int rectWidth = (int)((1) * scaleX);
                 int rectHeight = (int)((1) * scaleY);
                 int x = (int)((SomaCenter.Item1 - 1) * scaleX + scaleX / 2) - rectWidth / 2;
@@ -199,8 +199,8 @@ namespace Branelor.CMOS.GuiTools
             if (ViewMode == enViewMode.Axons || ViewMode == enViewMode.Network)
             { 
                 this.bitmapSize = bitmapSize;
-                int scaleX = bitmapSize.Width / SensorFrame.Width;
-                int scaleY = bitmapSize.Height / SensorFrame.Height;
+                float scaleX = (float)bitmapSize.Width / SensorFrame.Width;
+                float scaleY = (float)bitmapSize.Height / SensorFrame.Height;
                 if (Axon.Count > 0)
                 {
                     PointF[] points = new PointF[Axon.Count];
