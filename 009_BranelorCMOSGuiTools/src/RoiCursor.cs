@@ -58,9 +58,11 @@ namespace Branelor.CMOS.GuiTools
                 pen.DashStyle = DashStyle;
                 Rectangle rect = new Rectangle(PixelRegion.Left, PixelRegion.Top, PixelRegion.Width, PixelRegion.Height);
                 gr.DrawRectangle(pen, rect);
-                gr.FillRectangle(new SolidBrush(Color.FromArgb(RectFillColorAlpha, RectFillColor)), rect);
+                using (SolidBrush fillBrush = new SolidBrush(Color.FromArgb(RectFillColorAlpha, RectFillColor)))
+                    gr.FillRectangle(fillBrush, rect);
                 Font font = new Font(FontFamily.GenericSansSerif, 10);
-                gr.DrawString(label, font, new SolidBrush(Color), PixelRegion.Right + 1, PixelRegion.Top - font.SizeInPoints);
+                using (SolidBrush textBrush = new SolidBrush(Color))
+                    gr.DrawString(label, font, textBrush, PixelRegion.Right + 1, PixelRegion.Top - font.SizeInPoints);
                 if (ShowCrossHairLines)
                 {
                     Set(PixelRegion);
