@@ -474,9 +474,9 @@ namespace Branelor.CMOS.GuiTools {
                 });
                 return;
             }
-            if (value >= toolStripNumericUpDownRange.NumericUpDownControl.Minimum && value <= toolStripNumericUpDownRange.NumericUpDownControl.Maximum) {
+            decimal factor = (decimal)Math.Pow(10, SignalUnit.Exponent - colorMapUnit.Exponent);
+            if (factor * value >= toolStripNumericUpDownRange.NumericUpDownControl.Minimum && factor * value <= toolStripNumericUpDownRange.NumericUpDownControl.Maximum) {
 
-                decimal factor = (decimal)Math.Pow(10, SignalUnit.Exponent - colorMapUnit.Exponent);
                 toolStripNumericUpDownRange.NumericUpDownControl.ValueChanged -= OnToolStripNumericUpDownRangeValueChanged;
                 toolStripNumericUpDownRange.NumericUpDownControl.Value = factor * value;
                 toolStripNumericUpDownRange.NumericUpDownControl.ValueChanged += OnToolStripNumericUpDownRangeValueChanged;
@@ -638,6 +638,7 @@ namespace Branelor.CMOS.GuiTools {
                     SettingsRois.DefaultRoiCursor.Color = SettingsRois.GetRoi(meaFieldView.MeaField.SelectedRoiCursorID).Color;
                     SettingsRois.DefaultRoiCursor.ShowCrossHairLines = SettingsRois.GetRoi(meaFieldView.MeaField.SelectedRoiCursorID).ShowCrossHairLines;
                 }
+                dlg.Dispose();
             }
         }
         private void OnToolStripButtonSetSingleRoiCursorClick(object sender, EventArgs e) {
@@ -648,6 +649,7 @@ namespace Branelor.CMOS.GuiTools {
                 }
                 dlg.Location = new Point(Control.MousePosition.X, Control.MousePosition.Y - dlg.Height);
                 dlg.ShowDialog();
+                dlg.Dispose();
             }
         }
 
