@@ -313,7 +313,8 @@ namespace Branelor.CMOS.GuiTools
         public void Read(XmlReader reader)
             {
             Notify = false;
-
+            try
+                {
             int settingsVersion = 1;
             reader.Read();
 
@@ -405,7 +406,11 @@ namespace Branelor.CMOS.GuiTools
                     }
                 }
 
-            Notify = true;
+                }
+            finally
+                {
+                Notify = true;
+                }
             NotifyReset();
             }
 
