@@ -312,6 +312,7 @@ namespace Branelor.CMOS.GuiTools
                 }
             else
                 {
+                this.Notify = true;
                 throw new FieldAccessException("Cannot read " + ID.Type);
                 }
 
