@@ -156,6 +156,7 @@ namespace Branelor.CMOS.GuiTools{
       using (SolidBrush brush = new SolidBrush(Color.Black)){
         g.DrawString(timeStampText, font, brush, new PointF(left, top));
       }
+      font.Dispose();
     }
 
     private static string TimestampToString(long timeStamp){
