@@ -139,10 +139,9 @@ namespace Branelor.Hdf5.FileIO
             result.AddRange(BitConverter.GetBytes(duration));
             if (info != null)
             {
-                // The payload length uses the RawDataBytes of this event's own meta entry, so
-                // eventID must be a key of Meta whenever info is given. Each element of T must be
-                // at least that many bytes, or BlockCopy throws.
-                byte[] infoBuffer = new byte[info.Length * Meta[eventID].RawDataBytes];
+                // The payload length uses sizeT, the element size of the fixed record layout. Each
+                // element of T must be at least that many bytes, or BlockCopy throws.
+                byte[] infoBuffer = new byte[info.Length * sizeT];
                 System.Buffer.BlockCopy(info, 0, infoBuffer, 0, infoBuffer.Length);
                 result.AddRange(infoBuffer);
             }
