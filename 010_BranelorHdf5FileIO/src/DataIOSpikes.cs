@@ -153,7 +153,7 @@ namespace Branelor.Hdf5.FileIO
 
             if (waveform != null)
             {
-                Byte[] w = new Byte[waveform.Length * 8];
+                Byte[] w = new Byte[Buffer.ByteLength(waveform)];
                 Buffer.BlockCopy(waveform, 0, w, 0, w.Length);
                 bytes.AddRange(w);
             }
