@@ -53,7 +53,7 @@ namespace Branelor.Hdf5.FileIO
                 IntPtr listPointer = (IntPtr)listHandle;
                 // Names are gathered first and resolved only after iteration ends, so no child
                 // objects are opened while links are being iterated.
-                H5L.iterate(_parentObject.Id, H5.index_t.NAME, H5.iter_order_t.NATIVE, ref _idx, cb, listPointer);
+                H5L.iterate(groupId, H5.index_t.NAME, H5.iter_order_t.NATIVE, ref _idx, cb, listPointer);
                
 
                 listHandle.Free();
