@@ -211,6 +211,7 @@ namespace Branelor.Hdf5.FileIO
                 GCHandle handle = GCHandle.Alloc(dataBuffer, GCHandleType.Pinned);
                 H5D.write(Id, DataType.Id, memSpaceId, FileSpace.Id, H5P.DEFAULT, handle.AddrOfPinnedObject());
                 handle.Free();
+                H5S.close(memSpaceId);
 
                 fileOffset[growingDimension] += bufferedItems;
                 bufferedItems = 0;
@@ -218,6 +219,7 @@ namespace Branelor.Hdf5.FileIO
             }
             catch (Exception)
             {
+                throw;
             }
         }
 
@@ -254,6 +256,7 @@ namespace Branelor.Hdf5.FileIO
             GCHandle handle = GCHandle.Alloc(packet.Data, GCHandleType.Pinned);
             H5D.write(Id, DataType.Id, memSpaceId, FileSpace.Id, H5P.DEFAULT, handle.AddrOfPinnedObject());
             handle.Free();
+            H5S.close(memSpaceId);
 
             fileOffset[growingDimension] += packetItems;
         }
@@ -278,6 +281,7 @@ namespace Branelor.Hdf5.FileIO
                 FileSpace.Update(Id);
                 long plistId = H5D.get_create_plist(Id);
                 Layout = H5P.get_layout(plistId);
+                H5P.close(plistId);
                 InitOffsetAndCounter();
 
                 if (Attributes.Contains("From"))
@@ -308,6 +312,10 @@ namespace Branelor.Hdf5.FileIO
             if (Layout == H5D.layout_t.CHUNKED)
             {
                 H5P.get_chunk(plistId, FileSpace.Rank, chunkDims);
+            }
+            else
+            {
+                Array.Copy(FileSpace.Dims, chunkDims, FileSpace.Rank);
             }
 
             H5P.close(plistId);
@@ -408,6 +416,7 @@ namespace Branelor.Hdf5.FileIO
             GCHandle handle = GCHandle.Alloc(dataBuffer, GCHandleType.Pinned);
             int status = H5D.read(Id, DataType.Id, memSpaceId, FileSpace.Id, H5P.DEFAULT, handle.AddrOfPinnedObject());
             handle.Free();
+            H5S.close(memSpaceId);
 
             if (status < 0)
             {
@@ -502,6 +511,8 @@ namespace Branelor.Hdf5.FileIO
             H5P.close(defaultPlistId);
             H5P.close(createPlistId);
             H5S.close(spaceId);
+            H5T.close(typeId);
+            H5T.close(dataTypeId);
 
             if (datasetId <= 0)
             {
@@ -556,6 +567,12 @@ namespace Branelor.Hdf5.FileIO
                 items = dims[0] * dims[1];
             else if (dims.Length == 3)
                 items = dims[0] * dims[1] * dims[2];
+            else if (dims.Length > 3)
+            {
+                items = 1;
+                foreach (ulong dim in dims)
+                    items *= dim;
+            }
 
             return items;
         }
