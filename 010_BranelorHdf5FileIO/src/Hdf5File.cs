@@ -103,6 +103,10 @@ namespace Branelor.Hdf5.FileIO
                     BranelorID.Read(this);
                 }
             }
+            else
+            {
+                throw new Hdf5UnknownException();
+            }
 
             return BranelorID;
         }
@@ -134,7 +138,15 @@ namespace Branelor.Hdf5.FileIO
                 if (typeCount > 0)
                 {
                     long[] oidList = new long[(int)typeCount];
-                    H5F.get_obj_ids(Id, H5F.OBJ_DATATYPE, typeCount, Marshal.UnsafeAddrOfPinnedArrayElement(oidList, 0));
+                    GCHandle typeHandle = GCHandle.Alloc(oidList, GCHandleType.Pinned);
+                    try
+                    {
+                        H5F.get_obj_ids(Id, H5F.OBJ_DATATYPE, typeCount, typeHandle.AddrOfPinnedObject());
+                    }
+                    finally
+                    {
+                        typeHandle.Free();
+                    }
 
                     foreach (long oid in oidList)
                     {
@@ -188,7 +200,15 @@ namespace Branelor.Hdf5.FileIO
             if (fileCount > 0)
             {
                 long[] oidList = new long[(int)fileCount];
-                H5F.get_obj_ids(Id, H5F.OBJ_FILE, fileCount, Marshal.UnsafeAddrOfPinnedArrayElement(oidList, 0));
+                GCHandle fileHandle = GCHandle.Alloc(oidList, GCHandleType.Pinned);
+                try
+                {
+                    H5F.get_obj_ids(Id, H5F.OBJ_FILE, fileCount, fileHandle.AddrOfPinnedObject());
+                }
+                finally
+                {
+                    fileHandle.Free();
+                }
 
                 foreach (long oid in oidList)
                 {
