@@ -18,7 +18,9 @@ namespace Branelor.Hdf5.FileIO.Helpers
 
             long linkCreateProperty = H5P.create(H5P.LINK_CREATE);
             H5P.set_char_encoding(linkCreateProperty, H5T.cset_t.UTF8);
-            if (H5L.create_external(fileName, linkTargetPath, linkLocation.Id, linkName, 0, 0) < 0)
+            int createStatus = H5L.create_external(fileName, linkTargetPath, linkLocation.Id, linkName, linkCreateProperty, 0);
+            H5P.close(linkCreateProperty);
+            if (createStatus < 0)
                 throw new Hdf5LinkCreationFailedException();
         }
     
