@@ -223,7 +223,7 @@ namespace Branelor.Hdf5.FileIO {
             this.Lab = source.Lab;
             this.Scientist = source.Scientist;
             this.Operator = source.Operator;
-            this.Tags = source.Tags;
+            this.Tags = new List<string>(source.Tags);
             this.Notes = source.Notes;
         }
 
@@ -304,6 +304,7 @@ namespace Branelor.Hdf5.FileIO {
                 this.Operator = (string)file.Attributes["LB.Operator"].Value;
 
                 var tagstring = (string)file.Attributes["LB.Tags"].Value;
+                this.Tags = new List<string>();
                 string[] tokens = tagstring.Split(',');
                 foreach (string token in tokens) {
                     string tag = token.Trim();
@@ -370,6 +371,7 @@ namespace Branelor.Hdf5.FileIO {
                 throw new System.FieldAccessException("Cannot read LabBook");
             }
 
+            this.Tags = new List<string>();
             while (reader.Read()) {
                 if (reader.NodeType == System.Xml.XmlNodeType.EndElement && reader.Name == "LabBook") {
                     break;
