@@ -42,6 +42,7 @@ namespace Branelor.Hdf5.FileIO
         {
             currentDataChunkID.Clear();
             if (useCompression) CreateFilterPipeline();
+            else filterPipeline = new Dictionary<Filter.TypeId, Filter>();
             File.FileID = new Identifier(DataFileType, DataFileTypeID, fileName, Guid.NewGuid());
             h5File = Hdf5File.Create(fileName, File.FileID);
             meta.Write(h5File);
@@ -53,6 +54,7 @@ namespace Branelor.Hdf5.FileIO
         {
             currentDataChunkID.Clear();
             if (useCompression) CreateFilterPipeline();
+            else filterPipeline = new Dictionary<Filter.TypeId, Filter>();
             File.FileID = new Identifier(DataFileType, DataFileTypeID, fileName, Guid.NewGuid());
             h5File = Hdf5File.Create(fileName, File.FileID);
             meta.Write(h5File);
@@ -422,8 +424,14 @@ namespace Branelor.Hdf5.FileIO
         {
             Hdf5File src = new Hdf5File();
             src.Open(sourceFile, Hdf5File.enFileOpenAccess.ReadWrite);
-            AddExternalLink(src, TypeAcquisition, targetFile, TypeAcquisition);
-            src.Close();
+            try
+            {
+                AddExternalLink(src, TypeAcquisition, targetFile, TypeAcquisition);
+            }
+            finally
+            {
+                src.Close();
+            }
         }
     }
 }
