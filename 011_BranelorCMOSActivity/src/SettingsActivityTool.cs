@@ -169,6 +169,8 @@ namespace Branelor.CMOS.Activity
         public void RemoveInputStream()
         {
             InputStreamFrame.EvtEntities -= OnInputStreamFrameEvtEntities;
+            InputStreamFrame.EvtTick -= OnInputStreamFrameEvtTick;
+            InputStreamFrame.EvtConversionFactor -= OnInputStreamFrameEvtConversionFactor;
 
             InputStreamFrame = new InfoStreamFrame();
 
@@ -302,9 +304,13 @@ namespace Branelor.CMOS.Activity
         public void ReadTemplate(XmlReader reader)
         {
             Notify = false;
+            Dictionary<enActivityType, SettingsActivityExtractor> oldExtractors = new Dictionary<enActivityType, SettingsActivityExtractor>(activityExtractors);
+            Dictionary<enActivityType, SettingsMapCreator> oldMapCreators = new Dictionary<enActivityType, SettingsMapCreator>(mapCreators);
             activityExtractors.Clear();
             mapCreators.Clear();
 
+            try
+            {
             reader.Read();
 
 
@@ -363,7 +369,17 @@ namespace Branelor.CMOS.Activity
                 }
             }
 
-            Notify = true;
+            }
+            catch
+            {
+                activityExtractors = oldExtractors;
+                mapCreators = oldMapCreators;
+                throw;
+            }
+            finally
+            {
+                Notify = true;
+            }
             NotifyReset();
         }
     }
