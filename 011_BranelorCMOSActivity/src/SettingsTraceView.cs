@@ -26,7 +26,7 @@ namespace Branelor.CMOS.Activity
 
 		public SettingsTraceView(int roiID)
 		{
-			ID = new Identifier(SettingsActivityTool.Type, SettingsActivityTool.TypeID, SettingsActivityTool.Type, Guid.NewGuid());
+			ID = new Identifier(Type, TypeID, Type, Guid.NewGuid());
 			Version = 1;
 			Notify = true;
 
