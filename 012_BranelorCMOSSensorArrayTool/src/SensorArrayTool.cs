@@ -377,9 +377,11 @@ namespace Branelor.CMOS.SensorArrayTool
 			}
 			else if (obj.Command == SensorArrayView.enCommand.SensorSelectionSettings)
 			{
-				DlgSettingsSensorSelection dialog = new DlgSettingsSensorSelection(sensorSelectionPeakFinder.Settings);
-				dialog.Location = System.Windows.Forms.Control.MousePosition;
-				dialog.ShowDialog();
+				using (DlgSettingsSensorSelection dialog = new DlgSettingsSensorSelection(sensorSelectionPeakFinder.Settings))
+				{
+					dialog.Location = System.Windows.Forms.Control.MousePosition;
+					dialog.ShowDialog();
+				}
 				View.SensorArray.SetSensorSelectionThreshold(sensorSelectionPeakFinder.Settings.MinimumSpikes);
 			}
 		}
