@@ -216,7 +216,7 @@ namespace Branelor.CMOS.SensorArrayTool
             1,
             0,
             0,
-            131072});
+            65536});
             this.toolStripNumericUpDownRepeatSensorResetInterval.Name = "toolStripNumericUpDownRepeatSensorResetInterval";
             this.toolStripNumericUpDownRepeatSensorResetInterval.Size = new System.Drawing.Size(50, 20);
             this.toolStripNumericUpDownRepeatSensorResetInterval.Text = "0,1";
