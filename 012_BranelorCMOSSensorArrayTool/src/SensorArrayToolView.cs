@@ -163,7 +163,7 @@ namespace Branelor.CMOS.SensorArrayTool
                 //init GUI
                 UpdateUI4HighSampleRates(
                     SensorArray.SettingsRois.DefaultRoiCursor.MaxColumnsPerRoi < SensorArray.ChipRegion.Width,
-                    SensorArrayTool.enSensorDataSource.ActivityTool);
+                    lastSensorSelectionDataSource);
 
                 SensorArray.EnableRoiResize = true;
                 SensorArray.ClearMap();
@@ -213,10 +213,12 @@ namespace Branelor.CMOS.SensorArrayTool
                 if (sensorSelectionSource == SensorArrayTool.enSensorDataSource.SpikeTool)
                 {
                     SensorArray.ToolStripSelectSensorsSpikesVisible = true;
+                    SensorArray.ToolStripSelectSensorsFPVisible = false;
                 }
                 else if (sensorSelectionSource == SensorArrayTool.enSensorDataSource.ActivityTool)
                 {
                     SensorArray.ToolStripSelectSensorsFPVisible = true;
+                    SensorArray.ToolStripSelectSensorsSpikesVisible = false;
                 }
             }
             Update();
@@ -437,7 +439,7 @@ namespace Branelor.CMOS.SensorArrayTool
             else if (previousResetIntercval > 0.1m
                      && toolStripNumericUpDownRepeatSensorResetInterval.NumericUpDownControl.Value < 0.1m)
             {
-                toolStripNumericUpDownRepeatSensorResetInterval.NumericUpDownControl.Increment = 0.1m;
+                toolStripNumericUpDownRepeatSensorResetInterval.NumericUpDownControl.Increment = 0.01m;
                 toolStripNumericUpDownRepeatSensorResetInterval.NumericUpDownControl.DecimalPlaces = 2;
                 correctingResetIntervalDecimals = true;
                 toolStripNumericUpDownRepeatSensorResetInterval.NumericUpDownControl.Value
