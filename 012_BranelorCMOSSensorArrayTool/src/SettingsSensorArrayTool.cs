@@ -234,6 +234,8 @@ namespace Branelor.CMOS.SensorArrayTool {
         /// Removes the input stream.
         /// </summary>
         public void RemoveInputStream() {
+            this.InputStream.EvtEntities -= this.OnInputStreamEvtEntities;
+            this.InputStream.EvtTick -= this.OnInputStreamEvtTick;
             this.InputStream = new InfoStreamFrame();
             this.InputStream.EvtEntities += this.OnInputStreamEvtEntities;
             if(this.EvtRemoveInputStream != null) {
