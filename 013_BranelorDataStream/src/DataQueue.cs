@@ -55,13 +55,13 @@ namespace Branelor.DataStream
 
 				dataQueue.Clear();
 
-				dispatchThread = new Thread(new ThreadStart(Dispatch));
-				dispatchThread.Name = Name;
-				dispatchThread.Start();
-
 				watchdogTimeStamp = watchdogTimerOffset;
 				watchdogTimer = new Timer(OnWatchdogTimerTick);
 				watchdogTimer.Change(watchdogTimerOffset / 1000, WatchdogTick / 1000);
+
+				dispatchThread = new Thread(new ThreadStart(Dispatch));
+				dispatchThread.Name = Name;
+				dispatchThread.Start();
 			}
 		}
 
