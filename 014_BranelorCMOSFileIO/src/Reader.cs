@@ -104,8 +104,10 @@ namespace Branelor.CMOS.FileIO
                 this.reader.Open(fileName);
                 this.RawDataFile = fileName;
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                MessageBox.Show(fileName + "\ncould not be opened!\n" + ex.Message);
+                EvtFileState?.Invoke(new EvtFileStateEventArgs(fileName, false));
                 return false;
             }
 
@@ -326,7 +328,10 @@ namespace Branelor.CMOS.FileIO
             SensorStream ss = this.reader.File.Acquisition.SensorData[selectedSensorStream];
 
             if (!TryGetRoiIDForFrame(roi, out int roiID))
+            {
+                OutSensorData.NotifyFinished();
                 return;
+            }
 
             int datasetID = ss.DataIO[roiID].Keys.First();
 
