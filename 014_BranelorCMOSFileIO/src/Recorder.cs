@@ -542,12 +542,19 @@ namespace Branelor.CMOS.FileIO
                 }
             }
 
+            Guid fileInstanceID = writer.File.FileID.InstanceID;
+            string settingsFileName = CurrentFileName + "." + Settings.SettingFileExtension;
+            SettingsIO settingsIO = SettingsIO;
+
             Task.Run(() =>
             {
-                SettingsIO.Environment.Guid = writer.File.FileID.InstanceID;
-                SettingsIO.Environment.DateTicks = DateTime.Now.Ticks;
+                lock (settingsIO)
+                {
+                    settingsIO.Environment.Guid = fileInstanceID;
+                    settingsIO.Environment.DateTicks = DateTime.Now.Ticks;
 
-                SettingsIO.Write(CurrentFileName + "." + Settings.SettingFileExtension);
+                    settingsIO.Write(settingsFileName);
+                }
             });
 
             return true;
