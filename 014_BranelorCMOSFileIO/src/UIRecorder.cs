@@ -262,8 +262,7 @@ namespace Branelor.CMOS.FileIO
         {
             if (InvokeRequired)
             {
-                Invoke(new DelegateSetDataFolder(SetDataFolder));
-                return false;
+                return (bool)Invoke(new DelegateSetDataFolder(SetDataFolder));
             }
 
             do
@@ -562,14 +561,20 @@ namespace Branelor.CMOS.FileIO
 
         private void OnToolStripButtonSettingsClick(object sender, EventArgs e)
         {
-            var dlg = new DlgRecorder(settings);
-            dlg.Location = Control.MousePosition;
-            dlg.ShowDialog();
+            using (var dlg = new DlgRecorder(settings))
+            {
+                dlg.Location = Control.MousePosition;
+                dlg.ShowDialog();
+            }
         }
 
         private void OnComboboxStartEventSelectedIndexChanged(object sender, EventArgs e)
         {
             TriggerEvent selectedEvent = (TriggerEvent)comboBoxStartEvent.SelectedItem;
+            if (selectedEvent == null)
+            {
+                return;
+            }
             settings.StartStream = selectedEvent.Stream;
             settings.StartEvent = settings.EventStreams[selectedEvent.Stream].Entities[selectedEvent.EventID];
         }
@@ -577,6 +582,10 @@ namespace Branelor.CMOS.FileIO
         private void OnComboboxStopEventSelectedIndexChanged(object sender, EventArgs e)
         {
             TriggerEvent selectedEvent = (TriggerEvent)comboBoxStopEvent.SelectedItem;
+            if (selectedEvent == null)
+            {
+                return;
+            }
             settings.StopStream = selectedEvent.Stream;
             settings.StopEvent = settings.EventStreams[selectedEvent.Stream].Entities[selectedEvent.EventID];
         }
