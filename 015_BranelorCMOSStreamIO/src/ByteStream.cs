@@ -215,10 +215,17 @@ namespace Branelor.CMOS.StreamIO
             int hdrSize = hdr.GetLength();
             byte[] hdrArray = new Byte[hdrSize];
 
-            if (this.ioStream.Read(hdrArray, 0, hdrSize) == hdr.GetLength())
+            int offset = 0;
+            while (offset < hdrSize)
             {
-                hdr.Set(hdrArray);
+                int bytesRead = this.ioStream.Read(hdrArray, offset, hdrSize - offset);
+                if (bytesRead == 0)
+                {
+                    throw new EndOfStreamException("Stream ended before the packet header was complete.");
+                }
+                offset += bytesRead;
             }
+            hdr.Set(hdrArray);
 
             return hdr;
         }
@@ -229,10 +236,17 @@ namespace Branelor.CMOS.StreamIO
             int hdrSize = hdr.GetLength();
             byte[] hdrArray = new Byte[hdrSize];
 
-            if (await this.ioStream.ReadAsync(hdrArray, 0, hdrSize, cancellationToken) == hdr.GetLength())
+            int offset = 0;
+            while (offset < hdrSize)
             {
-                hdr.Set(hdrArray);
+                int bytesRead = await this.ioStream.ReadAsync(hdrArray, offset, hdrSize - offset, cancellationToken);
+                if (bytesRead == 0)
+                {
+                    throw new EndOfStreamException("Stream ended before the packet header was complete.");
+                }
+                offset += bytesRead;
             }
+            hdr.Set(hdrArray);
 
             return hdr;
         }
