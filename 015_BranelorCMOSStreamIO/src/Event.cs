@@ -58,7 +58,7 @@ namespace Branelor.CMOS.StreamIO
             eventBytes.AddRange(BitConverter.GetBytes(this.ID));
             eventBytes.AddRange(BitConverter.GetBytes(this.TimeStamp));
             eventBytes.AddRange(BitConverter.GetBytes(this.Data));
-            eventBytes.AddRange(stringEncoding.GetBytes(this.Label));
+            eventBytes.AddRange(stringEncoding.GetBytes(this.Label ?? String.Empty));
 
             return eventBytes.ToArray();
         }
