@@ -125,10 +125,10 @@ namespace Branelor.CMOS.StreamIO
             }
             catch(Exception e)
             {
-                String message = e.Message;
+                this.SendEvent(enEvent.UnhandledException, e.Message);
             }
             // Finish
-            return this.namedPipeClient.IsConnected;
+            return this.State == PipeClient.enState.Connected;
         }
 
         public void Close()
