@@ -148,7 +148,7 @@ namespace Branelor.InstrumentBase
             }
             else if (value < 1000000)
             {
-                result = (value / 1000).ToString() + " kHz";
+                result = ((value % 1000) == 0) ? (value / 1000).ToString() + " kHz" : value.ToString() + " Hz";
             }
             else
             {
@@ -514,17 +514,17 @@ namespace Branelor.InstrumentBase
             {
                 result = v.ToString() + " nA";
             }
-            else if (unit == "µV")
+            else if (unit == "µA")
             {
                 v /= 1000;
                 result = v.ToString() + " µA";
             }
-            else if (unit == "mV")
+            else if (unit == "mA")
             {
                 v /= 1000000;
                 result = v.ToString() + " mA";
             }
-            else if (unit == "V")
+            else if (unit == "A")
             {
                 v /= 1000000000;
                 result = v.ToString() + " A";
@@ -652,7 +652,7 @@ namespace Branelor.InstrumentBase
                 v /= 1000;
                 i++;
             }
-            return (v.ToString() + " °C");
+            return (value.ToString() + " °C");
         }
     }
 }
