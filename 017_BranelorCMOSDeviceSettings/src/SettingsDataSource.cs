@@ -757,6 +757,7 @@ namespace Branelor.CMOS.DeviceSettings
             OutputStreamFrame.Entities.Notify = false;
             OutputStreamAnalog.Entities.Notify = false;
             OutputStreamDigital.Entities.Notify = false;
+            OutputStreamStgSideband.Entities.Notify = false;
             OutputStreamTemperature.Entities.Notify = false;
             OutputStreamCurrent.Entities.Notify = false;
             OutputStreamStgWaveform.Entities.Notify = false;
@@ -768,6 +769,7 @@ namespace Branelor.CMOS.DeviceSettings
             OutputStreamStgSideband.Entities.Clear();
             OutputStreamTemperature.Entities.Clear();
             OutputStreamCurrent.Entities.Clear();
+            OutputStreamStgWaveform.Entities.Clear();
             OutputStreamAcquisitionInfo.Entities.Clear();
             int templateVersion = 1;
             reader.Read();
@@ -821,6 +823,7 @@ namespace Branelor.CMOS.DeviceSettings
             OutputStreamFrame.Entities.Notify = true;
             OutputStreamAnalog.Entities.Notify = true;
             OutputStreamDigital.Entities.Notify = true;
+            OutputStreamStgSideband.Entities.Notify = true;
             OutputStreamTemperature.Entities.Notify = true;
             OutputStreamCurrent.Entities.Notify = true;
             OutputStreamStgWaveform.Entities.Notify = true;
