@@ -173,6 +173,7 @@ namespace Branelor.CMOS.DeviceSettings
 
                         if (mode != Mode && Mode == enDeviceMode.BranelorDevice)
                         {
+                            Notify = true;
                             throw new Exception("Template file was created in simulation mode and therefore can not be used.");
                         }
                     }
