@@ -71,6 +71,7 @@ namespace Branelor.StimulationTool
         {
             // Removing the view before the base close means disposing this form later will not
             // dispose the view along with its child controls.
+            View.EvtControl -= OnViewEvtControl;
             Controls.Remove(View);
             base.OnClosed(e);
         }
