@@ -85,7 +85,11 @@ namespace Branelor.StimulationTool
 
                         while (fs.Peek() >= 0)
                         {
-                            string[] entries = fs.ReadLine().Split(delimiters);
+                            string[] entries = fs.ReadLine().Split(delimiters, StringSplitOptions.RemoveEmptyEntries);
+                            if (entries.Length == 0)
+                            {
+                                continue;
+                            }
                             if (entries.Length != 2)
                             {
                                 MessageBox.Show("Can not load arbitrary stimulus from file due to an incorrect format. Per line exactly two values are allowed [time, value].");
@@ -139,8 +143,9 @@ namespace Branelor.StimulationTool
                     NotifyChange();
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                MessageBox.Show("Can not load arbitrary stimulus from file. " + ex.Message);
             }
         }
 
