@@ -107,7 +107,7 @@ namespace Branelor.StimulationTool
                 MarkerSignalRepeat = p.MarkerSignalRepeat;
                 MarkerSignalOffset = p.MarkerSignalOffset;
                 MarkerSignalDuration = p.MarkerSignalDuration;
-                DataAcquisitionTick = p.DataAcquisitionTick;
+                dataAcquisitionTick = p.DataAcquisitionTick;
             }
         }
 
@@ -157,8 +157,10 @@ namespace Branelor.StimulationTool
             }
             else
             {
-                DlgSyncSignalDefinition dlg = new DlgSyncSignalDefinition(this);
-                dlg.ShowDialog();
+                using (DlgSyncSignalDefinition dlg = new DlgSyncSignalDefinition(this))
+                {
+                    dlg.ShowDialog();
+                }
             }
         }
 
@@ -559,7 +561,7 @@ namespace Branelor.StimulationTool
                     }
                     else if ("ISI" == reader.Name)
                     {
-                        ISI = int.Parse(reader.ReadString());
+                        ISI = long.Parse(reader.ReadString());
                     }
                     else if ("MarkerSignal" == reader.Name)
                     {
