@@ -124,12 +124,12 @@ namespace Branelor.StimulationTool
       // Arrow steps move the duration by one Tick, so values entered with the arrows stay on the
       // device's time grid without rounding.
       this.numericUpDownDurationPulse1.Increment = (Decimal) primitive.Tick;
-      this.numericUpDownDurationPulse1.Minimum = (Decimal) this.minPulseDuration;
+      this.numericUpDownDurationPulse1.Minimum = Math.Max(this.numericUpDownDurationPulse1.Minimum, (Decimal) this.minPulseDuration);
       this.numericUpDownDurationPause.Value = (Decimal) primitive.DurationPause;
       this.numericUpDownDurationPause.Increment = (Decimal) primitive.Tick;
       this.numericUpDownDurationPulse2.Value = (Decimal) primitive.DurationPulse2;
       this.numericUpDownDurationPulse2.Increment = (Decimal) primitive.Tick;
-      this.numericUpDownDurationPulse2.Minimum = (Decimal) this.minPulseDuration;
+      this.numericUpDownDurationPulse2.Minimum = Math.Max(this.numericUpDownDurationPulse2.Minimum, (Decimal) this.minPulseDuration);
       this.numericUpDownCycles.Value = (Decimal) primitive.Cycles;
       // ISI is stored at 1000 times the displayed ms value, so the display divides by 1000.
       this.numericUpDownISI.Value = (Decimal) (primitive.ISI * 0.001);
@@ -420,9 +420,10 @@ namespace Branelor.StimulationTool
       }
       else
       {
-        // Unlike the other duration handlers, this one does not call AdjustMarkerSignalDuration.
+        // Like the other duration handlers, this one also calls AdjustMarkerSignalDuration.
         this.primitive.DeltaDurationPause = (long) this.numericUpDownDeltaDurationPause.Value;
         this.UpdateCycleControlsMinMax();
+        this.primitive.AdjustMarkerSignalDuration();
       }
     }
 
@@ -463,7 +464,7 @@ namespace Branelor.StimulationTool
           maxCyclesPulse1 = -1L * (this.primitive.DurationPulse1 - this.minPulseDuration) / this.primitive.DeltaDurationPulse1;
         long maxCyclesPause = 10000;
         if (this.primitive.DeltaDurationPause < 0L)
-          maxCyclesPause = -1L * this.primitive.DurationPause / this.primitive.DeltaDurationPause;
+          maxCyclesPause = -1L * (this.primitive.DurationPause - this.minPulseDuration) / this.primitive.DeltaDurationPause;
         long maxCyclesPulse2 = 10000;
         if (this.primitive.DeltaDurationPulse2 < 0L)
           maxCyclesPulse2 = -1L * (this.primitive.DurationPulse2 - this.minPulseDuration) / this.primitive.DeltaDurationPulse2;
