@@ -206,7 +206,7 @@ namespace Branelor.StimulationTool
             // 
             this.numericUpDownDeltaDurationRamp2.Location = new System.Drawing.Point(247, 38);
             this.numericUpDownDeltaDurationRamp2.Maximum = new decimal(new int[] {
-            100000,
+            1000000,
             0,
             0,
             0});
