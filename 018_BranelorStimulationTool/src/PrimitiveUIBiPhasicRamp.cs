@@ -323,7 +323,7 @@ namespace Branelor.StimulationTool
             if (!this.initializing)
             {
                 // Stores the shown ISI times 1000.
-                this.primitive.ISI = (long)this.numericUpDownISI.Value * 1000;
+                this.primitive.ISI = (long)(this.numericUpDownISI.Value * 1000);
             }
         }
 
