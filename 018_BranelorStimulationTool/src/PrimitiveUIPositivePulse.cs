@@ -536,9 +536,9 @@ namespace Branelor.StimulationTool
         {
             if (initializing == false)
             {
-                // The shown milliseconds are cast to long before scaling to microseconds, so 5 ms
+                // The shown milliseconds are scaled to microseconds before the cast to long, so 5 ms
                 // is stored as 5000.
-                primitive.ISI = (long)numericUpDownISI.Value * 1000;
+                primitive.ISI = (long)(numericUpDownISI.Value * 1000);
             }
         }
 
