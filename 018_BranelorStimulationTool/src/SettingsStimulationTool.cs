@@ -156,7 +156,8 @@ namespace Branelor.StimulationTool
                         reader.ReadToDescendant("ListModeEnabled");
                         var enabled = reader.ReadElementContentAsString();
                         ListModeEnabled = (enabled == "true");
-                        reader.ReadToDescendant("ListModeData");
+                        if (reader.MoveToContent() != XmlNodeType.Element || reader.Name != "ListModeData")
+                            reader.ReadToNextSibling("ListModeData");
                         ListModeData.ReadXml(reader);
                     }
                 }
