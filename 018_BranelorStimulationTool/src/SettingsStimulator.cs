@@ -1334,6 +1334,11 @@ namespace Branelor.StimulationTool
 
                 if (reader.NodeType == XmlNodeType.Element)
                 {
+                    if (reader.IsEmptyElement && "Primitives" == reader.Name)
+                        RemovePrimitives();
+                    else if (reader.IsEmptyElement && "Sites" == reader.Name)
+                        Sites.Clear();
+
                     if (!reader.IsEmptyElement)
                     {
                         if ("StimulusID" == reader.Name)
