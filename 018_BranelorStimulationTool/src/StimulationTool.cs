@@ -759,7 +759,7 @@ namespace Branelor.StimulationTool
         private SettingsStimulator.enArtefactSuppression GetArtefactSuppressionForCurrentHeadstage(int headstageIndex)
         {
             var stgIDs = GetStimulusIDsForHeadstage(headstageIndex);
-            return GetArtefactSuppression(stgIDs.First());
+            return GetArtefactSuppression(stgIDs.Where(Settings.Stimulators.ContainsKey).DefaultIfEmpty(-1).First());
         }
 
         private SettingsStimulator.enArtefactSuppression GetArtefactSuppression(int stimulatorID)
@@ -824,6 +824,8 @@ namespace Branelor.StimulationTool
             //call update before setting activity map
             foreach (var stimulusId in stimulusIDsForHeadstage)
             {
+                if (!Settings.Stimulators.ContainsKey(stimulusId))
+                    continue;
                 updateStimulusForDisplays = true;
                 Settings.Stimulators[stimulusId].UpdateStimulus();
                 updateStimulusForDisplays = false;
@@ -1045,7 +1047,7 @@ namespace Branelor.StimulationTool
             AddAvailableOverlayTraces();
 
 
-            var artefactSuppression = GetArtefactSuppression(Settings.Stimulators.First().Value.StimulusID);
+            var artefactSuppression = GetArtefactSuppression(-1);
             SelectionView.UpdateUIArtefactSuppression(artefactSuppression);
             if (outputMode == enOutputMode.Current)
             {
@@ -1545,7 +1547,7 @@ namespace Branelor.StimulationTool
 
         private void OnSelectionViewEvtArtefactSuppression(SelectionView.ArtefactSuppressionEventArgs obj)
         {
-            foreach (var stimulusId in GetStimulusIDsForHeadstage(currentHeadstageIndex))
+            foreach (var stimulusId in GetStimulusIDsForHeadstage(currentHeadstageIndex).Where(Settings.Stimulators.ContainsKey))
             {
                 Settings.Stimulators[stimulusId].ArtefactSuppression = obj.ArtefactSuppression;
             }
@@ -1575,7 +1577,7 @@ namespace Branelor.StimulationTool
             }
             else
             {
-                thisStimulusIDs = GetStimulusIDsForHeadstage(currentHeadstageIndex);
+                thisStimulusIDs = GetStimulusIDsForHeadstage(currentHeadstageIndex).Where(Settings.Stimulators.ContainsKey).ToList();
             }
 
 
