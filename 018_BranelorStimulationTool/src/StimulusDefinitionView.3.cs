@@ -150,6 +150,8 @@ namespace Branelor.StimulationTool
     {
       selectedPrimitiveItem = primitiveItem;
       // Only one editor is ever shown, so the previous one is removed first.
+      for (int i = panelStimulusDefinitionUI.Controls.Count - 1; i >= 0; i--)
+        panelStimulusDefinitionUI.Controls[i].Dispose();
       panelStimulusDefinitionUI.Controls.Clear();
       foreach (Control control in flowLayoutPanelStimulus.Controls)
       {
