@@ -142,7 +142,7 @@ namespace Branelor.MathTools.Clustering
             }
             var result = new List<int>();
             
-            var centroidKeys = Centroids.ToDictionary(x => x.Value[0], x => x.Key);
+            var centroidKeys = Centroids.GroupBy(x => x.Value[0]).ToDictionary(g => g.Key, g => g.First().Key);
             var centroidList = Centroids.Values.Select(x => x[0]).ToList();
             centroidList.Sort();
 
