@@ -870,7 +870,7 @@ namespace Branelor.MathTools.Clustering
                 if (indices.Beale == 1 && indices.DudaHart < 3 && indices.CalinskiHarabasz < 3)
                     return 1;
                 // for less than four clusters weight CH-, Duda-Hart- and Hartigan-Index
-                if (indices.DudaHart < 4 && indices.Hartigan < 4)
+                if (indices.DudaHart < 4 && indices.Hartigan < 4 && indices.CalinskiHarabasz.HasValue)
                 {
                     double weightCH = 0.2, weightDH = 0.4, weightH = 0.4;
                     double? weightedValue1 = weightCH * indices.CalinskiHarabasz + weightDH * indices.DudaHart;
