@@ -99,7 +99,9 @@ namespace Branelor.MathTools.Clustering
                 this.Iterations++;
             } while (!breakLoop);
 
-            this.HasConverged = this.Iterations < this.MaxIterations;
+            this.HasConverged = this.Iterations < this.MaxIterations &&
+                                !double.IsNaN(this.lastLogLikelihood) &&
+                                !double.IsInfinity(this.lastLogLikelihood);
 
             // write back the results to fields
 
