@@ -50,7 +50,7 @@ namespace Branelor.MathTools.Clustering
 
 		public int GetHashCode(DendrogramEntry obj)
 		{
-			return obj.GetHashCode();
+			return obj.NodeID ^ obj.ContainedFirstNode ^ obj.ContainedSecondNode;
 		}
 
 		#endregion
@@ -113,7 +113,7 @@ namespace Branelor.MathTools.Clustering
 
 			public int GetHashCode(LeafeLabelNodeEntry obj)
 			{
-				return obj.GetHashCode();
+				return obj.ContainedNodes.Distinct().Aggregate(0, (h, n) => h ^ n.GetHashCode());
 			}
 
 			#endregion
@@ -178,7 +178,7 @@ namespace Branelor.MathTools.Clustering
 				}
 			}
 
-			return true;
+			return containedByDistX.Count == new HashSet<int[]>(dendrogramStepwiseY.Select(e => e.ContainedNodes), intListComparer).Count;
 		}
 
 		public static List<LeafeLabelNodeEntry> RelabelInternalNodesToLeafeLabels(List<DendrogramEntry> dendrogram)
@@ -527,7 +527,7 @@ namespace Branelor.MathTools.Clustering
 					return false;
 				}
 
-				bool equals = xField.Zip(yField, (x, y) => x == y).All(a => a);
+				bool equals = xField.Length == yField.Length && xField.Zip(yField, (x, y) => x == y).All(a => a);
 				return equals;
 			}
 
