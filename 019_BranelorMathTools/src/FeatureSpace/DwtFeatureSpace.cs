@@ -69,7 +69,9 @@ namespace Branelor.MathTools.FeatureSpace
 
 		public void AddDataMatrix( Matrix data )
 		{
-			this.data = this.data == null ? data : this.data.Append( data );
+			this.data = this.data == null ? data : this.data.Stack( data );
+			dwt = null;
+			ranking = null;
 		}
 
 		public void CalcFeatureSpace()
@@ -176,7 +178,7 @@ namespace Branelor.MathTools.FeatureSpace
 			}
 
 			// check whether the number of requested wavelet coefficients is smaller than the maximum number of coefficients
-			var subspaceDimension = dimension < data.ColumnCount ? dimension : data.ColumnCount;
+			var subspaceDimension = dimension < dwt.ColumnCount ? dimension : dwt.ColumnCount;
 
 			// get the indexes of the coefficients in the wavelet decomposition that will be used for the subspace
 			var coeffSubspaceIndices = ranking.GetRange( 0, subspaceDimension ).Select( entry => entry.waveletPosition );
