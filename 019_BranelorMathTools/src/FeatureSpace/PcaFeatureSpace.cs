@@ -68,7 +68,8 @@ namespace Branelor.MathTools.FeatureSpace
 
 		public void AddDataMatrix( Matrix data )
 		{
-			this.data = this.data == null ? data : this.data.Append( data );
+			this.data = this.data == null ? data : this.data.Stack( data );
+			pca = null;
 		}
 
 		public void CalcFeatureSpace()
