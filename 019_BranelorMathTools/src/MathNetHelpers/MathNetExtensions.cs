@@ -205,7 +205,7 @@ namespace Branelor.MathTools.MathNetHelpers
 		/// <returns>Centered matrix</returns>
 		public static Matrix<double> SubtractColumnVector( this Matrix<double> matrix, Vector<double> colVector )
 		{
-			return matrix.MapIndexed( ( r, c, x ) => x - colVector[ c ] );
+			return matrix.MapIndexed( ( r, c, x ) => x - colVector[ c ], Zeros.Include );
 		}
 
 		/// <summary>
@@ -215,7 +215,7 @@ namespace Branelor.MathTools.MathNetHelpers
 		/// <param name="colVector">Column mean vector</param>
 		public static void SubtractColumnVectorInPlace( this Matrix<double> matrix, Vector<double> colVector )
 		{
-			matrix.MapIndexedInplace( ( r, c, x ) => x - colVector[ c ] );
+			matrix.MapIndexedInplace( ( r, c, x ) => x - colVector[ c ], Zeros.Include );
 		}
 
 		/// <summary>
@@ -225,7 +225,7 @@ namespace Branelor.MathTools.MathNetHelpers
 		/// <param name="rowVector">Row mean vector</param>
 		public static void SubtractRowVectorInPlace( this Matrix<double> matrix, Vector<double> rowVector )
 		{
-			matrix.MapIndexedInplace( ( r, c, x ) => x - rowVector[ r ] );
+			matrix.MapIndexedInplace( ( r, c, x ) => x - rowVector[ r ], Zeros.Include );
 		}
 		#endregion
 
