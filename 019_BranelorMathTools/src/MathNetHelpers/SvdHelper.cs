@@ -22,7 +22,7 @@ namespace Branelor.MathTools.MathNetHelpers
 			var a = matrix.Clone(); // the call to the linear algebra provider will internally overwrite the input matrix
 
 			u = new DenseMatrix( matrix.RowCount );
-			s = new DenseVector( matrix.RowCount );
+			s = new DenseVector( System.Math.Min( matrix.RowCount, matrix.ColumnCount ) );
 
 			lock( svdLock)
 			{
