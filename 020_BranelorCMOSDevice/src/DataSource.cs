@@ -355,13 +355,17 @@ namespace Branelor.CMOS.Device
             if (obj.DataPacket.Count == 1)
             {
                 int dataRoiID = new List<int>(obj.DataPacket.Keys)[0];
-                int selectedSensorFramesID = new List<int>(selectedSensorFrames.Keys)[0];
+                int selectedSensorFramesID = selectedSensorFrames.Keys.FirstOrDefault();
 
                 if (selectedSensorFrames.Count == 1)
                 {
                     if (obj.DataPacket[dataRoiID].Meta.Region.Equals(selectedSensorFrames[selectedSensorFramesID].Frame))
                     {
                         data.FramesBlock = obj.DataPacket;
+                    }
+                    else
+                    {
+                        data.FramesBlock = new Dictionary<int, DataBlock<short>> { { selectedSensorFramesID, obj.DataPacket[dataRoiID].Get(selectedSensorFrames[selectedSensorFramesID].Frame) } };
                     }
                 }
                 else
