@@ -851,7 +851,12 @@ namespace Branelor.CMOS.Device
                     SetHighPassFilter(filterOn);
                 }
 
-                dlgMonitorSystemCalibration.SetTask(DlgMonitorSystemCalibration.enTask.Idle);
+                if (sampleRate != -1)
+                {
+                    DataSource.Settings.SampleRate = sampleRate;
+                }
+
+                dlgMonitorSystemCalibration?.SetTask(DlgMonitorSystemCalibration.enTask.Idle);
                 SendTaskState(0, enTaskState.FinishedAutomaticSystemCalibration, "Interrupted automatic system calibration");
                 return;
             }
@@ -870,7 +875,12 @@ namespace Branelor.CMOS.Device
                     SetHighPassFilter(filterOn);
                 }
 
-                dlgMonitorSystemCalibration.SetTask(DlgMonitorSystemCalibration.enTask.Idle);
+                if (sampleRate != -1)
+                {
+                    DataSource.Settings.SampleRate = sampleRate;
+                }
+
+                dlgMonitorSystemCalibration?.SetTask(DlgMonitorSystemCalibration.enTask.Idle);
                 SendTaskState(0, enTaskState.FinishedAutomaticSystemCalibration, "Interrupted automatic system calibration");
                 return;
             }
@@ -887,9 +897,15 @@ namespace Branelor.CMOS.Device
                 DataSource.Settings.SampleRate = sampleRate;
             }
 
+            // Switch back to initial filter state.
+            if (filterOn != IsFilterOn)
+            {
+                SetHighPassFilter(filterOn);
+            }
+
             terminateAutoAdjust = false;
 
-            dlgMonitorSystemCalibration.SetTask(DlgMonitorSystemCalibration.enTask.Idle);
+            dlgMonitorSystemCalibration?.SetTask(DlgMonitorSystemCalibration.enTask.Idle);
             SendTaskState(0, enTaskState.FinishedAutomaticSystemCalibration, "Finished automatic system calibration");
         }
 
@@ -941,6 +957,7 @@ namespace Branelor.CMOS.Device
                     break;
                 }
             }
+            skipCurrentTask = false;
 
             // Switch back to initial filter state.
             if (filterOn != IsFilterOn)
@@ -1973,6 +1990,7 @@ namespace Branelor.CMOS.Device
                 }
                 catch (Exception ex)
                 {
+                    updatingFirmware = false;
                     MessageBox.Show(ex.ToString(), "Firmware update check failed", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
                 }
             }
