@@ -157,7 +157,9 @@ namespace Branelor.CMOS.Device
 			else if (obj.State == Device.enTaskState.FinishedSensorOffsetAdjustment)
 			{
 				this.checkBoxFilter.Checked = device.IsFilterOn;
+				numericUpDownADCshift.ValueChanged -= OnADCInputOffsetValueChanged;
 				numericUpDownADCshift.Value = Math.Round((decimal)device.SettingsDevice.ADCShift / 1000);
+				numericUpDownADCshift.ValueChanged += OnADCInputOffsetValueChanged;
 				Enable(true);
 				this.numericUpDownADCshift.Enabled = true;
 				this.checkBoxAutoAdjustADCOffset.Enabled = true;
@@ -573,6 +575,14 @@ namespace Branelor.CMOS.Device
 			if (disposing && (components != null))
 			{
 				components.Dispose();
+			}
+
+			if (disposing)
+			{
+				device.EvtCMOSChip -= OnDeviceEvtCMOSChip;
+				device.EvtTaskState -= OnDeviceEvtTaskState;
+				device.DataSource.EvtState -= OnDataSourceEvtState;
+				device.Stimulator.EvtState -= OnStimulatorEvtState;
 			}
 
 			base.Dispose(disposing);
