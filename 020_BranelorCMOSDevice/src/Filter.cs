@@ -214,7 +214,9 @@ namespace Branelor.CMOS.Device
                 }
             }
             catch (Exception)
-            { }
+            {
+                throw;
+            }
         }
 
 
