@@ -149,6 +149,26 @@ namespace Branelor.CMOS.Tools.Tests
         }
 
         [Fact]
+        public void OffsetCorrectionClampsTraceAtShortRange()
+        {
+            var correction = new OffsetCorrection { SettingsCMosMea = Chip() };
+            correction.Set(new Frame(1, 1, 1, 1), new short[,] { { -10 } });
+
+            Assert.Equal(new short[] { short.MaxValue, 10 }, correction.CorrectTrace(Id(1, 1), new short[] { 32760, 0 }));
+        }
+
+        [Fact]
+        public void OffsetCorrectionKeepsSpikesOfSensorOutsideRois()
+        {
+            var roi = new InfoFrame { ID = 1, Frame = new Frame(1, 1, 2, 1) };
+            var correction = new OffsetCorrection { SensorRois = new Dictionary<int, InfoFrame> { { 1, roi } }, SettingsCMosMea = Chip() };
+            correction.Set(new Frame(1, 1, 3, 1), new short[,] { { 5 }, { -3 }, { 4 } });
+            var spikes = new Dictionary<int, List<DataSpike>> { { Id(3, 1), new List<DataSpike> { new DataSpike(Id(3, 1), 100, new double[] { -50, 20 }) } } };
+
+            Assert.Equal(new double[] { -50, 20 }, correction.CorrectSpikes(spikes)[Id(3, 1)][0].Waveform);
+        }
+
+        [Fact]
         public void PeakFinderFindsSensorsAtPeaksOfCountMap()
         {
             var counts = new Dictionary<int, int>();
@@ -174,6 +194,16 @@ namespace Branelor.CMOS.Tools.Tests
             Assert.Equal(200, up.SpikeRates[0]);
             Assert.Equal(SettingsSpikeEventDetector.EventIDposThresholdCrossing, up.Crossings[0]);
             Assert.Equal(SettingsSpikeEventDetector.EventIDnegThresholdCrossing, ignored.Crossings[100000]);
+        }
+
+        [Fact]
+        public void SpikeEventDetectorReportsRiseFromZeroAtDefaultThreshold()
+        {
+            var spikes = new Dictionary<int, List<DataSpike>> { { 1, new List<DataSpike> { new DataSpike(1, 500L) } } };
+
+            var up = new SpikeEventDetector().DetectEvents(0, 100000, spikes, null);
+
+            Assert.Equal(SettingsSpikeEventDetector.EventIDposThresholdCrossing, up.Crossings[0]);
         }
 
         [Fact]
