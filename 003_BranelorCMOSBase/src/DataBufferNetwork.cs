@@ -125,6 +125,7 @@ namespace Branelor.CMOS.Base
                 MemoryStream ms = new MemoryStream();
                 BinaryWriter binWriter = new BinaryWriter(ms);
 
+                var axonTypePtr = IntPtr.Zero;
                 foreach (var unit in footprints.Values)
                 {
                     binWriter.Write(unit.ID);
@@ -142,7 +143,8 @@ namespace Branelor.CMOS.Base
                             {
 
                                 binWriter.Write(unit.ID);
-                                binWriter.Write(Marshal.StringToHGlobalAnsi(NeuronFootprint.enDataType.Axon.ToString()).ToInt64());
+                                if (axonTypePtr == IntPtr.Zero) { axonTypePtr = Marshal.StringToHGlobalAnsi(NeuronFootprint.enDataType.Axon.ToString()); }
+                                binWriter.Write(axonTypePtr.ToInt64());
                                 binWriter.Write(axonID);
                                 binWriter.Write(segmentID);
                                 binWriter.Write(location.Item1);
