@@ -165,7 +165,12 @@ namespace Branelor.CMOS.StreamIO
 
             PacketHeader hdr = new PacketHeader();
             hdr.DataBlockType = PacketHeader.enDataBlockType.SpikeData;
-            hdr.ItemSize = spikes.First().Value.First().ToArray().Length;
+            DataStream.DataSpike firstSpike = spikes.Values.SelectMany(list => list).FirstOrDefault();
+            if (firstSpike == null)
+            {
+                return transferedBytes;
+            }
+            hdr.ItemSize = firstSpike.ToArray().Length;
             List<byte> packet = new List<byte>();
             packet.AddRange(hdr.ToArray());
 
