@@ -1,7 +1,9 @@
 using Branelor.CMOS.StreamIO;
 using Branelor.DataStream;
+using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Threading;
 using Xunit;
 
 namespace Branelor.CMOS.StreamIO.Tests
@@ -38,6 +40,41 @@ namespace Branelor.CMOS.StreamIO.Tests
             Assert.Equal(12345L, evt.TimeStamp);
             Assert.Equal(17u, evt.Data);
             Assert.Equal("Timer Tick", evt.Label);
+        }
+
+        private class ShortReadStream : MemoryStream
+        {
+            public override int Read(byte[] buffer, int offset, int count)
+            {
+                return base.Read(buffer, offset, Math.Min(count, 5));
+            }
+        }
+
+        [Fact]
+        public void PacketHeaderIsReadWhenThePipeDeliversItInPieces()
+        {
+            var pipe = new ShortReadStream();
+            new ByteStream(pipe).WriteEvent(new Event(Event.enSource.Timer, 4, 12345, 17, "Timer Tick"));
+
+            pipe.Position = 0;
+            var reader = new ByteStream(pipe);
+            PacketHeader hdr = reader.ReadPacketHeaderAsync(CancellationToken.None).Result;
+
+            Assert.Equal(PacketHeader.enDataBlockType.Event, hdr.DataBlockType);
+            Assert.Equal("Timer Tick", reader.ExtractEvent(reader.ReadPacketDataBlockAsync(hdr.DataBlockSize, CancellationToken.None).Result, hdr.ItemSize).Label);
+        }
+
+        [Fact]
+        public void EventWithoutLabelIsSent()
+        {
+            var pipe = new MemoryStream();
+            new ByteStream(pipe).WriteEvent(new Event(Event.enSource.Application, 4, 12345, 17, null));
+
+            pipe.Position = 0;
+            var reader = new ByteStream(pipe);
+            PacketHeader hdr = reader.ReadPacketHeader();
+
+            Assert.Equal(4, reader.ExtractEvent(reader.ReadPacketDataBlock(hdr.DataBlockSize), hdr.ItemSize).ID);
         }
     }
 }
