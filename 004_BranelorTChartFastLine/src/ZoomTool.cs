@@ -78,7 +78,7 @@ namespace Branelor.TChart.FastLine
                 // Signal unit zoom
                 if (fastLine.Settings.YAxesUnit.Type != enUnit.NoUnit)
                 {
-                    if (Math.Abs(fastLine.tChart.Axes.Left.Maximum) < 1 || Math.Abs(fastLine.tChart.Axes.Left.Minimum) < 1)
+                    if (Math.Abs(fastLine.tChart.Axes.Left.Maximum) < 1 && Math.Abs(fastLine.tChart.Axes.Left.Minimum) < 1)
                     {
                         if (fastLine.Settings.YAxesUnit.Exponent > fastLine.Settings.SignalUnit.Exponent)
                         {
