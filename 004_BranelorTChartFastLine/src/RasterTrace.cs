@@ -258,7 +258,7 @@ namespace Branelor.TChart.FastLine
                     maxX = Math.Max(maxX, series.XValues.Maximum);
                 }
                 double minY = 0;
-                double maxY = (traceSequence.Count);
+                double maxY = (traceSequence.Count) * ((SettingsRasterTrace)control.Settings).TraceDistance;
                 control.Zoom.ResetZoomHistory(minX, maxX, maxY, minY);
             }
             else
