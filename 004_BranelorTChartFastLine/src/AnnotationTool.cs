@@ -145,6 +145,7 @@ namespace Branelor.TChart.FastLine
             if (annotations.ContainsKey(id))
             {
                 annotations[id].Active = false;
+                fastLine.tChart.Tools.Remove(annotations[id]);
                 annotations.Remove(id);
             }
             CompressAnnotations();
