@@ -241,7 +241,7 @@ namespace Branelor.CMOS.SensorArrayTool
             //init GUI
             UpdateUI4HighSampleRates(
                 SensorArray.SettingsRois.DefaultRoiCursor.MaxColumnsPerRoi < SensorArray.ChipRegion.Width,
-                SensorArrayTool.enSensorDataSource.ActivityTool);
+                lastSensorSelectionDataSource);
         }
 
         public void SetSensorResetRunning(bool running)
