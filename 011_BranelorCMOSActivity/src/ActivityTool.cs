@@ -364,9 +364,11 @@ namespace Branelor.CMOS.Activity
         {
             if (obj.Command == ActivityView.enCommand.Settings)
             {
-                DlgSettingsActivityTool frm = new DlgSettingsActivityTool(Settings);
-                frm.Location = System.Windows.Forms.Control.MousePosition;
-                frm.ShowDialog();
+                using (DlgSettingsActivityTool frm = new DlgSettingsActivityTool(Settings))
+                {
+                    frm.Location = System.Windows.Forms.Control.MousePosition;
+                    frm.ShowDialog();
+                }
             }
             else if (obj.Command == ActivityView.enCommand.UpdateStdDev)
             {
@@ -409,9 +411,11 @@ namespace Branelor.CMOS.Activity
         {
             if (obj.Command == Branelor.CMOS.GuiTools.SensorArrayView.enCommand.Settings)
             {
-                var frmSettings = new DlgSettingsSensorArray(Settings.ColorMap);
-                frmSettings.Location = System.Windows.Forms.Control.MousePosition;
-                frmSettings.ShowDialog();
+                using (var frmSettings = new DlgSettingsSensorArray(Settings.ColorMap))
+                {
+                    frmSettings.Location = System.Windows.Forms.Control.MousePosition;
+                    frmSettings.ShowDialog();
+                }
                 //update map
                 mapCreator.Work(lastActivityPackets);
             }
