@@ -124,6 +124,51 @@ namespace Branelor.TChart.FastLine.Tests
             }
         }
 
+        [Fact]
+        public void AdjustToSignalStartingAtZeroKeepsTheAxisUnit()
+        {
+            FastLine fastLine = NewFastLine();
+            fastLine.AddData(1, 0, new[] { 0, 10000 });
+
+            fastLine.Zoom.YAdjustSignal();
+
+            Assert.Equal(-0.5, fastLine.TChart.Axes.Left.Minimum, 9);
+            Assert.Equal(10.5, fastLine.TChart.Axes.Left.Maximum, 9);
+        }
+
+        [Fact]
+        public void RemovingARasterTraceMovesTheRowsAboveByTheTraceDistance()
+        {
+            var fastLine = new FastLine(1, FastLine.enStyle.Raster);
+            ((SettingsRasterTrace)fastLine.Settings).TraceDistance = 2;
+            fastLine.Traces.AddTraces(new List<int> { 1, 2 });
+            fastLine.AddData(2, 1000000, new int[1]);
+
+            fastLine.Traces.RemoveTrace(1);
+
+            Series row = fastLine.TChart.Series.Single();
+            Assert.Equal(new[] { 1.0, 1.25, 0.75 }, Enumerable.Range(0, row.Count).Select(i => row.YValues[i]));
+        }
+
+        [Fact]
+        public void ReadSettingsKeepTheStoredYAxisLimits()
+        {
+            var stored = new SettingsFastLine();
+            stored.SignalUnit = new Unit(enUnit.V, -12);
+            stored.YAxesMin = -5000;
+            stored.YAxesMax = 5000;
+            var text = new System.Text.StringBuilder();
+            using (var writer = System.Xml.XmlWriter.Create(text))
+                stored.Write(writer);
+
+            var read = new SettingsFastLine();
+            using (var reader = System.Xml.XmlReader.Create(new System.IO.StringReader(text.ToString())))
+                read.Read(reader);
+
+            Assert.Equal(-5000, read.YAxesMin);
+            Assert.Equal(5000, read.YAxesMax);
+        }
+
         private static int TracePixels(Bitmap bitmap)
         {
             int count = 0;
