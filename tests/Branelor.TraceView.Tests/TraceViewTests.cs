@@ -57,6 +57,20 @@ namespace Branelor.TraceView.Tests
         }
 
         [Fact]
+        public void SinglePlotTakesPacketsThatShareATrace()
+        {
+            TraceView view = NewTraceView(enMode.SinglePlot);
+
+            view.Work(new Dictionary<int, RawDataPacket<int>>
+            {
+                { 0, new RawDataPacket<int>(2000, 3000, new Dictionary<int, DataChunk<int>> { { 1, new DataChunk<int>(1, 2000, true, new[] { 5000 }) } }) },
+                { 1, new RawDataPacket<int>(3000, 4000, new Dictionary<int, DataChunk<int>> { { 1, new DataChunk<int>(1, 3000, true, new[] { 6000 }) } }) },
+            });
+
+            Assert.Equal(new[] { 1.0, 2.0, 5.0, 6.0 }, YValues(view.View.GetPlot(1).TChart.Series.First()));
+        }
+
+        [Fact]
         public void OnlyAnalogStreamsAreAccepted()
         {
             var view = new TraceView(1, "Analog", false);
