@@ -104,6 +104,17 @@ namespace Branelor.CMOS.Activity.Tests
         }
     
         [Fact]
+        public void FailedTemplateReadKeepsTheSettingsUsable()
+        {
+            var settings = new SettingsActivityTool("SettingsActivityTool", Guid.NewGuid());
+            using (var reader = System.Xml.XmlReader.Create(new System.IO.StringReader("<SettingsSpikeTool Version=\"1\"/>")))
+                Assert.Throws<FieldAccessException>(() => settings.ReadTemplate(reader));
+
+            Assert.NotNull(settings.ColorMap);
+            Assert.True(settings.Notify);
+        }
+
+        [Fact]
         public void TemplateRoundTrip()
         {
             var settings = new SettingsActivityTool("SettingsActivityTool", Guid.NewGuid());
