@@ -257,6 +257,7 @@ namespace Branelor.CMOS.GuiTools
                 }
             else
                 {
+                Notify = true;
                 throw new FieldAccessException("Cannot read " + ID.Type);
                 }
 
