@@ -195,6 +195,8 @@ namespace Branelor.CMOS.SpikeTool {
       reader.Read();
       reader.IsStartElement();
       if (ID.Type != reader.Name) {
+        Notify = true;
+        OutputStreamSpikes.Entities.Notify = true;
         throw new FieldAccessException("Cannot read " + ID.Type);
       }
       var attrElemVersion = reader.GetAttribute("Version");
