@@ -48,6 +48,17 @@ namespace Branelor.CMOS.GuiTools.Tests
         }
 
         [Fact]
+        public void SensorArrayViewTakesANanovoltRangeBelowTheMicrovoltBoxMinimumWithoutThrowing()
+        {
+            var view = new SensorArrayView();
+            view.SignalUnit = new Unit(enUnit.V, -9);
+            view.ColorMapUnit = new Unit(enUnit.V, -6);
+
+            // 500 nV is 0.5 uV, below the range box's minimum of 1
+            Assert.Null(Record.Exception(() => view.SetToolStripRange(500)));
+        }
+
+        [Fact]
         public void VideoCreatorWritesTheFramesAddedToAnMp4OfTheSettingsSize()
         {
             string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".mp4");
