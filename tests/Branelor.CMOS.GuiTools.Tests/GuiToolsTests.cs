@@ -4,6 +4,7 @@ using System.Diagnostics;
 using System.Drawing;
 using System.IO;
 using System.Linq;
+using System.Xml;
 using Branelor.CMOS.GuiTools;
 using Branelor.DataStream;
 using Xunit;
@@ -56,6 +57,19 @@ namespace Branelor.CMOS.GuiTools.Tests
 
             // 500 nV is 0.5 uV, below the range box's minimum of 1
             Assert.Null(Record.Exception(() => view.SetToolStripRange(500)));
+        }
+
+        [Fact]
+        public void MapCreatorSettingsStillReportMinMaxChangesAfterAFailedRead()
+        {
+            var settings = new SettingsMapCreator("Spike Tool");
+            Assert.Throws<FieldAccessException>(() => settings.Read(XmlReader.Create(new StringReader("<SettingsRecorder Version=\"1\" />"))));
+            SettingsMapCreator.SettingsEventArgs minMax = null;
+            settings.EvtMinMax += e => minMax = e;
+
+            settings.Max = 500;
+
+            Assert.NotNull(minMax);
         }
 
         [Fact]
