@@ -159,7 +159,15 @@ namespace Branelor.Hdf5.FileIO
                 if (attributeCount > 0)
                 {
                     long[] oidList = new long[(int)attributeCount];
-                    H5F.get_obj_ids(Id, H5F.OBJ_ATTR, attributeCount, Marshal.UnsafeAddrOfPinnedArrayElement(oidList, 0));
+                    GCHandle attributeHandle = GCHandle.Alloc(oidList, GCHandleType.Pinned);
+                    try
+                    {
+                        H5F.get_obj_ids(Id, H5F.OBJ_ATTR, attributeCount, attributeHandle.AddrOfPinnedObject());
+                    }
+                    finally
+                    {
+                        attributeHandle.Free();
+                    }
 
                     foreach (long oid in oidList)
                     {
@@ -172,7 +180,15 @@ namespace Branelor.Hdf5.FileIO
                 if (datasetCount > 0)
                 {
                     long[] oidList = new long[(int)datasetCount];
-                    H5F.get_obj_ids(Id, H5F.OBJ_DATASET, datasetCount, Marshal.UnsafeAddrOfPinnedArrayElement(oidList, 0));
+                    GCHandle datasetHandle = GCHandle.Alloc(oidList, GCHandleType.Pinned);
+                    try
+                    {
+                        H5F.get_obj_ids(Id, H5F.OBJ_DATASET, datasetCount, datasetHandle.AddrOfPinnedObject());
+                    }
+                    finally
+                    {
+                        datasetHandle.Free();
+                    }
 
                     foreach (long oid in oidList)
                     {
@@ -185,7 +201,15 @@ namespace Branelor.Hdf5.FileIO
                 if (groupCount > 0)
                 {
                     long[] oidList = new long[(int)groupCount];
-                    H5F.get_obj_ids(Id, H5F.OBJ_GROUP, groupCount, Marshal.UnsafeAddrOfPinnedArrayElement(oidList, 0));
+                    GCHandle groupHandle = GCHandle.Alloc(oidList, GCHandleType.Pinned);
+                    try
+                    {
+                        H5F.get_obj_ids(Id, H5F.OBJ_GROUP, groupCount, groupHandle.AddrOfPinnedObject());
+                    }
+                    finally
+                    {
+                        groupHandle.Free();
+                    }
 
                     foreach (long oid in oidList)
                     {
