@@ -121,6 +121,39 @@ namespace Branelor.Hdf5.FileIO.Tests
         }
 
         [Fact]
+        public void Reader_OpenedTwiceKeepsLabBookTagsOnce()
+        {
+            string fileName = WriteRecording();
+            Reader reader = new Reader();
+            Assert.True(reader.Open(fileName));
+            reader.Close();
+            Assert.True(reader.Open(fileName));
+            reader.Close();
+
+            Assert.Equal(new[] { "a", "b" }, reader.File.LabBook.Tags);
+        }
+
+        [Fact]
+        public void Writer_WritesSpikeWithSingleWaveform()
+        {
+            string fileName = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".cmcr");
+            Writer writer = new Writer();
+            writer.Open(fileName, new FileMeta(), new LabBook());
+            InfoStreamSpike spikeStream = new InfoStreamSpike() { StreamType = enStreamType.Spike, DataSubType = enSpikeSubType.Single, Stream = SpikeStream, Label = "Spikes" };
+            spikeStream.Entities.Add(new InfoSpike() { ID = 5, Label = "Unit", PreInterval = 100, PostInterval = 100, Tick = 50, DataType = enRawDataType.Single });
+            writer.AddStream(writer.AddAcquisition("Acquisition", new DataSourceMeta()), spikeStream);
+            writer.WriteSpike(SpikeStream, 5, 700, new float[] { 1.5f, 2, 3, 4 });
+            writer.Close();
+
+            Reader reader = new Reader();
+            Assert.True(reader.Open(fileName));
+            DataSpike spike = reader.ReadSpikesAsync(SpikeStream).Result[5].Single();
+            reader.Close();
+
+            Assert.Equal(700, spike.TimeStamp);
+        }
+
+        [Fact]
         public void Replayer_RaisesFrameDataWithWrittenFrames()
         {
             Replayer replayer = new Replayer();
