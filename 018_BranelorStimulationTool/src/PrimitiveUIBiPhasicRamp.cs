@@ -113,12 +113,12 @@ namespace Branelor.StimulationTool
             // A step of one Tick keeps arrow clicks on the tick grid; typed values are snapped in
             // the ValueChanged handlers.
             this.numericUpDownDurationRamp1.Increment = primitive.Tick;
-            this.numericUpDownDurationRamp1.Minimum = minRampDuration;
+            this.numericUpDownDurationRamp1.Minimum = Math.Max(this.numericUpDownDurationRamp1.Minimum, minRampDuration);
             this.numericUpDownDurationPause.Value = primitive.DurationPause;
             this.numericUpDownDurationPause.Increment = primitive.Tick;
             this.numericUpDownDurationRamp2.Value = primitive.DurationRamp2;
             this.numericUpDownDurationRamp2.Increment = primitive.Tick;
-            this.numericUpDownDurationRamp2.Minimum = minRampDuration;
+            this.numericUpDownDurationRamp2.Minimum = Math.Max(this.numericUpDownDurationRamp2.Minimum, minRampDuration);
 
             this.numericUpDownCycles.Value = this.primitive.Cycles;
             // The stored ISI is 1000 times the shown value, which the designer labels in ms.
