@@ -189,7 +189,7 @@ namespace Branelor.StimulationTool
             numericUpDownDurationPulse1.Increment = primitive.Tick; // [µs]
 
             // Set member variable before dependent controls are updated
-            minimumDurationPulse1 = minPulseDuration;
+            minimumDurationPulse1 = (long)CalcMinimumPulse1Duration();
 
             // Adjust duration value for GUI
             var durationPulse1AsTuple = CalcDurationValue(RoundDurationOnTick(primitive.DurationPulse1, minPulseDuration, MaximumDurationOfPulse1));
