@@ -343,8 +343,8 @@ namespace Branelor.StimulationTool
     {
       if (this.initializing)
         return;
-      // Casts to long before scaling; the control has no decimal places, so no fraction is lost.
-      this.primitive.ISI = (long) this.numericUpDownISI.Value * 1000L;
+      // Scales to microseconds before the cast to long, so a fraction of a millisecond is kept.
+      this.primitive.ISI = (long) (this.numericUpDownISI.Value * 1000L);
     }
 
     private void OnDeltaAmplitudePulse1ValueChanged(object sender, EventArgs e)
