@@ -284,9 +284,9 @@ namespace Branelor.StimulationTool
 			if (initializing)
 				return;
 
-			// The long cast comes before the multiplication, so milliseconds become whole
-			// thousands.
-			primitive.ISI = (long)numericUpDownISI.Value * 1000;
+			// The multiplication comes before the long cast, so a fraction of a millisecond is
+			// kept.
+			primitive.ISI = (long)(numericUpDownISI.Value * 1000);
 		}
 
 		private void OnDeltaAmplitudeValueChanged(object sender, EventArgs e)
