@@ -110,7 +110,7 @@ namespace Branelor.StimulationTool
         {
             if (!initializing)
             {
-                primitive.ISI = (long)numericUpDownISI.Value * 1000;
+                primitive.ISI = (long)(numericUpDownISI.Value * 1000);
             }
         }
 
