@@ -544,6 +544,8 @@ namespace Branelor.StimulationTool
     /// </summary>
     protected override void Dispose(bool disposing)
     {
+      if (disposing && this.primitive != null)
+        this.primitive.EvtState -= new Action<PrimitiveBaseCore.StateEventArgs>(this.OnPrimitiveEvtState);
       if (disposing && this.components != null)
         this.components.Dispose();
       base.Dispose(disposing);
