@@ -13,6 +13,10 @@ namespace Branelor.StimulationTool
         /// <param name="disposing">true if managed resources should be disposed; otherwise, false.</param>
         protected override void Dispose(bool disposing)
         {
+            if (disposing && (primitive != null))
+            {
+                primitive.EvtState -= OnPrimitiveEvtState;
+            }
             if (disposing && (components != null))
             {
                 components.Dispose();
