@@ -44,6 +44,10 @@ namespace Branelor.StimulationTool
 
         protected override void Dispose(bool disposing)
         {
+            if (disposing && primitive != null)
+            {
+                primitive.EvtState -= OnPrimitiveEvtState;
+            }
             if (disposing && components != null)
             {
                 components.Dispose();
