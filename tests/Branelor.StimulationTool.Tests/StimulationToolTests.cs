@@ -185,5 +185,59 @@ namespace Branelor.StimulationTool.Tests
             Assert.True(loaded.Loop);
             Assert.Equal(2, loaded.LoopCount);
         }
+
+        [Fact]
+        public void SetLayoutSkipsStimulusIDsWithoutStimulator()
+        {
+            var tool = new StimulationTool(new ConfigStimulationTool());
+            tool.SetStimulator(2, 20, 1000000, 1);
+            tool.SetStimulator(3, 20, 1000000, 1);
+            var layout = Enumerable.Range(0, 4).Select(i => new InfoSite { ID = i, Name = "E" + i, GridX = i % 2, GridY = i / 2 }).ToList();
+            tool.SetLayout(layout, "MEA1");
+        }
+
+        [Fact]
+        public void SettingsResetWithoutStimulatorsDoesNotThrow()
+        {
+            var tool = new StimulationTool(new ConfigStimulationTool());
+            tool.Settings.CopySettingsFrom(new SettingsStimulationTool());
+            Assert.Empty(tool.Settings.Stimulators);
+        }
+
+        [Fact]
+        public void ReadingAStimulusWithoutPrimitivesRemovesTheOldOnes()
+        {
+            string file = Path.GetTempFileName();
+            new SettingsStimulator(1) { Tick = 20, Range = 2000000 }.WriteStimulus(file);
+            var s = Stimulus(new List<StgSignals>());
+            s.ReadStimulus(file, false, false);
+            File.Delete(file);
+            Assert.Equal(0, s.GetPrimitiveCount());
+        }
+
+        [Fact]
+        public void DeepCopyKeepsTheMarkerDuration()
+        {
+            var p = new PrimitivePositivePulse { Tick = 20, DurationPulse1 = 1000, DataAcquisitionTick = 50, MarkerSignalDuration = 400 };
+            var copy = new PrimitivePositivePulse();
+            copy.DeepCopy(p);
+            Assert.Equal(400, copy.MarkerSignalDuration);
+        }
+
+        [Fact]
+        public void SettingsWrittenWithoutIndentKeepTheListMode()
+        {
+            var tool = new SettingsStimulationTool { ListModeEnabled = true };
+            var sel = new ElectrodeSelection(new List<int> { 1 });
+            sel.Selection[1].Add(new InfoSite { ID = 3, Name = "E3" });
+            tool.ListModeData.AddPattern("P", sel);
+            var sw = new StringWriter();
+            using (var w = XmlWriter.Create(sw))
+                tool.Write(w);
+            var read = new SettingsStimulationTool();
+            using (var r = XmlReader.Create(new StringReader(sw.ToString())))
+                read.Read(r);
+            Assert.Equal(new[] { 3 }, read.ListModeData.GetCurrentPattern().GetElectrodeIDsForStimulator(1));
+        }
     }
 }
