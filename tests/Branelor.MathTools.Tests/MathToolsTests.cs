@@ -110,6 +110,57 @@ namespace Branelor.MathTools.Tests
         }
 
         [Fact]
+        public void NearestIn1DHandlesEqualCentroids()
+        {
+            var clusters = new ClusterCollection(2);
+            clusters.SetCentroids(new Dictionary<int, Vector<double>> { [0] = Vector<double>.Build.Dense(1, 3.0), [1] = Vector<double>.Build.Dense(1, 3.0) });
+            Assert.Equal(new[] { 0, 0 }, clusters.Nearest(Matrix<double>.Build.DenseOfArray(new double[,] { { 1, 5 } })));
+        }
+
+        [Fact]
+        public void CombinedIndicesEstimateWithoutCalinskiHarabasz()
+        {
+            var indices = new ClusterCountOptimization.ClusterIndices { DudaHart = 2, Hartigan = 2, Pseudot2 = 2 };
+            Assert.Equal(2, ClusterCountOptimization.ClusterIndices.CombineAnClusterNumberEstimateFromIndices(indices));
+        }
+
+        [Fact]
+        public void SplitSetsDifferWhenFirstHasMoreSplits()
+        {
+            var three = new List<DendrogramEntry> { new DendrogramEntry(3, 0, 1, 1.0), new DendrogramEntry(4, 3, 2, 2.0) };
+            var two = new List<DendrogramEntry> { new DendrogramEntry(3, 0, 1, 1.0) };
+            Assert.False(HierarchicalClustering.EqualSetsOfNonTrivialSplits(three, two));
+        }
+
+        [Fact]
+        public void PcaAddsSecondMatrixAsMoreSamples()
+        {
+            var pca = new PcaFeatureSpace();
+            pca.AddDataMatrix(Blobs().SubMatrix(0, 20, 0, 2));
+            pca.AddDataMatrix(Blobs().SubMatrix(20, 20, 0, 2));
+            Assert.Equal(40, pca.GetMostDiscriminantSubspace(2).RowCount);
+            Assert.Equal(2, pca.ComponentMatrix.RowCount);
+        }
+
+        [Fact]
+        public void DwtProjectionMatchesSubspaceWidth()
+        {
+            var signals = Matrix<double>.Build.Dense(8, 10, (r, c) => Math.Sin(c + r));
+            var dwt = new DwtFeatureSpace();
+            dwt.AddDataMatrix(signals);
+            Assert.Equal(dwt.GetMostDiscriminantSubspace(12).ColumnCount, dwt.GetMostDiscriminantSubspaceProjection(signals.Row(0), 12).Count);
+        }
+
+        [Fact]
+        public void CenteringSparseMatrixShiftsZeros()
+        {
+            // column means 0, 0, 2
+            var sparse = Matrix<double>.Build.SparseOfArray(new double[,] { { 1, 1, 0 }, { -1, -1, 4 } });
+            sparse.CenterByColumnInPlace();
+            Assert.Equal(new double[,] { { 1, 1, -2 }, { -1, -1, 2 } }, sparse.ToArray());
+        }
+
+        [Fact]
         public void NormalityTestsTellNormalFromUniform()
         {
             double[] normal = new Normal(0, 1, new Random(1)).Samples().Take(200).ToArray();
