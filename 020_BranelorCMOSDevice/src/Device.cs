@@ -2104,10 +2104,7 @@ namespace Branelor.CMOS.Device
         /// </summary>
         private void LogMessage(string message)
         {
-            if (dlgMonitorSystemCalibration != null)
-            {
-                dlgMonitorSystemCalibration.Add(message);
-            }
+            dlgMonitorSystemCalibration?.Add(message);
             EvtLogMessage?.Invoke(new LogMessageEventArgs(message));
         }
 
