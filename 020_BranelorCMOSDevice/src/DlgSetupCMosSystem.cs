@@ -197,7 +197,9 @@ namespace Branelor.CMOS.Device
 		{
 			labelChipID.Text = device.SettingsCMosMea.Type.ToString() + "  SN = " + device.SettingsCMosMea.SerialNumber.ToString();
 			checkBoxFilter.Checked = device.IsFilterOn;
+			numericUpDownADCshift.ValueChanged -= OnADCInputOffsetValueChanged;
 			numericUpDownADCshift.Value = Math.Round((decimal)device.SettingsDevice.ADCShift / 1000);
+			numericUpDownADCshift.ValueChanged += OnADCInputOffsetValueChanged;
 			numericUpDownVDDI.Value = (decimal) device.SettingsCMosMea.VDDIVoltage / 1000000;
 			numericUpDownVDD3I.Value = (decimal)device.SettingsCMosMea.VDD3IVoltage / 1000000;
 
