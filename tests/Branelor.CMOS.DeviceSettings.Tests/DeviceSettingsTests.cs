@@ -95,5 +95,26 @@ namespace Branelor.CMOS.DeviceSettings.Tests
             Assert.Equal(new[] { 11, 12 }, stimulator2.Stimulators.Values.Select(s => s.HWID));
             Assert.Equal(4321, calibration2.MeasureDuration);
         }
+
+        [Fact]
+        public void RefusedSimulationTemplateLeavesADCShiftEventsOn()
+        {
+            var text = new StringWriter();
+            using (var writer = XmlWriter.Create(text))
+            {
+                new SettingsDevice { Mode = enDeviceMode.Simulation }.WriteTemplate(writer);
+            }
+            var device = new SettingsDevice { Mode = enDeviceMode.BranelorDevice };
+            int shift = 0;
+            device.EvtADCShift += e => shift = e.ADCShift;
+
+            using (var reader = XmlReader.Create(new StringReader(text.ToString())))
+            {
+                Assert.ThrowsAny<System.Exception>(() => device.ReadTemplate(reader));
+            }
+            device.ADCShift = 160000;
+
+            Assert.Equal(160000, shift);
+        }
     }
 }
