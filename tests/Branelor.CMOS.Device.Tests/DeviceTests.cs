@@ -115,6 +115,72 @@ namespace Branelor.CMOS.Device.Tests
         }
 
         [Fact]
+        public void DataFile_ReplaysASmallerRoiSelectedInARecordingOfOneRoi()
+        {
+            short[] frames = Enumerable.Range(1, 96).Select(x => (short)x).ToArray();
+            string fileName = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".cmcr");
+            Guid stream = Guid.NewGuid();
+            Writer writer = new Writer();
+            writer.Open(fileName, new FileMeta(), new LabBook() { MeaType = "CMOS_1EL" });
+            InfoStreamFrame frameStream = new InfoStreamFrame() { StreamType = enStreamType.Frame, DataSubType = enFrameSubType.CMosSensor, Stream = stream, Label = "Sensor" };
+            frameStream.Entities.Add(new InfoFrame() { ID = 1, Label = "Roi", RawDataType = enRawDataType.Short, Tick = 50, Frame = new Frame(1, 1, 4, 3), ReferenceFrame = new Frame(1, 1, 65, 65) });
+            writer.AddStreamDatasets(writer.AddStream(writer.AddAcquisition("Acquisition", new DataSourceMeta()), frameStream), frameStream);
+            writer.WriteDataBlock(stream, 1, 0, 400, new DataBlock<short>(ref frames, new[] { 8, 4, 3 }, new DataBlockMeta()));
+            writer.UpdateAcquisitionDuration(400);
+            writer.Close();
+
+            Device device = new Device();
+            device.Set(enDeviceMode.Simulation, enSourceType.DataFile);
+            var replayer = (Replayer)typeof(DataSource).GetField("fileReplayer", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(device.DataSource);
+            Assert.True(replayer.Open(fileName));
+            device.SettingsCMosMea.Reset(enChipType.CMOS_1EL, "", "");
+            device.DataSource.DataFileUpdate();
+            device.DataSource.Settings.SelectRois(new Dictionary<int, Frame> { { 1, new Frame(2, 1, 3, 2) } });
+            var blocks = new ConcurrentQueue<DataBlock<short>>();
+            device.DataSource.EvtFrameDataBlock += e => blocks.Enqueue(e.DataPackets[1]);
+
+            device.DataSource.StartAcq();
+            WaitFor(() => blocks.Count > 0);
+            device.DataSource.StopAcq();
+
+            // columns 2 and 3, rows 1 and 2 of the first frame
+            Assert.Equal(new short[] { 4, 5, 7, 8 }, blocks.First().Get(0));
+        }
+
+        [Fact]
+        public void UsbDevice_InterruptedSystemCalibrationRestoresTheSampleRate()
+        {
+            Device device = new Device();
+            device.Set(enDeviceMode.BranelorDevice, enSourceType.SensorChip);
+            Assert.True(device.SetChipPowerOn(false));
+            int sampleRate = device.DataSource.Settings.SampleRate;
+            // the user pressed Stop in the calibration monitor, which is closed by now
+            typeof(Device).GetField("terminateAutoAdjust", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(device, true);
+
+            typeof(Device).GetMethod("DoAutomaticSystemCalibration", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(device, null);
+
+            Assert.Equal(sampleRate, device.DataSource.Settings.SampleRate);
+        }
+
+        [Fact]
+        public void SetupDialog_KeepsTheADCInputOffsetThatTheAdjustmentFound()
+        {
+            Device device = new Device();
+            device.Set(enDeviceMode.BranelorDevice, enSourceType.SensorChip);
+            Assert.True(device.SetChipPowerOn(false));
+            device.SettingsDevice.ADCShift = 160400;
+
+            using (var dialog = new DlgSetupCMosSystem(device))
+            {
+                Assert.Equal(160400, device.SettingsDevice.ADCShift);
+                device.SettingsDevice.ADCShift = 158700;
+                typeof(Device).GetMethod("SendTaskState", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(device, new object[] { 0L, Device.enTaskState.FinishedSensorOffsetAdjustment, "" });
+            }
+
+            Assert.Equal(158700, device.SettingsDevice.ADCShift);
+        }
+
+        [Fact]
         public void UsbDevice_ConnectsDetectsTheChipStreamsFramesAndLoadsTheFilter()
         {
             Device device = new Device();
