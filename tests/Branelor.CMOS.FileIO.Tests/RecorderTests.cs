@@ -235,6 +235,22 @@ namespace Branelor.CMOS.FileIO.Tests
         }
 
         [Fact]
+        public void Reader_LoadOfARoiThatWasNotRecordedStillFinishes()
+        {
+            Rig rig = new Rig();
+            rig.RecordManually();
+
+            Reader reader = new Reader();
+            bool finished = false;
+            reader.OutSensorData.EvtState += e => finished |= e.State == DataBufferBase.enState.Finished;
+            Assert.True(Task.Run(() => reader.OpenFile(rig.File)).Result);
+            Task.Run(() => reader.LoadSelectedSensorDataAsync(new Frame(10, 10, 12, 12), CancellationToken.None)).Wait();
+            reader.CloseFile();
+
+            Assert.True(finished);
+        }
+
+        [Fact]
         public void SettingsRecorder_WriteThenRead_KeepsEverySetting()
         {
             Rig rig = new Rig();
