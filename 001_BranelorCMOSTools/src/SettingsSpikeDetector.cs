@@ -267,6 +267,7 @@ namespace Branelor.CMOS.Tools
 			else
 			{
 				// This is the wrong element to use!
+				Notify = true;
 				throw new FieldAccessException("Cannot read " + ID.Type);
 			}
 
