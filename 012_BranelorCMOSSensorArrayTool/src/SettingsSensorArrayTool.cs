@@ -292,6 +292,7 @@ namespace Branelor.CMOS.SensorArrayTool {
                 }
             }
             else {
+                base.Notify = true;
                 throw new FieldAccessException("Cannot read " + base.ID.Type);
             }
             while(reader.Read()) {
