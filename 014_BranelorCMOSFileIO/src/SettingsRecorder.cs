@@ -511,6 +511,7 @@ namespace Branelor.CMOS.FileIO
             }
             else
             {
+                Notify = true;
                 throw new FieldAccessException("Cannot read " + ID.Type);
             }
 
@@ -670,6 +671,7 @@ namespace Branelor.CMOS.FileIO
             }
             else
             {
+                Notify = true;
                 throw new FieldAccessException("Cannot read " + ID.Type);
             }
 
