@@ -513,6 +513,7 @@ namespace Branelor.CMOS.DeviceSettings
             }
             else
             {
+                Notify = true;
                 throw new FieldAccessException("Cannot read SettingsCMOSMea");
             }
 
