@@ -162,6 +162,7 @@ namespace Branelor.CMOS.DeviceSettings
             }
             else
             {
+                Notify = true;
                 throw new FieldAccessException("Cannot read SettingsCalibration");
             }
 
