@@ -651,7 +651,10 @@ namespace Branelor.CMOS.DeviceSettings
                 }
             }
             else
+            {
+                this.Notify = true;
                 throw new FieldAccessException("Cannot read SettingsDataSource");
+            }
 
             while (reader.Read())
             {
@@ -783,7 +786,18 @@ namespace Branelor.CMOS.DeviceSettings
                 }
             }
             else
+            {
+                this.Notify = true;
+                OutputStreamFrame.Entities.Notify = true;
+                OutputStreamAnalog.Entities.Notify = true;
+                OutputStreamDigital.Entities.Notify = true;
+                OutputStreamStgSideband.Entities.Notify = true;
+                OutputStreamTemperature.Entities.Notify = true;
+                OutputStreamCurrent.Entities.Notify = true;
+                OutputStreamStgWaveform.Entities.Notify = true;
+                OutputStreamAcquisitionInfo.Entities.Notify = true;
                 throw new FieldAccessException("Cannot read SettingsDataSource");
+            }
 
             while (reader.Read())
             {
