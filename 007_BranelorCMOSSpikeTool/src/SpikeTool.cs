@@ -657,11 +657,13 @@ namespace Branelor.CMOS.SpikeTool
                this.mapCreator.Work(this.lastActivityPackets);
                break;
             case SensorArrayView.enCommand.SensorSelectionSettings:
-               System.Windows.Forms.Form sensorSelectionDlg = new DlgSettingsSensorSelection(this.sensorSelectionPeakFinder.Settings)
+               using (System.Windows.Forms.Form sensorSelectionDlg = new DlgSettingsSensorSelection(this.sensorSelectionPeakFinder.Settings)
                {
                   Location = System.Windows.Forms.Control.MousePosition
-               };
-               sensorSelectionDlg.ShowDialog();
+               })
+               {
+                  sensorSelectionDlg.ShowDialog();
+               }
                this.ArrayView.SensorArray.SetSensorSelectionThreshold(this.sensorSelectionPeakFinder.Settings.MinimumSpikes);
                break;
 
