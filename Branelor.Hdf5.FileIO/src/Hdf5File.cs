@@ -137,16 +137,7 @@ namespace Branelor.Hdf5.FileIO
 
                 if (typeCount > 0)
                 {
-                    long[] oidList = new long[(int)typeCount];
-                    GCHandle typeHandle = GCHandle.Alloc(oidList, GCHandleType.Pinned);
-                    try
-                    {
-                        H5F.get_obj_ids(Id, H5F.OBJ_DATATYPE, typeCount, typeHandle.AddrOfPinnedObject());
-                    }
-                    finally
-                    {
-                        typeHandle.Free();
-                    }
+                    long[] oidList = GetObjectIds(H5F.OBJ_DATATYPE, typeCount);
 
                     foreach (long oid in oidList)
                     {
@@ -158,16 +149,7 @@ namespace Branelor.Hdf5.FileIO
 
                 if (attributeCount > 0)
                 {
-                    long[] oidList = new long[(int)attributeCount];
-                    GCHandle attributeHandle = GCHandle.Alloc(oidList, GCHandleType.Pinned);
-                    try
-                    {
-                        H5F.get_obj_ids(Id, H5F.OBJ_ATTR, attributeCount, attributeHandle.AddrOfPinnedObject());
-                    }
-                    finally
-                    {
-                        attributeHandle.Free();
-                    }
+                    long[] oidList = GetObjectIds(H5F.OBJ_ATTR, attributeCount);
 
                     foreach (long oid in oidList)
                     {
@@ -179,16 +161,7 @@ namespace Branelor.Hdf5.FileIO
 
                 if (datasetCount > 0)
                 {
-                    long[] oidList = new long[(int)datasetCount];
-                    GCHandle datasetHandle = GCHandle.Alloc(oidList, GCHandleType.Pinned);
-                    try
-                    {
-                        H5F.get_obj_ids(Id, H5F.OBJ_DATASET, datasetCount, datasetHandle.AddrOfPinnedObject());
-                    }
-                    finally
-                    {
-                        datasetHandle.Free();
-                    }
+                    long[] oidList = GetObjectIds(H5F.OBJ_DATASET, datasetCount);
 
                     foreach (long oid in oidList)
                     {
@@ -200,16 +173,7 @@ namespace Branelor.Hdf5.FileIO
 
                 if (groupCount > 0)
                 {
-                    long[] oidList = new long[(int)groupCount];
-                    GCHandle groupHandle = GCHandle.Alloc(oidList, GCHandleType.Pinned);
-                    try
-                    {
-                        H5F.get_obj_ids(Id, H5F.OBJ_GROUP, groupCount, groupHandle.AddrOfPinnedObject());
-                    }
-                    finally
-                    {
-                        groupHandle.Free();
-                    }
+                    long[] oidList = GetObjectIds(H5F.OBJ_GROUP, groupCount);
 
                     foreach (long oid in oidList)
                     {
@@ -223,16 +187,7 @@ namespace Branelor.Hdf5.FileIO
 
             if (fileCount > 0)
             {
-                long[] oidList = new long[(int)fileCount];
-                GCHandle fileHandle = GCHandle.Alloc(oidList, GCHandleType.Pinned);
-                try
-                {
-                    H5F.get_obj_ids(Id, H5F.OBJ_FILE, fileCount, fileHandle.AddrOfPinnedObject());
-                }
-                finally
-                {
-                    fileHandle.Free();
-                }
+                long[] oidList = GetObjectIds(H5F.OBJ_FILE, fileCount);
 
                 foreach (long oid in oidList)
                 {
@@ -241,6 +196,21 @@ namespace Branelor.Hdf5.FileIO
             }
 
             this.Id = 0;
+        }
+
+        private long[] GetObjectIds(uint types, nint count)
+        {
+            long[] oidList = new long[(int)count];
+            GCHandle handle = GCHandle.Alloc(oidList, GCHandleType.Pinned);
+            try
+            {
+                H5F.get_obj_ids(Id, types, count, handle.AddrOfPinnedObject());
+            }
+            finally
+            {
+                handle.Free();
+            }
+            return oidList;
         }
 
         public void Dispose()
