@@ -104,7 +104,8 @@ namespace Branelor.CMOS.Base
 
     public bool IsContainedInFrame(Frame frame)
     {
-      return (frame.Left <= sensors.Min(x => x.X) + 1
+      return sensors.Count == 0
+          || (frame.Left <= sensors.Min(x => x.X) + 1
            && frame.Top <= sensors.Min(x => x.Y) + 1
            && frame.Right >= sensors.Max(x => x.X) + 1
            && frame.Bottom >= sensors.Max(x => x.Y) + 1);

@@ -45,6 +45,12 @@ namespace Branelor.CMOS.Base.Tests
         }
 
         [Fact]
+        public void SpatialRoi_WithoutSensorsIsContainedInAFrame()
+        {
+            Assert.True(new SpatialRoi().IsContainedInFrame(new Frame(1, 1, 10, 10)));
+        }
+
+        [Fact]
         public void NeuronFootprint_KeepsAxonAndSegmentIDsThroughItsByteArray()
         {
             var footprint = new NeuronFootprint(5);
