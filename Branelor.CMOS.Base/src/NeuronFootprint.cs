@@ -57,6 +57,11 @@ namespace Branelor.CMOS.Base
         }
 
         public enum enDataType { Soma, Axon }
+
+        // The item type strings the ToArray bytes point at; allocated once and kept, as those bytes are read after ToArray returns.
+        internal static readonly IntPtr SomaTypePtr = Marshal.StringToHGlobalAnsi(enDataType.Soma.ToString());
+        internal static readonly IntPtr AxonTypePtr = Marshal.StringToHGlobalAnsi(enDataType.Axon.ToString());
+
         public int ID { get; private set; }
 
         public BranelorXY SomaCenter { get; set; }
@@ -134,13 +139,12 @@ namespace Branelor.CMOS.Base
             var writer = new BinaryWriter(ms);
 
             writer.Write(ID);
-            writer.Write(Marshal.StringToHGlobalAnsi(enDataType.Soma.ToString()).ToInt64());
+            writer.Write(SomaTypePtr.ToInt64());
             writer.Write(-1);
             writer.Write(-1);
             writer.Write(SomaCenter.Item1);
             writer.Write(SomaCenter.Item2);
 
-            var axonTypePtr = IntPtr.Zero;
             foreach (var axonID in Axons.Keys)
             {
                 foreach (var segmentID in Axons[axonID].Segments.Keys)
@@ -148,8 +152,7 @@ namespace Branelor.CMOS.Base
                     foreach (var point in Axons[axonID].Segments[segmentID].SmoothedPath)
                     {
                         writer.Write(ID);
-                        if (axonTypePtr == IntPtr.Zero) { axonTypePtr = Marshal.StringToHGlobalAnsi(enDataType.Axon.ToString()); }
-                        writer.Write(axonTypePtr.ToInt64());
+                        writer.Write(AxonTypePtr.ToInt64());
                         writer.Write(axonID);
                         writer.Write(segmentID);
                         writer.Write(point.Item1);
