@@ -125,11 +125,10 @@ namespace Branelor.CMOS.Base
                 MemoryStream ms = new MemoryStream();
                 BinaryWriter binWriter = new BinaryWriter(ms);
 
-                var axonTypePtr = IntPtr.Zero;
                 foreach (var unit in footprints.Values)
                 {
                     binWriter.Write(unit.ID);
-                    binWriter.Write(Marshal.StringToHGlobalAnsi(NeuronFootprint.enDataType.Soma.ToString()).ToInt64());
+                    binWriter.Write(NeuronFootprint.SomaTypePtr.ToInt64());
                     binWriter.Write(-1);
                     binWriter.Write(-1);
                     binWriter.Write(unit.SomaCenter.Item1);
@@ -143,8 +142,7 @@ namespace Branelor.CMOS.Base
                             {
 
                                 binWriter.Write(unit.ID);
-                                if (axonTypePtr == IntPtr.Zero) { axonTypePtr = Marshal.StringToHGlobalAnsi(NeuronFootprint.enDataType.Axon.ToString()); }
-                                binWriter.Write(axonTypePtr.ToInt64());
+                                binWriter.Write(NeuronFootprint.AxonTypePtr.ToInt64());
                                 binWriter.Write(axonID);
                                 binWriter.Write(segmentID);
                                 binWriter.Write(location.Item1);
