@@ -176,7 +176,7 @@ namespace Branelor.TChart.FastLine
 				if(rectangle.Left != rectangleLeftPrev)
 				{
 					double delta = fastLine.tChart.Chart.Axes.Bottom.CalcPosPoint(rectangle.Left) - fastLine.tChart.Chart.Axes.Bottom.CalcPosPoint(rectangleLeftPrev);
-					if(intervalTo - (intervalFrom + delta) <= maxDuration)
+					if(maxDuration < 0 || intervalTo - (intervalFrom + delta) <= maxDuration)
 					{
 						intervalFrom += delta;
 						rectangleLeftPrev = rectangle.Left;
@@ -193,7 +193,7 @@ namespace Branelor.TChart.FastLine
 				else if(rectangle.Width != rectangleWidthPrev)
 				{
 					double deltaLeft = fastLine.tChart.Chart.Axes.Bottom.CalcPosPoint(rectangle.Left + rectangle.Width) - fastLine.tChart.Chart.Axes.Bottom.CalcPosPoint(rectangle.Left + rectangleWidthPrev);
-					if(intervalTo + deltaLeft - intervalFrom <= maxDuration)
+					if(maxDuration < 0 || intervalTo + deltaLeft - intervalFrom <= maxDuration)
 					{
 						intervalTo += deltaLeft;
 						rectangleWidthPrev = rectangle.Width;

@@ -107,6 +107,22 @@ namespace Branelor.TChart.FastLine.Tests
         }
 
         [Fact]
+        public void IntervalWithoutMaxDurationCanBeResized()
+        {
+            FastLine fastLine = NewFastLine();
+            fastLine.Intervals.AddInterval(1, 200000, 400000);
+            Interval.IntervalChangedEventArgs reported = null;
+            fastLine.Intervals.EvtIntervalChanged += e => reported = e;
+            int right = fastLine.TChart.Axes.Bottom.CalcXPosValue(0.4);
+
+            Mouse(fastLine.TChart, "OnMouseDown", right, 50);
+            Mouse(fastLine.TChart, "OnMouseMove", right + 30, 50);
+            Mouse(fastLine.TChart, "OnMouseUp", right + 30, 50);
+
+            Assert.True(reported.To > 400000);
+        }
+
+        [Fact]
         public void RenderedAndExportedScopeShowsTheTrace()
         {
             FastLine fastLine = NewFastLine();
@@ -185,8 +201,13 @@ namespace Branelor.TChart.FastLine.Tests
 
         private static void Mouse(Control control, string handler, int y)
         {
+            Mouse(control, handler, 200, y);
+        }
+
+        private static void Mouse(Control control, string handler, int x, int y)
+        {
             typeof(Control).GetMethod(handler, BindingFlags.NonPublic | BindingFlags.Instance)
-                .Invoke(control, new object[] { new MouseEventArgs(MouseButtons.Left, 1, 200, y, 0) });
+                .Invoke(control, new object[] { new MouseEventArgs(MouseButtons.Left, 1, x, y, 0) });
         }
     }
 }
