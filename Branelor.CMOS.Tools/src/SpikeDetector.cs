@@ -117,7 +117,7 @@ namespace Branelor.CMOS.Tools
                   long from = sensorData[roiID].Meta.From;
                   long tick = sensorData[roiID].Meta.Tick;
 
-                      int deadTimeTicks   = (int)(Settings.DeadTime                 / tick);
+                      int deadTimeTicks   = Math.Max(1, (int)(Settings.DeadTime        / tick));
                       int extractWfPre    = (int)(Settings.PreDetectionInterval     / tick);
                       int extractWfPost   = (int)(Settings.PostDetectionInterval    / tick);
 
@@ -255,7 +255,7 @@ namespace Branelor.CMOS.Tools
                   long from = sensorData[roiID].Meta.From;
                   long tick = sensorData[roiID].Meta.Tick;
 
-                      int deadTimeTicks   = (int)(Settings.DeadTime                 / tick);
+                      int deadTimeTicks   = Math.Max(1, (int)(Settings.DeadTime        / tick));
                       int extractWfPre    = (int)(Settings.PreDetectionInterval     / tick);
                       int extractWfPost   = (int)(Settings.PostDetectionInterval    / tick);
 
@@ -415,7 +415,7 @@ namespace Branelor.CMOS.Tools
             int                 extractWfPost           = (int)(Settings.PostDetectionInterval / tick);
             enSpikeDetectionMethod detectionMethod      = Settings.SpikeDetectionMethod;
             double              thresh                  = Settings.Threshold;
-            int                 deadTicks               = (int)(Settings.DeadTime / tick);
+            int                 deadTicks               = Math.Max(1, (int)(Settings.DeadTime / tick));
             enSpikePolarity     pol                     = Settings.Polarity;
             enNoiseMeasure      noiseMeasure            = Settings.NoiseMeasure;
             enNoiseMeasureTiming noiseMeasureTiming     = Settings.NoiseMeasureTiming;

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
+using System.Threading.Tasks;
 using Branelor.CMOS.Base;
 using Branelor.CMOS.DeviceSettings;
 using Branelor.CMOS.Tools;
@@ -65,6 +66,21 @@ namespace Branelor.CMOS.Tools.Tests
                 Assert.Equal((1000 + 2000) / 50, s.Waveform.Length);
                 Assert.Equal(s.SensorID == Id(5, 7) ? -600 : 600, s.Waveform[1000 / 50]);
             }
+        }
+
+        [Fact]
+        public void SpikeDetectorWithDeadTimeBelowOneTickFinishes()
+        {
+            // dead time 10 us at a 50 us tick; one spike of -300 at sample 100
+            var block = Block(new Frame(1, 1, 1, 1), 400, 0, 50, (t, x, y) => (short)(t == 100 ? -300 : t % 2 == 0 ? 10 : -10));
+            var detector = new SpikeDetector();
+            detector.Settings.DeadTime = 10;
+            detector.Settings.ExtractWaveform = false;
+
+            var run = Task.Run(() => detector.Process(new Dictionary<int, DataBlock<short>> { { 1, block } }, CancellationToken.None));
+
+            Assert.True(run.Wait(10000));
+            Assert.Equal(new[] { 100L * 50 }, run.Result[Id(1, 1)].Select(s => s.TimeStamp));
         }
 
         [Fact]
