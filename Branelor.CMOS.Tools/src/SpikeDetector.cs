@@ -557,9 +557,9 @@ namespace Branelor.CMOS.Tools
               }
               else
               {
-                  if (dataFrom - startNoiseMeasureTimeStamp <= noiseMeasureDuration)
+                  lock (noiseContainerAccess)
                   {
-                      lock (noiseContainerAccess)
+                      if (dataFrom - startNoiseMeasureTimeStamp <= noiseMeasureDuration)
                       {
                           if (!noiseData.ContainsKey(sensorID))
                           {
@@ -568,25 +568,25 @@ namespace Branelor.CMOS.Tools
                           }
 
                           noiseData[sensorID].AddRange(trace);
+
+                          switch (noiseMeasure)
+                          {
+                              case enNoiseMeasure.StandardDeviation:
+                                  noise[sensorID] = noiseData[sensorID].ToArray().Std();
+                                  break;
+
+                              case enNoiseMeasure.MedianAbsoluteDeviation:
+                                  noise[sensorID] = noiseData[sensorID].ToArray().MedianAbsoluteDeviation()*1.4826;
+                                  break;
+
+                              default:
+                                  noise[sensorID] = 0.0;
+                                  break;
+                          }
                       }
 
-                      switch (noiseMeasure)
-                      {
-                          case enNoiseMeasure.StandardDeviation:
-                              noise[sensorID] = noiseData[sensorID].ToArray().Std();
-                              break;
-
-                          case enNoiseMeasure.MedianAbsoluteDeviation:
-                              noise[sensorID] = noiseData[sensorID].ToArray().MedianAbsoluteDeviation()*1.4826;
-                              break;
-
-                          default:
-                              noise[sensorID] = 0.0;
-                              break;
-                      }
+                      noiseLevel = noise[sensorID];
                   }
-
-                  noiseLevel = noise[sensorID];
               }
 
               return noiseLevel;
