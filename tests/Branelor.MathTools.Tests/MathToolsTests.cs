@@ -125,6 +125,13 @@ namespace Branelor.MathTools.Tests
         }
 
         [Fact]
+        public void CombinedIndicesEstimateWithoutPseudot2()
+        {
+            var indices = new ClusterCountOptimization.ClusterIndices { DudaHart = 5, Hartigan = 5 };
+            Assert.Equal(5, ClusterCountOptimization.ClusterIndices.CombineAnClusterNumberEstimateFromIndices(indices));
+        }
+
+        [Fact]
         public void SplitSetsDifferWhenFirstHasMoreSplits()
         {
             var three = new List<DendrogramEntry> { new DendrogramEntry(3, 0, 1, 1.0), new DendrogramEntry(4, 3, 2, 2.0) };

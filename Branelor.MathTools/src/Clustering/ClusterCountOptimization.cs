@@ -878,13 +878,14 @@ namespace Branelor.MathTools.Clustering
                     return (int)finalWeightedValue.Value;
                 }
                 // otherwise Beale does not play a role anymore,
-                // take weighted mean of Duda-Hart-, Hartigan- and Pseudo-t2-Index in that case
-                double weightD = 0.5, weightHartigan = 0.3, weightP = 0.2;
-                double? dudaWeight = weightD * indices.DudaHart,
+                // take weighted mean of Duda-Hart-, Hartigan- and Pseudo-t2-Index in that case (of those which are available)
+                int weightD = 5, weightHartigan = 3, weightP = 2;
+                int? dudaWeight = weightD * indices.DudaHart,
                     hartiganWeight = weightHartigan * indices.Hartigan,
                     pseudot2Weight = weightP * indices.Pseudot2;
-                double? weightedValue = dudaWeight + hartiganWeight + pseudot2Weight;
-                return (int)weightedValue.Value;
+                int weightSum = (dudaWeight.HasValue ? weightD : 0) + (hartiganWeight.HasValue ? weightHartigan : 0) + (pseudot2Weight.HasValue ? weightP : 0);
+                int weightedValue = ((dudaWeight ?? 0) + (hartiganWeight ?? 0) + (pseudot2Weight ?? 0)) / weightSum;
+                return weightedValue;
             }
         }
 
