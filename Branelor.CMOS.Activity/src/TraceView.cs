@@ -294,7 +294,6 @@ namespace Branelor.CMOS.Activity
             {
                 roiTraces.SetConversionFactor(sensors[i].ID, sensors[i].ConversionFactor);
                 roiTraces.SetTick(sensors[i].ID, sensors[i].Tick);
-                zoomPlot.Settings.Tick = sensors[i].Tick;
 
                 if (sensors[i].ID == Settings.SelectedZoomChID)
                 {

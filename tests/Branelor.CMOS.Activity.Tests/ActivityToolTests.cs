@@ -102,6 +102,17 @@ namespace Branelor.CMOS.Activity.Tests
             Assert.Same(tool.RoiTraceViews[plot.ID], plot.TraceView);
             tool.Work(Packet(1000, 0, (t, x, y) => (short)t));
         }
+
+        [Fact]
+        public void ZoomTickIsTheSelectedChannelsTick()
+        {
+            var view = new TraceView(1);
+            view.Settings.SelectedZoomChID = 5;
+
+            view.UpdateROI(new List<InfoSensor> { new InfoSensor { ID = 5, Tick = 50, ConversionFactor = 1 }, new InfoSensor { ID = 6, Tick = 200, ConversionFactor = 1 } });
+
+            Assert.Equal(50, view.Settings.ZoomDisplay.Tick);
+        }
     
         [Fact]
         public void FailedTemplateReadKeepsTheSettingsUsable()
