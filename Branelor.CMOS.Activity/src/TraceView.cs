@@ -274,10 +274,13 @@ namespace Branelor.CMOS.Activity
                 return;
             }
 
+            bool zoomChannelFound = false;
             foreach (int e in sensors.Keys)
             {
                 UpdateROI(sensors[e]);
+                zoomChannelFound |= zoomChannelExists;
             }
+            zoomChannelExists = zoomChannelFound;
         }
 
         public void UpdateROI(List<InfoSensor> sensors)

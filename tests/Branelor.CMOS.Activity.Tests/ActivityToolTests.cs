@@ -113,6 +113,24 @@ namespace Branelor.CMOS.Activity.Tests
 
             Assert.Equal(50, view.Settings.ZoomDisplay.Tick);
         }
+
+        [Fact]
+        public void ZoomChannelInFirstGroupKeepsStimulationData()
+        {
+            var view = new TraceView(1);
+            view.Settings.SelectedZoomChID = 5;
+            view.UpdateROI(new Dictionary<int, List<InfoSensor>>
+            {
+                { 1, new List<InfoSensor> { new InfoSensor { ID = 5, Tick = 50, ConversionFactor = 1 } } },
+                { 2, new List<InfoSensor> { new InfoSensor { ID = 6, Tick = 50, ConversionFactor = 1 } } }
+            });
+            view.AddCustomAxesSeries(1, 1000000);
+
+            view.AddCustomAxesData(1, 0, new[] { 1, 2, 3 });
+
+            var zoom = (Branelor.TChart.FastLine.FastLine)((System.Windows.Forms.SplitContainer)view.Controls[0]).Panel2.Controls[0];
+            Assert.Equal(3, zoom.TChart.Series.Last().Count);
+        }
     
         [Fact]
         public void FailedTemplateReadKeepsTheSettingsUsable()
