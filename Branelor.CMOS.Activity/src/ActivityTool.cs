@@ -145,30 +145,36 @@ namespace Branelor.CMOS.Activity
                     // tracePlot
                     //extract and send new trace data to tool trace
                     var traceResults = traceExtractor.Process<short>(packet.FrameBlocks, cancellationToken);
-                    foreach (var roiID in traceResults.Keys)
+                    lock (RoiTraceViews)
                     {
-                        var result = traceResults[roiID];
-                        foreach (var sensorID in result.Data.Keys)
+                        foreach (var roiID in traceResults.Keys)
                         {
-                            if (RoiTraceViews.ContainsKey(roiID))
+                            var result = traceResults[roiID];
+                            foreach (var sensorID in result.Data.Keys)
                             {
-                                var dataChunk = result.Data[sensorID];
-                                if (Settings.DisplayOffsetCorrection)
+                                if (RoiTraceViews.ContainsKey(roiID))
                                 {
-                                    dataChunk = OffsetTool.CorrectTrace(dataChunk);
+                                    var dataChunk = result.Data[sensorID];
+                                    if (Settings.DisplayOffsetCorrection)
+                                    {
+                                        dataChunk = OffsetTool.CorrectTrace(dataChunk);
+                                    }
+                                    RoiTraceViews[roiID].AddData(dataChunk.ID, dataChunk.TimeStamp, dataChunk.Data);
                                 }
-                                RoiTraceViews[roiID].AddData(dataChunk.ID, dataChunk.TimeStamp, dataChunk.Data);
                             }
                         }
                     }
                 }
                 else if (packet.Content == DataPacket.enContent.AnalogChannels)
                 {
-                    foreach (int roiKey in RoiTraceViews.Keys)
+                    lock (RoiTraceViews)
                     {
-                        foreach (int key in packet.AnalogChannel.Data.Keys)
+                        foreach (int roiKey in RoiTraceViews.Keys)
                         {
-                            RoiTraceViews[roiKey].AddCustomAxesData(key, packet.AnalogChannel.From, packet.AnalogChannel.Data[key].Data);
+                            foreach (int key in packet.AnalogChannel.Data.Keys)
+                            {
+                                RoiTraceViews[roiKey].AddCustomAxesData(key, packet.AnalogChannel.From, packet.AnalogChannel.Data[key].Data);
+                            }
                         }
                     }
                 }
@@ -214,7 +220,10 @@ namespace Branelor.CMOS.Activity
             var traceView = new TraceView(roiID);
             traceView.SetCursor(false);
             traceView.AdjustYAxesWhenStarting = true;
-            RoiTraceViews.Add(roiID, traceView);
+            lock (RoiTraceViews)
+            {
+                RoiTraceViews.Add(roiID, traceView);
+            }
             EvtTracePlotAdded(this, new PlotEventArgs(roiID, traceView));
 
             //gridPlots
@@ -233,8 +242,11 @@ namespace Branelor.CMOS.Activity
                 selectedRois.Remove(roiID);
                 traceExtractor.Settings.RemoveRoi(roiID);
                 EvtTracePlotRemove(this, new PlotEventArgs(roiID, RoiTraceViews[roiID]));
-                RoiTraceViews[roiID].Dispose();
-                RoiTraceViews.Remove(roiID);
+                lock (RoiTraceViews)
+                {
+                    RoiTraceViews[roiID].Dispose();
+                    RoiTraceViews.Remove(roiID);
+                }
             }
         }
         private void OnSensorArrayEvtRoiCursorSize(MeaField.RoiCursorEventArgs obj)
