@@ -207,6 +207,7 @@ namespace Branelor.CMOS.GuiTools
                     int left = (int)roi.Frame.Left - 1;
                     int top = (int)roi.Frame.Top - 1;
                     g.DrawImage((Image)bm, left, top, (int)width, (int)height);
+                    g.Dispose();
                 }
             }
 
