@@ -208,6 +208,7 @@ namespace Branelor.CMOS.GuiTools
                     int top = (int)roi.Frame.Top - 1;
                     g.DrawImage((Image)bm, left, top, (int)width, (int)height);
                     g.Dispose();
+                    bm.Dispose();
                 }
             }
 
@@ -219,6 +220,7 @@ namespace Branelor.CMOS.GuiTools
                 g.PixelOffsetMode = PixelOffsetMode.Half;
                 g.DrawImage((Image)bmTot, 0, 0, (int)chipRegion.Width * sensorWidth, (int)chipRegion.Height * sensorHeight);
                 g.Dispose();
+                bmTot.Dispose();
 
                 return bmTotInterpolated;
             }
