@@ -278,10 +278,11 @@ namespace Branelor.StimulationTool
                     {
                         // The product is cast to int before the halving, and both steps cut toward
                         // zero. Example: Amplitude 100 at 90 degrees gives 100, then 50, plus the
-                        // offset.
+                        // offset. Under PositiveRange the offset is each cycle's own half
+                        // amplitude, as in GetAsRamp, so a growing wave still bottoms out at 0.
                         spannungswert = (int)((Amplitude + cycle * DeltaAmplitude) * Math.Sin(phase + time * faktor));
                         spannungswert /= 2;
-                        spannungswert += Shift;
+                        spannungswert += (OutputRestriction == enOutputRestriciton.PositiveRange) ? (Amplitude + cycle * DeltaAmplitude) / 2 : Shift;
                         list.Add(new DataPoint(Tick, spannungswert));
                     }
                     if (ISI > 0 && cycle < Cycles - 1 && list.Count > 0) list.Add(new DataPoint(ISI, list[0].Value));

@@ -88,6 +88,15 @@ namespace Branelor.StimulationTool.Tests
         }
 
         [Fact]
+        public void GrowingSineStepStaysPositiveUnderPositiveRange()
+        {
+            var p = new PrimitiveSinus { Tick = 20, Amplitude = 100000, DeltaAmplitude = 50000, Periode = 1000, Cycles = 2, OutputRestriction = enOutputRestriciton.PositiveRange };
+            var step = p.GetAsStep();
+            Assert.All(step, d => Assert.InRange(d.Value, 0, 150000));
+            Assert.Equal(150000, step.Max(d => d.Value));
+        }
+
+        [Fact]
         public void DropFromThePaletteAddsThePrimitiveToTheStimulus()
         {
             var s = new SettingsStimulator(1) { Tick = 20, Range = 2000000 };
