@@ -130,13 +130,13 @@ namespace Branelor.StimulationTool
 
         internal void ShowOuputModeControls(bool show)
         {
-            // With show true the artefact suppression group box is removed from the panel; with
-            // show false it is added back. The Contains checks make a repeated call with the same
+            // With show false the output mode group box is removed from the panel; with show
+            // true it is added back. The Contains checks make a repeated call with the same
             // argument do nothing.
-            if (show && this.Controls.Contains(groupBoxArtefactSuppression))
-                this.Controls.Remove(groupBoxArtefactSuppression);
-            else if (!show && !this.Controls.Contains(groupBoxArtefactSuppression))
-                this.Controls.Add(groupBoxArtefactSuppression);
+            if (!show && this.Controls.Contains(groupBoxOutput))
+                this.Controls.Remove(groupBoxOutput);
+            else if (show && !this.Controls.Contains(groupBoxOutput))
+                this.Controls.Add(groupBoxOutput);
         }
 
         /// <summary>

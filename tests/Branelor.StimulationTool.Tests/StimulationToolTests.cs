@@ -112,6 +112,18 @@ namespace Branelor.StimulationTool.Tests
         }
 
         [Fact]
+        public void ShowOutputModeControlsHidesAndShowsTheOutputGroup()
+        {
+            var view = new SettingsView();
+            var show = typeof(SettingsView).GetMethod("ShowOuputModeControls", BindingFlags.NonPublic | BindingFlags.Instance);
+            show.Invoke(view, new object[] { false });
+            Assert.Empty(view.Controls.Find("groupBoxOutput", false));
+            Assert.Single(view.Controls.Find("groupBoxArtefactSuppression", false));
+            show.Invoke(view, new object[] { true });
+            Assert.Single(view.Controls.Find("groupBoxOutput", false));
+        }
+
+        [Fact]
         public void ElectrodeSelectionReachesEvtSelection()
         {
             var tool = new StimulationTool(new ConfigStimulationTool());
