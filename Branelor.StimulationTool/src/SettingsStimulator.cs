@@ -1580,10 +1580,32 @@ namespace Branelor.StimulationTool
                 this.primitives.Add(null);
             }
 
+            // Each primitive is copied, so edits to one stimulator's primitives leave the other's alone
             for (int i = 0; i < copyFrom.GetPrimitiveCount(); i++)
             {
                 var primitive = copyFrom.GetPrimitive(i);
-                this.SetExistingPrimitive(i,primitive);
+                var copy = (primitive is PrimitiveLoopMarker marker) ? new PrimitiveLoopMarker(marker.ElementType) : (PrimitiveBaseCore)Activator.CreateInstance(primitive.GetType());
+                copy.DeepCopy(primitive);
+                this.SetExistingPrimitive(i,copy);
+            }
+
+            // Pair the copied loop markers as their originals are paired
+            for (int i = 0; i < primitives.Count; i++)
+            {
+                PrimitiveLoopMarker loopMarker = copyFrom.GetPrimitive(i) as PrimitiveLoopMarker;
+                if (loopMarker?.ElementType == PrimitiveLoopMarker.enLoopElementType.Start)
+                {
+                    for (int j = i + 1; j < primitives.Count; j++)
+                    {
+                        if (copyFrom.GetPrimitive(j).ID == loopMarker.CounterPartID)
+                        {
+                            ((PrimitiveLoopMarker)primitives[i]).SetCounterPart((PrimitiveLoopMarker)primitives[j]);
+                            ((PrimitiveLoopMarker)primitives[j]).SetCounterPart((PrimitiveLoopMarker)primitives[i]);
+
+                            break;
+                        }
+                    }
+                }
             }
             this.NotifyLoadedPrimitives();
             

@@ -226,6 +226,27 @@ namespace Branelor.StimulationTool.Tests
         }
 
         [Fact]
+        public void CopiedStimulatorEditsItsOwnPrimitives()
+        {
+            var expected = new List<StgSignals>();
+            var s = Stimulus(expected);
+            var tool = new SettingsStimulationTool();
+            tool.Stimulators.Add(1, s);
+            var copy = new SettingsStimulationTool();
+            copy.CopySettingsFrom(tool);
+            var c = copy.Stimulators[1];
+            var got = new List<StgSignals>();
+            c.EvtStimulus += e => got.Add(e.StgSignals);
+            c.UpdateStimulus();
+            Assert.Equal(Pairs(expected.Last().Stimulus), Pairs(got.Last().Stimulus));
+            ((PrimitiveSinus)c.GetPrimitive(4)).Amplitude = 5;
+            ((PrimitiveLoopMarker)c.GetPrimitive(1)).Cycles = 3;
+            Assert.Equal(100000, ((PrimitiveSinus)s.GetPrimitive(4)).Amplitude);
+            Assert.Equal(2, ((PrimitiveLoopMarker)s.GetPrimitive(1)).Cycles);
+            Assert.Equal(3, ((PrimitiveLoopMarker)c.GetPrimitive(3)).Cycles);
+        }
+
+        [Fact]
         public void ReadingAStimulusWithoutPrimitivesRemovesTheOldOnes()
         {
             string file = Path.GetTempFileName();
