@@ -327,10 +327,10 @@ namespace Branelor.Hdf5.FileIO
             info.Tick = br.ReadInt64();
             info.ADCBits = br.ReadInt32();
             info.LowPassFilterType = System.Runtime.InteropServices.Marshal.PtrToStringAnsi(new IntPtr(br.ReadInt64()));
-            info.LowPassFilterCutOffFrequency = decimal.Parse(System.Runtime.InteropServices.Marshal.PtrToStringAnsi(new IntPtr(br.ReadInt64())));
+            info.LowPassFilterCutOffFrequency = decimal.Parse(System.Runtime.InteropServices.Marshal.PtrToStringAnsi(new IntPtr(br.ReadInt64())), CultureInfo.InvariantCulture);
             info.LowPassFilterOrder = br.ReadInt32();
             info.HighPassFilterType = System.Runtime.InteropServices.Marshal.PtrToStringAnsi(new IntPtr(br.ReadInt64()));
-            info.HighPassFilterCutOffFrequency = decimal.Parse(System.Runtime.InteropServices.Marshal.PtrToStringAnsi(new IntPtr(br.ReadInt64())));
+            info.HighPassFilterCutOffFrequency = decimal.Parse(System.Runtime.InteropServices.Marshal.PtrToStringAnsi(new IntPtr(br.ReadInt64())), CultureInfo.InvariantCulture);
             info.HighPassFilterOrder = br.ReadInt32();
             
             info.ConversionFactor = br.ReadInt64();
@@ -445,10 +445,10 @@ namespace Branelor.Hdf5.FileIO
             info.Tick = br.ReadInt64();
             info.ADCBits = br.ReadInt32();
             info.LowPassFilterType = System.Runtime.InteropServices.Marshal.PtrToStringAnsi(new IntPtr(br.ReadInt64()));
-            info.LowPassFilterCutOffFrequency = decimal.Parse(System.Runtime.InteropServices.Marshal.PtrToStringAnsi(new IntPtr(br.ReadInt64())));
+            info.LowPassFilterCutOffFrequency = decimal.Parse(System.Runtime.InteropServices.Marshal.PtrToStringAnsi(new IntPtr(br.ReadInt64())), CultureInfo.InvariantCulture);
             info.LowPassFilterOrder = br.ReadInt32();
             info.HighPassFilterType = System.Runtime.InteropServices.Marshal.PtrToStringAnsi(new IntPtr(br.ReadInt64()));
-            info.HighPassFilterCutOffFrequency = decimal.Parse(System.Runtime.InteropServices.Marshal.PtrToStringAnsi(new IntPtr(br.ReadInt64())));
+            info.HighPassFilterCutOffFrequency = decimal.Parse(System.Runtime.InteropServices.Marshal.PtrToStringAnsi(new IntPtr(br.ReadInt64())), CultureInfo.InvariantCulture);
             info.HighPassFilterOrder = br.ReadInt32();
             info.SensorSpacing = br.ReadInt32();
             int left = br.ReadInt32();

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Threading;
@@ -27,7 +28,7 @@ namespace Branelor.Hdf5.FileIO.Tests
             Hdf5Group acquisition = writer.AddAcquisition("Acquisition", new DataSourceMeta());
 
             InfoStreamFrame frameStream = new InfoStreamFrame() { StreamType = enStreamType.Frame, DataSubType = enFrameSubType.CMosSensor, Stream = FrameStream, Label = "Sensor" };
-            frameStream.Entities.Add(new InfoFrame() { ID = 1, Label = "Roi", RawDataType = enRawDataType.Short, Tick = 50, Frame = new Frame(1, 1, 2, 3), ReferenceFrame = new Frame(1, 1, 65, 65) });
+            frameStream.Entities.Add(new InfoFrame() { ID = 1, Label = "Roi", RawDataType = enRawDataType.Short, Tick = 50, Frame = new Frame(1, 1, 2, 3), ReferenceFrame = new Frame(1, 1, 65, 65), HighPassFilterCutOffFrequency = 0.5m });
             writer.AddStreamDatasets(writer.AddStream(acquisition, frameStream), frameStream);
             for (int block = 0; block < 2; block++)
             {
@@ -36,7 +37,7 @@ namespace Branelor.Hdf5.FileIO.Tests
             }
 
             InfoStreamAnalog analogStream = new InfoStreamAnalog() { StreamType = enStreamType.Analog, Stream = AnalogStream, Label = "Analog" };
-            analogStream.Entities.Add(new InfoChannel() { ID = 1, Label = "ch1", RawDataType = enRawDataType.Int, Tick = 100 });
+            analogStream.Entities.Add(new InfoChannel() { ID = 1, Label = "ch1", RawDataType = enRawDataType.Int, Tick = 100, LowPassFilterCutOffFrequency = 3500.5m });
             analogStream.Entities.Add(new InfoChannel() { ID = 2, Label = "ch2", RawDataType = enRawDataType.Int, Tick = 100 });
             writer.AddStreamDatasets(writer.AddStream(acquisition, analogStream), analogStream);
             writer.WriteChannel(AnalogStream, 0, new Dictionary<int, int[]> { { 1, Channel1 }, { 2, Channel2 } });
@@ -105,6 +106,29 @@ namespace Branelor.Hdf5.FileIO.Tests
             Assert.Equal(new double[] { 1.5, 2, 3, 4 }, spike.Waveform);
             Assert.Equal(new object[] { 800L, 2.5 }, new object[] { value.TimeStamp, value.Value });
             Assert.Equal(SpikeStream, info.SourceStream);
+        }
+
+        [Fact]
+        public void Reader_ReadsFilterFrequenciesUnderCommaDecimalCulture()
+        {
+            string fileName = WriteRecording();
+            CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+            Reader reader = new Reader();
+            try
+            {
+                Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+                Assert.True(reader.Open(fileName));
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
+            }
+            InfoChannel channel = reader.File.Acquisition.ChannelData[AnalogStream].DataIO.Values.First().Meta[1];
+            InfoFrame frame = reader.File.Acquisition.SensorData[FrameStream].DataIO[1][1].Meta;
+            reader.Close();
+
+            Assert.Equal(3500.5m, channel.LowPassFilterCutOffFrequency);
+            Assert.Equal(0.5m, frame.HighPassFilterCutOffFrequency);
         }
 
         [Fact]
