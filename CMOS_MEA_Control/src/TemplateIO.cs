@@ -158,9 +158,9 @@ namespace CMOS_MEA_Control
 
     /// <summary>
     /// Loads every section from fileName into the assigned settings objects and returns true, or
-    /// raises ReadError and returns false for a wrong root, a version 1 file or any exception while
-    /// reading sections. There is no empty-name check, and errors opening the file reach the
-    /// caller.
+    /// raises ReadError and returns false for a file that is not well-formed XML, a wrong root, a
+    /// Version that is not a number, a version 1 file or any exception while reading sections.
+    /// There is no empty-name check, and errors opening the file reach the caller.
     /// </summary>
     public bool Read(string fileName)
     {
@@ -174,20 +174,29 @@ namespace CMOS_MEA_Control
 
         int tplVersion = 1;  // default version if attribute is not present
 
-        xmlReader.Read();
-        // Moves past the XML declaration and whitespace to the root element, so its name and
-        // Version attribute can be checked.
-        xmlReader.IsStartElement();
-        if (name == xmlReader.Name)
+        try
         {
-          string attr = xmlReader.GetAttribute("Version");
-          if (attr != null)
+          xmlReader.Read();
+          // Moves past the XML declaration and whitespace to the root element, so its name and
+          // Version attribute can be checked.
+          xmlReader.IsStartElement();
+          if (name == xmlReader.Name)
           {
-            tplVersion = int.Parse(attr);
+            string attr = xmlReader.GetAttribute("Version");
+            if (attr != null)
+            {
+              tplVersion = int.Parse(attr);
+            }
+          }
+          else
+          {
+            EvtState?.Invoke(new StateEventArgs(fileName, enState.ReadError, "Failed to read template file. This may be due to a wrong file type or a corrupted file."));
+            return false;
           }
         }
-        else
+        catch (Exception ex) when (ex is XmlException || ex is FormatException || ex is OverflowException)
         {
+          // A file that is not well-formed XML, or whose Version is not a number, is a wrong file too.
           EvtState?.Invoke(new StateEventArgs(fileName, enState.ReadError, "Failed to read template file. This may be due to a wrong file type or a corrupted file."));
           return false;
         }

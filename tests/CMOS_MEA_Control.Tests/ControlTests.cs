@@ -148,6 +148,23 @@ namespace CMOS_MEA_Control.Tests
         }
 
         [Fact]
+        public void TemplateIO_ReadOfAWrongFileRaisesReadError()
+        {
+            // File > Open Template on a file that is no XML, and on one whose Version is no number
+            foreach (string text in new[] { "not a template", "<CMOS-MEA-Control-Template Version=\"x\"/>" })
+            {
+                string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".xml");
+                File.WriteAllText(file, text);
+                TemplateIO templateIO = new TemplateIO();
+                List<TemplateIO.enState> states = new List<TemplateIO.enState>();
+                templateIO.EvtState += e => states.Add(e.State);
+
+                Assert.False(templateIO.Read(file));
+                Assert.Equal(new[] { TemplateIO.enState.ReadStart, TemplateIO.enState.ReadError }, states.ToArray());
+            }
+        }
+
+        [Fact]
         public void Control_HandsTheStimulationFolderToTheStimulationTool()
         {
             Control control = NewControl();
