@@ -4,7 +4,8 @@
  * EventDefinition is kept by EventID and is mirrored by an InfoEvent in
  * OutputStreamEvent.Entities, so definitions must be added and removed through SetEventDefinition
  * and RemoveEventDefinition to keep both in step. Changes are reported through Action events. Read
- * rebuilds everything in order: input channels first, then definitions, then it raises EvtReset.
+ * rebuilds everything in order: input channels first, then the output stream's properties, then
+ * definitions, then it raises EvtReset.
  */
 using System;
 using System.Collections.Generic;
@@ -355,6 +356,14 @@ namespace Branelor.DigitalEventTool
 								info.Read(reader);
 								InputStreamDigital.Entities.Add(info);
 							}
+						}
+						else if ("OutputStream" == reader.Name)
+						{
+							// Only the stream's own properties (ID, subtype, source, label) are
+							// taken; its InfoEvents are rebuilt from the event definitions.
+							var stream					=		new InfoStreamEvent();
+							stream.Read(reader);
+							OutputStreamEvent.Copy(stream);
 						}
 						else if ("EventDefinitions" == reader.Name)
 						{

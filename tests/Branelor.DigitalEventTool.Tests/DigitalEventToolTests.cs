@@ -111,5 +111,26 @@ namespace Branelor.DigitalEventTool.Tests
                          actual.Select(d => (d.EventID, d.DigitalChannelID, d.Label, d.CombineMode, string.Join(",", d.BitStates))));
             Assert.Equal(new[] { 1, 2 }, read.OutputStreamEvent.Entities.GetIDs().OrderBy(i => i));
         }
+
+        [Fact]
+        public void SettingsXmlRoundTripKeepsTheOutputStream()
+        {
+            var tool = Tool(false, Definition(1, enCombineMode.AND, 3, (0, enBitState.Set)));
+            var id = Guid.NewGuid();
+            tool.Settings.SetOutputStreamID(id);
+            tool.Settings.SetOutputStreamDataSubType(enEventSubType.StgSideband);
+
+            var text = new StringBuilder();
+            using (var writer = XmlWriter.Create(text, new XmlWriterSettings { Indent = true }))
+                tool.Settings.Write(writer);
+
+            var read = new SettingsDigitalEventTool();
+            using (var reader = XmlReader.Create(new StringReader(text.ToString())))
+                read.Read(reader);
+
+            Assert.Equal((id, enEventSubType.StgSideband, "Digital In Events"),
+                         (read.OutputStreamEvent.Stream, read.OutputStreamEvent.DataSubType, read.OutputStreamEvent.Label));
+            Assert.Equal(new[] { 1 }, read.OutputStreamEvent.Entities.GetIDs());
+        }
     }
 }
