@@ -559,7 +559,7 @@ namespace Branelor.CMOS.Tools
               {
                   lock (noiseContainerAccess)
                   {
-                      if (dataFrom - startNoiseMeasureTimeStamp <= noiseMeasureDuration)
+                      if (dataFrom - startNoiseMeasureTimeStamp <= noiseMeasureDuration || !noise.ContainsKey(sensorID))
                       {
                           if (!noiseData.ContainsKey(sensorID))
                           {

@@ -84,6 +84,20 @@ namespace Branelor.CMOS.Tools.Tests
         }
 
         [Fact]
+        public void SpikeDetectorWithRepeatIntervalStartingOffTheIntervalMeasuresNoise()
+        {
+            // the first block starts 1 s in, off the 10 s repeat interval and past the 300 ms measuring window
+            var block = Block(new Frame(1, 1, 1, 1), 400, 1000000, 50, (t, x, y) => (short)(t == 100 ? -300 : t % 2 == 0 ? 10 : -10));
+            var detector = new SpikeDetector();
+            detector.Settings.NoiseMeasureTiming = enNoiseMeasureTiming.RepeatInterval;
+            detector.Settings.ExtractWaveform = false;
+
+            var spikes = detector.Process(new Dictionary<int, DataBlock<short>> { { 1, block } }, CancellationToken.None);
+
+            Assert.Equal(new[] { 1000000L + 100 * 50 }, spikes[Id(1, 1)].Select(s => s.TimeStamp));
+        }
+
+        [Fact]
         public void NoiseBySdAndByMad()
         {
             var r = new Random(2);
