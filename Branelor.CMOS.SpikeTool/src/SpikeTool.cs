@@ -321,11 +321,16 @@ namespace Branelor.CMOS.SpikeTool
             Dictionary<int, List<DataSpike>> spikes = this.spikeDetector.Process(packet, cancellationToken);
 
             #region Spike events
+            List<int> selectedSensorIDs;
+            lock (this.selectedSensorsAccess)
+            {
+               selectedSensorIDs = this.selectedSensors.Count > 0 ? this.selectedSensors.Values.ToList() : null;
+            }
             SpikeEventDetector.Results spikeEventResults = this.spikeEventDetector.DetectEvents(
                      from: packetBeginTimeStamp,
                      to: packetEndTimeStamp,
                      spikes: spikes,
-                     selectedSensors: this.selectedSensors.Count > 0 ? this.selectedSensors.Values.ToList() : null);
+                     selectedSensors: selectedSensorIDs);
 
             // EventUIView and OutputStreamEvents
             foreach (KeyValuePair<long, int> timeStampCrossing in spikeEventResults.Crossings)
@@ -761,11 +766,10 @@ namespace Branelor.CMOS.SpikeTool
 
       private void OnSensorArrayEvtSetRois(SettingsRois.SetRoisEventArgs obj)
       {
-         this.selectedSensors.Clear();
-
          var keys = new List<int>(obj.Settings.Keys);
          lock (this.selectedSensorsAccess)
          {
+            this.selectedSensors.Clear();
             foreach (int key in keys)
             {
                int sensorID = this.SettingsCMosMea.GetSensorInfo(obj.Settings[key].SensorRegion.Left, obj.Settings[key].SensorRegion.Top).ID;
