@@ -540,7 +540,7 @@ namespace Branelor.Hdf5.FileIO
             info.GroupID = br.ReadInt32();
             info.Label = System.Runtime.InteropServices.Marshal.PtrToStringAnsi(new IntPtr(br.ReadInt64()));
             info.RawDataType = (enRawDataType)Enum.Parse(typeof(enRawDataType), System.Runtime.InteropServices.Marshal.PtrToStringAnsi(new IntPtr(br.ReadInt64())));
-            string[] IDs = System.Runtime.InteropServices.Marshal.PtrToStringAnsi(new IntPtr(br.ReadInt64())).TrimEnd(' ').Split(' ');
+            string[] IDs = System.Runtime.InteropServices.Marshal.PtrToStringAnsi(new IntPtr(br.ReadInt64())).Split(new char[0], StringSplitOptions.RemoveEmptyEntries);
             foreach (string id in IDs)
             {
                 info.SourceChannels.Add(int.Parse(id), new InfoChannel());
@@ -788,7 +788,7 @@ namespace Branelor.Hdf5.FileIO
             int unitExponent = br.ReadInt32();
             info.Unit = new Unit(unit, unitExponent);           
             info.SourceStream = new Guid(System.Runtime.InteropServices.Marshal.PtrToStringAnsi(new IntPtr(br.ReadInt64())));
-            string[] IDs = System.Runtime.InteropServices.Marshal.PtrToStringAnsi(new IntPtr(br.ReadInt64())).TrimEnd(' ').Split(' ');
+            string[] IDs = System.Runtime.InteropServices.Marshal.PtrToStringAnsi(new IntPtr(br.ReadInt64())).Split(new char[0], StringSplitOptions.RemoveEmptyEntries);
             foreach (string id in IDs)
             {
                 info.SourceChannels.Add(int.Parse(id), new InfoChannel());

@@ -109,6 +109,28 @@ namespace Branelor.Hdf5.FileIO.Tests
         }
 
         [Fact]
+        public void Reader_ReadsEventAndTimeValueEntitiesWithoutSourceChannels()
+        {
+            string fileName = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".cmcr");
+            Writer writer = new Writer();
+            writer.Open(fileName, new FileMeta() { ProgramName = "Test" }, new LabBook());
+            Hdf5Group acquisition = writer.AddAcquisition("Acquisition", new DataSourceMeta());
+            InfoStreamEvent eventStream = new InfoStreamEvent() { StreamType = enStreamType.Event, DataSubType = enEventSubType.DigitalPort, Stream = EventStream, Label = "Events" };
+            eventStream.Entities.Add(new InfoEvent() { ID = 3, Label = "Trigger", RawDataType = enRawDataType.UInt });
+            writer.AddStream(acquisition, eventStream);
+            InfoStreamTimeValue timeValueStream = new InfoStreamTimeValue() { StreamType = enStreamType.TimeValue, DataSubType = enTimeValueSubType.Analyzer, Stream = TimeValueStream, Label = "Values" };
+            timeValueStream.Entities.Add(new InfoTimeValue() { ID = 9, Label = "Rate", DataType = enRawDataType.Double, SourceStream = SpikeStream });
+            writer.AddStream(acquisition, timeValueStream);
+            writer.Close();
+
+            Reader reader = new Reader();
+            Assert.True(reader.Open(fileName));
+            Assert.Empty(reader.File.Acquisition.EventData[EventStream].DataIO.Meta[3].SourceChannels);
+            Assert.Empty(reader.File.Acquisition.TimeValueData[TimeValueStream].DataIO.Meta[9].SourceChannels);
+            reader.Close();
+        }
+
+        [Fact]
         public void Reader_ReadsFilterFrequenciesUnderCommaDecimalCulture()
         {
             string fileName = WriteRecording();
