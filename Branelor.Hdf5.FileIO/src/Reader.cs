@@ -616,6 +616,7 @@ namespace Branelor.Hdf5.FileIO
             }
             catch (Exception)
             {
+                throw;
             }
             finally
             {

@@ -97,6 +97,8 @@ namespace Branelor.Hdf5.FileIO.Tests
             DataSpike spike = reader.ReadSpikesAsync(SpikeStream).Result[5].Single();
             DataTimeValue value = reader.ReadTimeValuesAsync(TimeValueStream).Result[9].Single();
             InfoTimeValue info = reader.File.Acquisition.TimeValueData[TimeValueStream].DataIO.Meta[9];
+            // a failing read is reported, not answered with nothing
+            Assert.Throws<AggregateException>(() => reader.ReadSpikesAsync(Guid.NewGuid()).Result);
             reader.Close();
 
             Assert.Equal(Channel1, channels[1]);
