@@ -292,11 +292,21 @@ namespace Branelor.CMOS.FileIO
 
         public void ClearStreams()
         {
+            var streams = new List<InfoStreamBase>(AnalogStreams.Values);
+            streams.AddRange(FrameStreams.Values);
+            streams.AddRange(EventStreams.Values);
+            streams.AddRange(SegmentStreams.Values);
+            streams.AddRange(SpikeStreams.Values);
+            foreach (InfoStreamBase stream in streams)
+            {
+                stream.EvtEntities -= OnStreamEvtEntities;
+            }
             AnalogStreams.Clear();
             FrameStreams.Clear();
             EventStreams.Clear();
             SegmentStreams.Clear();
             SpikeStreams.Clear();
+            StreamRecordInfo.Clear();
         }
 
         public void EnableStreamRecording(Guid stream, bool enable)

@@ -286,6 +286,18 @@ namespace Branelor.CMOS.FileIO.Tests
             Assert.Equal(Xml(s), Xml(r));
         }
 
+        [Fact]
+        public void SettingsRecorder_ClearStreamsReleasesTheStreams()
+        {
+            SettingsRecorder r = new SettingsRecorder("SettingsRecorder", Guid.NewGuid());
+            InfoStreamEvent stream = new InfoStreamEvent() { StreamType = enStreamType.Event, Stream = Guid.NewGuid() };
+            r.AddStream(stream);
+            r.ClearStreams();
+
+            stream.Entities.Add(new InfoEvent() { ID = 1 });
+            r.AddStream(stream);
+        }
+
         private static string Xml(SettingsRecorder settings)
         {
             StringBuilder xml = new StringBuilder();
