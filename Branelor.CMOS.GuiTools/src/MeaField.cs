@@ -426,8 +426,10 @@ namespace Branelor.CMOS.GuiTools
                 if (!EnableRoiOverlap)
                 {
                     Roi newRoi = new Roi(roiCursors[cursorID].PixelRegion);
-                    newRoi.Left += nWrite;
-                    newRoi.Top += nLines;
+                    newRoi.Left += border == enBorder.Left ? nWrite : 0;
+                    newRoi.Top += border == enBorder.Top ? nLines : 0;
+                    newRoi.Width += border == enBorder.Left ? -nWrite : border == enBorder.Right ? nWrite : 0;
+                    newRoi.Height += border == enBorder.Top ? -nLines : border == enBorder.Bottom ? nLines : 0;
                     resize = !Overlaps(cursorID, newRoi);
                 }
                 if (resize)

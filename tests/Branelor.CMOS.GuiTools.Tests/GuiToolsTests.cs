@@ -4,6 +4,8 @@ using System.Diagnostics;
 using System.Drawing;
 using System.IO;
 using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
 using System.Xml;
 using Branelor.CMOS.GuiTools;
 using Branelor.DataStream;
@@ -104,6 +106,25 @@ namespace Branelor.CMOS.GuiTools.Tests
 
             Assert.Equal(1, size.ID);
             Assert.Equal(new Roi(5, 5, 4, 3), size.SensorRegion);
+        }
+
+        [Fact]
+        public void ShrinkingARoiBesideAnotherIsNotBlocked()
+        {
+            var view = new SensorArrayView();
+            view.SettingsRois.AddRoi(new Roi(5, 5, 4, 2));
+            view.SettingsRois.AddRoi(new Roi(10, 5, 2, 2));
+            MeaField field = ((MeaFieldView)typeof(SensorArrayView).GetField("meaFieldView", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(view)).MeaField;
+            field.SensorSelection = MeaField.enSensorSelection.Multiple;
+            field.Size = new Size(130, 130);
+
+            // sensors are 2 pixels wide: the first ROI's left border is at pixel 8; drag it 2 sensors to the right
+            foreach (var (handler, x) in new[] { ("OnMouseDown", 8), ("OnMouseMove", 13), ("OnMouseUp", 13) })
+            {
+                typeof(MeaField).GetMethod(handler, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(field, new object[] { new MouseEventArgs(MouseButtons.Left, 1, x, 10, 0) });
+            }
+
+            Assert.Equal(new Roi(7, 5, 2, 2), view.SettingsRois.GetRoi(1).SensorRegion);
         }
     }
 }
