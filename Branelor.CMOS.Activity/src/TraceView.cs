@@ -203,7 +203,7 @@ namespace Branelor.CMOS.Activity
 
                 for (int i = 0; i < data.Length; i += interval)
                 {
-                    customAxesSeries[id].Add(x, (data[i] * conversionFactors[id]) / 1000000);
+                    customAxesSeries[id].Add(x, (data[i] * conversionFactors[id]) / 1000000.0);
                     x += dX;
                 }
 

@@ -124,12 +124,14 @@ namespace Branelor.CMOS.Activity.Tests
                 { 1, new List<InfoSensor> { new InfoSensor { ID = 5, Tick = 50, ConversionFactor = 1 } } },
                 { 2, new List<InfoSensor> { new InfoSensor { ID = 6, Tick = 50, ConversionFactor = 1 } } }
             });
-            view.AddCustomAxesSeries(1, 1000000);
+            view.AddCustomAxesSeries(1, 500000);
 
             view.AddCustomAxesData(1, 0, new[] { 1, 2, 3 });
 
             var zoom = (Branelor.TChart.FastLine.FastLine)((System.Windows.Forms.SplitContainer)view.Controls[0]).Panel2.Controls[0];
             Assert.Equal(3, zoom.TChart.Series.Last().Count);
+            // scaled without losing the fraction
+            Assert.Equal(new[] { 0.5, 1, 1.5 }, Enumerable.Range(0, 3).Select(i => zoom.TChart.Series.Last().YValues[i]));
         }
     
         [Fact]
