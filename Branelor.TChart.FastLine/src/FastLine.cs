@@ -1344,8 +1344,8 @@ namespace Branelor.TChart.FastLine
 
         private void OnToolStripButtonExportClick(object sender, EventArgs e)
         {
-            // FilterIndex is 1-based and follows the filter order: 1 csv, 2 bmp, 3 jpg, 4 png. Any
-            // failure while writing is swallowed, so the user gets no message.
+            // FilterIndex is 1-based and follows the filter order: 1 csv, 2 bmp, 3 jpg, 4 png. A
+            // failure while writing is shown to the user.
             var dialog = new SaveFileDialog();
             string filter = "Data (*.csv)|*.csv";
             filter += "|Image (*.bmp)|*.bmp";
@@ -1389,8 +1389,9 @@ namespace Branelor.TChart.FastLine
                                 }
                         }
                     }
-                    catch (Exception)
+                    catch (Exception ex)
                     {
+                        MessageBox.Show("Could not export " + dialog.FileName + ": " + ex.Message);
                     }
                 }
             }
